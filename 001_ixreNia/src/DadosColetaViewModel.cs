@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace ixreNia
+{
+    /// <summary>
+    /// Loads the stored records for the active document and exposes them as parsed JSON for list
+    /// binding.
+    /// </summary>
+    public class DadosColetaViewModel : INotifyPropertyChanged
+    {
+        #region Propriety  
+        private object itemsSource;
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public object ItemsSource
+        {
+            get { return itemsSource; }
+            set { itemsSource = value;
+                RaisepropertyChanged("ItemsSource"); }
+        }
+
+        private void RaisepropertyChanged(string v)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(v));
+        }
+
+        #endregion
+
+
+        public DadosColetaViewModel()
+        {
+            
+            List<DadosColetaEntrega> listaDados = new List<DadosColetaEntrega>();
+            
+            listaDados = SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(ColetaEntregaShell.cdocumentoAtivo, ClasseAssessoria.cBotaoClick, 999);
+            
+            // On this path, if the first record has no address, nothing is assigned and
+            // ItemsSource stays null.
+            if (ClasseAssessoria.cBotaoClick == 1 && ColetaEntregaShell.teladeentrega == false) {
+                if (listaDados.Count > 0 && listaDados[0].jsonEndereco != null && listaDados[0].jsonEndereco.Length > 0)
+                {
+                    string str_ = "";
+                    for (int i = 0; i < listaDados.Count; i++)
+                    {
+
+                        if (str_.Length == 0)
+                            str_ = listaDados[i].jsonColeta;
+                        else
+                            str_ = str_+","+ listaDados[i].jsonColeta;
+                    }
+
+                    if (ClasseAssessoria.cBotaoClick == 1)
+                    {
+                        if (listaDados[0].jsonEndereco != null && listaDados[0].jsonEndereco.Length > 0)
+                        {
+                            // jsonEndereco is placed inside a JSON string literal as is, so any
+                            // quote in it breaks parsing.
+                            str_ = "[{\"ENDEREÇO DE ENTREGA\":\" \",\"-\":\"" + listaDados[0].jsonEndereco + "\"}," + str_ + "]";
+                        }
+                    }
+                    else
+                        str_ = "[" + str_ + "]";
+
+                    ItemsSource = JsonConvert.DeserializeObject<object>(str_);
+                    return;
+                }
+            }
+            else
+            {
+                // Each jsonColeta must be a complete JSON value. For example, {"a":1} and {"b":2}
+                // give [{"a":1},{"b":2}], and no records give [].
+                string str_ = "[";
+                for (int i = 0; i < listaDados.Count; i++)
+                {
+
+                    if (str_ == "[")
+                        str_ = "[" + listaDados[i].jsonColeta;
+                    else
+                        str_ = str_ + "," + listaDados[i].jsonColeta;
+                }
+                str_ += "]";
+                ItemsSource = JsonConvert.DeserializeObject<object>(str_);
+            }
+
+        }
+
+        /// <summary>
+        /// Both inputs must be JSON objects, or Parse throws. Keys from json2 override, and arrays
+        /// merge by index.
+        /// </summary>
+        public string addkeys(string json, string json2)
+        {
+            var d1 = JObject.Parse(json);
+            var d2 = JObject.Parse(json2);
+            d1.Merge(d2, new JsonMergeSettings
+            {
+                MergeArrayHandling = MergeArrayHandling.Merge
+            });
+
+
+            return d1.ToString();
+        }
+    }
+}

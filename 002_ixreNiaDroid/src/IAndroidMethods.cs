@@ -1,0 +1,7 @@
+namespace ixreNia.Droid
+{
+    public interface IAndroidMethods
+    {
+        void CloseApp();
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using Xamarin.Essentials;
+
+/// <summary>
+/// Returns true unless the free-space check says otherwise; any exception while reading storage
+/// leaves the result true.
+/// </summary>
+public static class StorageInformation
+{
+    public static bool EspacoDisponivel()
+    {
+        bool boo = true;
+        double totalSpaceInGB = 100;
+        try
+        {
+            totalSpaceInGB = Android.OS.Environment.StorageDirectory.TotalSpace;
+
+            double freeSpaceInGB = Android.OS.Environment.RootDirectory.FreeSpace;
+            var store = freeSpaceInGB / totalSpaceInGB;
+            // The reading is a raw byte count, so this test is false for any nonzero free space.
+            if (freeSpaceInGB < .1)
+            {
+                boo = false;
+            }
+
+        }
+        catch { }
+        return boo;
+    }
+}
