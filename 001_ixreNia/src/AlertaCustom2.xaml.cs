@@ -6,13 +6,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms.PlatformConfiguration;
-using Plugin.DeviceInfo;
 using Syncfusion.SfBackdrop.XForms;
-using Syncfusion.Licensing;
 using Syncfusion.SfTabView.XForms;
-using ixreNia.Services;
-using ixreNia.layout;
-using ixreNia.Model;
 using Syncfusion.SfDataGrid.XForms;
 namespace ixreNia
 {

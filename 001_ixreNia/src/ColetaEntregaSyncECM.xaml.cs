@@ -10,7 +10,6 @@ using Syncfusion.SfDataGrid.XForms.Renderers;
 using Syncfusion.Data;
 using ixreNia;
 using Xamarin.Essentials;
-using ixreNia.Mobile.Framework.GPS;
 
 namespace ixreNia
 {

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using ed_commom;
 using Rg.Plugins.Popup.Extensions;
 using SkiaSharp;
 using System;

@@ -1,4 +1,3 @@
-using ixreNia.Misc;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Threading.Tasks;

@@ -14,7 +14,6 @@ using Xamarin.Forms.Xaml;
 using System.Collections.ObjectModel;
 using System.IO;
 using Rg.Plugins.Popup.Pages;
-using ixreNia.Funcoes;
 
 namespace ixreNia
 {

@@ -6,8 +6,6 @@ using System.Net.Http.Headers;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using Xamarin.Forms.Internals;
-using static ixreNia.ConsultasSql;
-using static ixreNia.VariaveisGlobais;
 
 namespace ixreNia
 {

@@ -1,5 +1,3 @@
-using ixreNia.Data;
-using ixreNia.Utils;
 using Syncfusion.DataSource;
 using Syncfusion.DataSource.Extensions;
 using Syncfusion.ListView.XForms;

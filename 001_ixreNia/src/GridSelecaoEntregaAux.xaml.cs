@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ixreNia.Data;
-using ixreNia.Utils;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -5,7 +5,6 @@ using SkiaSharp;
 using Xamarin.Forms;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Plugin.DeviceInfo;
 
 namespace ixreNia
 {

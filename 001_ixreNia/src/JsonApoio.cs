@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using ixreNia.Interfaces;
 using Newtonsoft.Json;
 using SkiaSharp;
 using Syncfusion.XForms.Badge;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using ixreNia.Components.SyncFusion;
 using FFImageLoading.Forms;
 using Syncfusion.XForms.MaskedEdit;
 using Syncfusion.XForms.TextInputLayout;

@@ -15,9 +15,7 @@ using ZXing.Net.Mobile.Forms;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.SfDataGrid.XForms;
 using Newtonsoft.Json;
-using Plugin.DeviceInfo;
 using Amazon.S3.Transfer;
-using Syncfusion.Licensing;
 using FFImageLoading.Forms;
 using System.Threading.Tasks;
 

@@ -3,9 +3,7 @@ using Xamarin.Forms.Xaml;
 using Color = Xamarin.Forms.Color;
 using System.Drawing;
 using Xamarin.Essentials;
-using SQLite_dramezonew;
 using SkiaSharp;
-using Plugin.DeviceInfo;
 using ZXing.Net.Mobile.Forms;
 using Syncfusion.SfBackdrop.XForms;
 
