@@ -6,7 +6,7 @@ using Android.OS;
 namespace Android.App
 {
     /// <summary>One screen of the app.</summary>
-    public class Activity : ContextWrapper
+    public partial class Activity : ContextWrapper
     {
         public Activity() : base(null)
         {
@@ -40,7 +40,7 @@ namespace Android.App
     }
 
     /// <summary>The app's process-wide context.</summary>
-    public class Application : ContextWrapper
+    public partial class Application : ContextWrapper
     {
         static Application current;
 

@@ -4,7 +4,7 @@ using System;
 namespace Android.Content
 {
     /// <summary>The app's access to the phone: its folders, services and activities.</summary>
-    public abstract class Context : Java.Lang.Object
+    public abstract partial class Context : Java.Lang.Object
     {
         public abstract void StartActivity(Intent intent);
 
@@ -12,7 +12,7 @@ namespace Android.Content
     }
 
     /// <summary>A context that hands every call to its base context.</summary>
-    public class ContextWrapper : Context
+    public partial class ContextWrapper : Context
     {
         public ContextWrapper(Context @base)
         {
@@ -34,7 +34,7 @@ namespace Android.Content
     }
 
     /// <summary>What an activity or broadcast is asked to do.</summary>
-    public class Intent : Java.Lang.Object
+    public partial class Intent : Java.Lang.Object
     {
         public Intent(string action)
         {
