@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.Data.Extensions;
 using Acr.UserDialogs;

@@ -12,10 +12,10 @@ namespace ixreNia
     public class DadosColetaViewModel : INotifyPropertyChanged
     {
         #region Propriety  
-        private object itemsSource;
+        private dynamic itemsSource;
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public object ItemsSource
+        public dynamic ItemsSource
         {
             get { return itemsSource; }
             set { itemsSource = value;

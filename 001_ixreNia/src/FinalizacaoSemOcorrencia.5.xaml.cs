@@ -9,8 +9,6 @@ using FFImageLoading.Forms;
 
 namespace ixreNia
 {
-  [FFImageLoading.Preserve(AllMembers = true)]
-  [XamlCompilation(XamlCompilationOptions.Compile)]
   public partial class FinalizacaoSemOcorrencia : ContentPage
   {
     private async void AbrirImagemAtiva()
@@ -22,7 +20,7 @@ namespace ixreNia
     /// Takes one photo and hands the result to Camera2Retorno. Always returns true, so callers
     /// learn about failure only through the string given to Camera2Retorno or the toast.
     /// </summary>
-    public async Task<bool> ImagemMobile2(int cmaisfotos)
+    public async Task<bool> fcamera2h(int cmaisfotos)
     {
       try
       {
@@ -82,7 +80,7 @@ namespace ixreNia
     }
 
     //EVENTO DA ABA DADOS
-    private async void SfButton4_Clicked(object sender, EventArgs e)
+    private async void VerImagem(object sender, EventArgs e)
     {
       // Ignores taps while a previous tap is still being handled.
       if (cTapped)

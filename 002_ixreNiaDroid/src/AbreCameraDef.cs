@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using ixreNia.Droid;
 
 [assembly: Xamarin.Forms.Dependency(typeof(AbreCameraDef))]
+[assembly: Xamarin.Forms.Dependency(typeof(ObterRotacaoImagem))]
 namespace ixreNia.Droid
 {
     using System;

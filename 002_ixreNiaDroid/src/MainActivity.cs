@@ -18,7 +18,7 @@ namespace ixreNia.Droid
     [Activity(Label = "ixreNia",
               Icon = "@drawable/logoico",
               Theme = "@style/MainTheme",
-              MainLauncher = false,
+              MainLauncher = true,
               ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation,
               ScreenOrientation = ScreenOrientation.Portrait,
               NoHistory = false)]

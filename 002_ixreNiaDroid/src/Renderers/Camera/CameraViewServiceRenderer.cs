@@ -35,7 +35,7 @@ namespace ixreNia.Droid.Renderers.Camera
             _camera = new CameraDroid(Context);
 
             // Uses the back camera when there is no new element or it names no camera.
-            var cameraOption = e.NewElement?.Camera ?? CameraOption.Back;
+            var cameraOption = e.NewElement?.Camera ?? CameraOption.Rear;
 
             // Only the first call opens a camera and installs it as the native control.
             if (Control == null)
@@ -55,6 +55,7 @@ namespace ixreNia.Droid.Renderers.Camera
 
         void OnPhoto(object sender, Xamarin.Forms.ImageSource imgSource)
         {
+            Camera2Horizontal.OnPhotoCaptured(CameraDroid.imageData0);
         }
         
         /// <summary>

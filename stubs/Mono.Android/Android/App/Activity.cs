@@ -44,7 +44,7 @@ namespace Android.App
     {
         static Application current;
 
-        public Application() : base(null)
+        public Application() : base(new SystemContext())
         {
         }
 

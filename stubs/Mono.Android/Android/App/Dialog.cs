@@ -1,0 +1,81 @@
+// Stand-in for Android.App's dialogs: an alert with a title, a message and buttons, shown on the phone's display.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.OS;
+
+namespace Android.App
+{
+    public class Dialog : Java.Lang.Object
+    {
+        protected string title;
+
+        public Dialog(Context context)
+        {
+            Context = context;
+        }
+
+        public Context Context { get; }
+
+        public void SetTitle(string title) => this.title = title;
+
+        public virtual void Show()
+        {
+        }
+    }
+
+    public class AlertDialog : Dialog
+    {
+        readonly List<(string text, EventHandler<DialogClickEventArgs> handler)> buttons = new List<(string, EventHandler<DialogClickEventArgs>)>();
+        string message;
+
+        protected AlertDialog(Context context) : base(context)
+        {
+        }
+
+        public void SetMessage(string message) => this.message = message;
+
+        /// <summary>The dialog's (positive) button.</summary>
+        public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) => buttons.Add((text, handler));
+
+        /// <summary>Shows the dialog; the button the user presses runs its handler on the main thread. Back dismisses it.</summary>
+        public override void Show()
+        {
+            var texts = buttons.Select(b => b.text).ToArray();
+            SystemUi.ShowDialog(title, message, texts).ContinueWith(t => new Handler(Looper.MainLooper).Post(() =>
+            {
+                int which = Array.IndexOf(texts, t.Result);
+                if (which >= 0)
+                {
+                    buttons[which].handler?.Invoke(this, new DialogClickEventArgs(-1 - which));
+                }
+            }));
+        }
+
+        public class Builder : Java.Lang.Object
+        {
+            readonly Context context;
+
+            public Builder(Context context)
+            {
+                this.context = context;
+            }
+
+            public AlertDialog Create() => new AlertDialog(context);
+        }
+    }
+}
+
+namespace Android.Content
+{
+    public class DialogClickEventArgs : EventArgs
+    {
+        public DialogClickEventArgs(int which)
+        {
+            Which = which;
+        }
+
+        public int Which { get; }
+    }
+}

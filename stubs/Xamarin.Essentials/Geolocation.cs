@@ -1,0 +1,98 @@
+// Stand-in for Xamarin.Essentials' Geolocation, Geocoding and Map: the phone's GPS (PHONE_GPS, PHONE_GPS_ENABLED); no geocoder, no map app.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Xamarin.Essentials
+{
+    public enum GeolocationAccuracy
+    {
+        Default,
+        Lowest,
+        Low,
+        Medium,
+        High,
+        Best,
+    }
+
+    public class GeolocationRequest
+    {
+        public GeolocationRequest(GeolocationAccuracy accuracy, TimeSpan timeout)
+        {
+            DesiredAccuracy = accuracy;
+            Timeout = timeout;
+        }
+
+        public GeolocationAccuracy DesiredAccuracy { get; }
+
+        public TimeSpan Timeout { get; }
+    }
+
+    public class Location
+    {
+        public Location(double latitude, double longitude)
+        {
+            Latitude = latitude;
+            Longitude = longitude;
+        }
+
+        public double Latitude { get; }
+
+        public double Longitude { get; }
+
+        public bool IsFromMockProvider => false;
+    }
+
+    public static class Geolocation
+    {
+        /// <summary>The run's GPS fix; null when there is none; FeatureNotEnabledException when the location provider is off.</summary>
+        public static Task<Location> GetLocationAsync(GeolocationRequest request, CancellationToken cancelToken)
+        {
+            if (string.Equals(Environment.GetEnvironmentVariable("PHONE_GPS_ENABLED"), "false", StringComparison.OrdinalIgnoreCase))
+            {
+                throw new FeatureNotEnabledException("Location services are not enabled on device.");
+            }
+            var partes = (Environment.GetEnvironmentVariable("PHONE_GPS") ?? "").Split(',');
+            if (partes.Length == 2
+                && double.TryParse(partes[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
+                && double.TryParse(partes[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var lon))
+            {
+                return Task.FromResult(new Location(lat, lon));
+            }
+            return Task.FromResult<Location>(null);
+        }
+    }
+
+    public static class Geocoding
+    {
+        /// <summary>This phone has no geocoder: no address resolves to a location.</summary>
+        public static Task<IEnumerable<Location>> GetLocationsAsync(string address) => Task.FromResult(Enumerable.Empty<Location>());
+    }
+
+    public enum NavigationMode
+    {
+        None,
+        Default,
+        Bicycling,
+        Driving,
+        Transit,
+        Walking,
+    }
+
+    public class MapLaunchOptions
+    {
+        public NavigationMode NavigationMode { get; set; }
+    }
+
+    public static class Map
+    {
+        public static Task OpenAsync(double latitude, double longitude, MapLaunchOptions options)
+        {
+            Console.WriteLine(FormattableString.Invariant($"[opens] map at {latitude},{longitude} ({options?.NavigationMode})"));
+            return Task.CompletedTask;
+        }
+    }
+}

@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+using Xunit;
+
+namespace ixreNia.Tests
+{
+    /// <summary>ClasseAssessoria's rules and the loaders and queries that rest on it.</summary>
+    public class AssessoriaTests
+    {
+        [Fact]
+        public void ChavesDoJsonIndexadoFicamMinusculasEAcentosSaem()
+        {
+            Assert.Equal("{\"numero_nota\":\"123\",\"valor_total\":\"10\"}", ClasseAssessoria.minusculajson("{\"NUMERO NOTA\":\"123\",\"Valor Total\":\"10\"}"));
+            Assert.Equal("RUA SAO JOAO 10 - APTO 2", ClasseAssessoria.RemoverAcentos(" Rua São João, 10 - apto. 2 "));
+            Assert.Equal("CONCEICAO E FILHOS", ClasseAssessoria.RemoverAcentos("Conceição & Filhos"));
+        }
+
+        [Fact]
+        public void ColetaPassaDeNovaAEmTransitoComEndereco()
+        {
+            SqlLiteDadosColetaEntrega.CriaTabelaDadosColetaEntrega();
+            string cColeta = "{\"NUMERO_NOTA\":\"4711\"}";
+            Assert.True(SqlLiteDadosColetaEntrega.InserirDadosColeta(cColeta, 905, 11, 0));
+            Assert.False(SqlLiteDadosColetaEntrega.InserirDadosColeta(cColeta, 905, 11, 0));
+            var cNova = Assert.Single(SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(905, 0));
+            Assert.Equal(0, cNova.coletatrasmitida);
+            Assert.Equal("{\"datainclusao\":\"" + DateTime.Now.ToString("yyyyMMdd") + "\"}", cNova.jsonAdicional);
+
+            Assert.True(SqlLiteDadosColetaEntrega.AlterarStatusColeta(cColeta, 1));
+            Assert.Equal("1", SqlLiteDadosColetaEntrega.GetContagemColetaEntrega(905, 1));
+            Assert.Equal("INDISPONIVEL", SqlLiteDadosColetaEntrega.GetEnderecoemTransito(906));
+            Assert.True(SqlLiteDadosColetaEntrega.AlterarEnderecoEntrega(905, "Rua São João, 10"));
+            Assert.Equal("RUA SAO JOAO 10", SqlLiteDadosColetaEntrega.GetEnderecoemTransito(905));
+
+            Assert.True(SqlLiteDadosColetaEntrega.AlterarColetaTransmitida(905));
+            Assert.Single(SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(-1, 1, 1), c => c.cIdDocumento == 905);
+        }
+    }
+
+    /// <summary>What changes the phone's settings or replaces its data runs alone.</summary>
+    [Collection(Sozinho.Nome)]
+    public class AssessoriaSozinhoTests
+    {
+        [Fact]
+        public void SemRedeVerificaInternetRespondeZero()
+        {
+            try
+            {
+                Environment.SetEnvironmentVariable("PHONE_NETWORK", "off");
+                Assert.Equal(0, ClasseAssessoria.VerificaInternet(1));
+                Assert.Equal(0, ClasseAssessoria.VerificaInternetWork(1));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_NETWORK", null);
+            }
+            Assert.Equal(2, ClasseAssessoria.VerificaInternet(1));
+        }
+
+        [Fact]
+        public void ListaDeDocumentosSegueAOrdemDoServidor()
+        {
+            SqlLiteDadosColeta.CriaTabelaDadosDocumentos();
+            Assert.True(SqlLiteDadosColeta.InserirDadosDocumentos("{\"Status\":{\"Retorno\":\"true\"},\"Resultado\":["
+                + "{\"id\":102,\"idcomposto\":\"1020\",\"name\":\"COLETA\",\"composite\":false,\"listamobile\":true,\"subid\":12,\"suporte\":false,\"scan\":1,\"telaentrega\":false,\"quebracode\":\"ALL\",\"filtro\":\"\",\"whatsapp\":false,\"nrowhatsapp\":\"\",\"tipoendereco\":3,\"file_required\":\"false\"},"
+                + "{\"id\":101,\"idcomposto\":\"1011\",\"name\":\"ENTREGA\",\"composite\":true,\"listamobile\":true,\"subid\":11,\"suporte\":false,\"scan\":0,\"telaentrega\":true,\"quebracode\":\"0:9\",\"filtro\":\"\",\"whatsapp\":false,\"nrowhatsapp\":\"\",\"tipoendereco\":1,\"file_required\":\"true\"}]}"));
+            Assert.Equal(new[] { "COLETA", "► ENTREGA" }, SqlLiteDadosColeta.GetDadosDocumentos().Select(d => d.cNomeDocumento));
+            var cEntrega = Assert.Single(SqlLiteDadosColeta.GetDadosDocumentoSelecionado(101));
+            Assert.Equal(11, cEntrega.cIdPasta);
+            Assert.True(cEntrega.telaentrega);
+
+            Assert.False(SqlLiteDadosColeta.InserirDadosDocumentos("{\"Status\":{\"Retorno\":\"false\"},\"Resultado\":[]}"));
+            Assert.Equal(2, SqlLiteDadosColeta.GetDadosDocumentos().Count);
+        }
+
+        [Fact]
+        public async Task CriaBancoePastasRecomecaDoZero()
+        {
+            Ambiente.CriaPastas();
+            SqlLiteDadosColetaEntrega.CriaTabelaDadosColetaEntrega();
+            Assert.True(SqlLiteDadosColetaEntrega.InserirDadosColeta("{\"NUMERO_NOTA\":\"1\"}", 907, 1, 0));
+            File.WriteAllText(Path.Combine(Paramsettings.cPastaTemp, "foto.cnt"), "");
+            await ChavesSeguranca.chave("UM76KB");
+
+            Assert.True(Ambiente.CriaBancoePastas());
+            Assert.All(new[] { Paramsettings.cPastaEnviarWork, Paramsettings.cPastaEnviar, Paramsettings.cPastaEnviados, Paramsettings.cPastaErroOCR,
+                Paramsettings.cPastaOCRPendente, Paramsettings.cPastaAssess, Paramsettings.cPastaTemp, Paramsettings.cPastaLog,
+                Paramsettings.cPastaAtualizacao, Paramsettings.cPastaOCRTemp, Paramsettings.cPastaVerificarTemp }, p => Assert.True(Directory.Exists(p)));
+            Assert.Empty(Directory.GetFiles(Paramsettings.cPastaTemp));
+            Assert.Empty(SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(907, 0));
+            Assert.Null(await SecureStorage.GetAsync("chave"));
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+using Xunit;
+
+namespace ixreNia.Tests
+{
+    /// <summary>The phone's credential store: ChavesSeguranca over SecureStorage, with its encrypted file fallback.</summary>
+    [Collection(Sozinho.Nome)]
+    public class ChavesTests
+    {
+        [Fact]
+        public async Task ChaveGravadaEhAQueOLogoutConfere()
+        {
+            Assert.True(await ChavesSeguranca.chave("UM76KB"));
+            // logout.xaml.cs:69 compares this very read with the key the user types.
+            Assert.Equal("UM76KB", await SecureStorage.GetAsync("chave"));
+            Assert.Equal("UM76KB", await ChavesSeguranca.getchave());
+            ChavesSeguranca.removeTodasChaves();
+            Assert.Null(await SecureStorage.GetAsync("chave"));
+        }
+
+        [Fact]
+        public async Task SemSecureStorageAChaveVaiCifradaParaArquivo()
+        {
+            Directory.CreateDirectory(Paramsettings.cPastaAssess);
+            string cHome = Environment.GetEnvironmentVariable("HOME");
+            string cSemCofre = Path.Combine(TestPhone.Home, "sem-cofre");
+            File.WriteAllText(cSemCofre, "");
+            Environment.SetEnvironmentVariable("HOME", cSemCofre); // the phone's key store can't be written
+            try
+            {
+                Assert.True(await ChavesSeguranca.cpf("12345678900"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HOME", cHome);
+            }
+            string cArquivo = Path.Combine(Paramsettings.cPastaAssess, "cpf.kys");
+            Assert.DoesNotContain("12345678900", File.ReadAllText(cArquivo));
+            Assert.Equal("12345678900", await ChavesSeguranca.getcpf());
+
+            ChavesSeguranca.removeTodasChaves();
+            Assert.False(File.Exists(cArquivo));
+            Assert.Null(await ChavesSeguranca.getcpf());
+        }
+    }
+}
