@@ -20,7 +20,7 @@ namespace ixreNia.Example
             foreach (var dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
             {
                 try { Assembly.Load(AssemblyName.GetAssemblyName(dll)); }
-                catch (Exception ex) when (ex is BadImageFormatException || ex is FileLoadException) { }
+                catch (Exception ex) when (ex is BadImageFormatException || ex is FileLoadException || ex is FileNotFoundException) { }
             }
             var launcher = AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
                 .FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);

@@ -83,7 +83,7 @@ namespace PanCardView
                 cCartao.Content = cItem as View;
                 if (cItem != null)
                 {
-                    ItemAppeared?.Invoke(this, new ItemAppearedEventArgs(SelectedIndex, cItem));
+                    ItemAppeared?.Invoke(this, new ItemAppearedEventArgs(SelectedIndex));
                 }
             }
         }
@@ -99,15 +99,12 @@ namespace PanCardView.EventArgs
 {
     public class ItemAppearedEventArgs : System.EventArgs
     {
-        public ItemAppearedEventArgs(int index, object item)
+        public ItemAppearedEventArgs(int index)
         {
             Index = index;
-            Item = item;
         }
 
         public int Index { get; }
-
-        public object Item { get; }
     }
 }
 

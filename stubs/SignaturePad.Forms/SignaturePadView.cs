@@ -24,7 +24,7 @@ namespace SignaturePad.Forms
         readonly List<List<SKPoint>> cTracos = new List<List<SKPoint>>();
         List<SKPoint> cTraco;
         readonly Label cLegenda = new Label { VerticalOptions = LayoutOptions.End, HorizontalOptions = LayoutOptions.Center };
-        readonly Label cLimpar = new Label { VerticalOptions = LayoutOptions.Start, HorizontalOptions = LayoutOptions.End };
+        readonly Label cLimpar = new Label();
 
         public SignaturePadView()
         {
@@ -33,9 +33,10 @@ namespace SignaturePad.Forms
             GestureRecognizers.Add(cArrasto);
             var cToque = new TapGestureRecognizer();
             cToque.Tapped += (s, e) => Clear();
-            cLimpar.GestureRecognizers.Add(cToque);
+            var cBotaoLimpar = new ContentView { Content = cLimpar, VerticalOptions = LayoutOptions.Start, HorizontalOptions = LayoutOptions.End };
+            cBotaoLimpar.GestureRecognizers.Add(cToque);
             Children.Add(cLegenda);
-            Children.Add(cLimpar);
+            Children.Add(cBotaoLimpar);
         }
 
         public float StrokeWidth { get; set; } = 2;

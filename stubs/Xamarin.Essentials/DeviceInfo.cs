@@ -61,4 +61,9 @@ namespace Xamarin.Essentials
         /// <summary>A phone held upright: 1080 x 2340 pixels at density 2.75.</summary>
         public static DisplayInfo MainDisplayInfo => new DisplayInfo(1080, 2340, 2.75, DisplayOrientation.Portrait, DisplayRotation.Rotation0);
     }
+
+    /// <summary>What a display change reports; this phone's display never changes.</summary>
+    public class DisplayInfoChangedEventArgs : EventArgs
+    {
+    }
 }

@@ -121,7 +121,14 @@ namespace Xamarin.Forms.Platform.Android
         {
             public bool QueueIdle()
             {
-                Refresh();
+                try
+                {
+                    Refresh();
+                }
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine("!! The screen failed to print: " + ex);
+                }
                 return true;
             }
         }
@@ -145,6 +152,7 @@ namespace Xamarin.Forms.Platform.Android
         internal static void Load(Application app)
         {
             application = app;
+            modals.Stack.Clear();
             app.NavigationProxy.Inner = modals;
             Invalidate();
         }
@@ -204,6 +212,9 @@ namespace Xamarin.Forms.Platform.Android
 
         static bool FormsInFront => application != null && ActivityThread.Top is FormsAppCompatActivity;
 
+        /// <summary>Pages stay on while their activity lives, even under another activity (the camera app), as on Android.</summary>
+        static bool FormsAlive => application != null && ActivityThread.Stack.Any(a => a is FormsAppCompatActivity);
+
         /// <summary>The pages on the screen, outermost first: the main page or the top modal page, the pages they show, and the popups.</summary>
         static List<Page> VisiblePages()
         {
@@ -216,7 +227,7 @@ namespace Xamarin.Forms.Platform.Android
                     page = page is FlyoutPage flyout ? flyout.Detail : (page as IPageContainer<Page>)?.CurrentPage;
                 }
             }
-            if (FormsInFront)
+            if (FormsAlive)
             {
                 Add(modals.Stack.LastOrDefault() ?? application.MainPage);
             }
@@ -265,6 +276,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             text = new StringBuilder("\n");
             numbered = new List<object>();
+            hideTexts = 0;
             var top = ActivityThread.Top;
             if (top == null)
             {
@@ -331,7 +343,10 @@ namespace Xamarin.Forms.Platform.Android
 
         static bool Tappable(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 
-        static bool IsList(Element element) => element.GetType().GetProperty("ItemsSource") != null;
+        static System.Reflection.PropertyInfo Property(object element, string name) =>
+            element.GetType().GetProperties().FirstOrDefault(p => p.Name == name && p.GetIndexParameters().Length == 0);
+
+        static bool IsList(Element element) => Property(element, "ItemsSource") != null;
 
         static IEnumerable<Element> Children(Element element)
         {
@@ -340,9 +355,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 return children;
             }
-            var type = element.GetType();
-            return type.GetProperty("Content")?.GetValue(element) is Element content ? new[] { content }
-                : type.GetProperty("Children")?.GetValue(element) as IEnumerable<Element> ?? Enumerable.Empty<Element>();
+            return Property(element, "Content")?.GetValue(element) is Element content ? new[] { content }
+                : Property(element, "Children")?.GetValue(element) as IEnumerable<Element> ?? Enumerable.Empty<Element>();
         }
 
         /// <summary>The texts a row shows (labels, button texts, images), on one line.</summary>
@@ -436,7 +450,7 @@ namespace Xamarin.Forms.Platform.Android
             }
             else if (element is View && IsList(element))
             {
-                Line(element, "list: " + ((element.GetType().GetProperty("ItemsSource").GetValue(element) as IEnumerable)?.Cast<object>().Count() ?? 0) + " items", enabled);
+                Line(element, "list: " + ((Property(element, "ItemsSource").GetValue(element) as IEnumerable)?.Cast<object>().Count() ?? 0) + " items", enabled);
             }
             foreach (var child in Children(element).ToList())
             {
@@ -453,7 +467,8 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (renderers.TryGetValue(element, out var renderer))
             {
-                text.AppendLine("    " + element.GetType().Name + ": " + (((IElementRenderer)renderer).NativeControl?.GetType().Name ?? "(native view)"));
+                var control = ((IElementRenderer)renderer).NativeControl;
+                Line(control, element.GetType().Name + ": " + (control?.GetType().Name ?? "(native view)"), element.IsEnabled);
                 return;
             }
             var type = Registrar.Registered.GetHandlerType(element.GetType());
@@ -478,11 +493,19 @@ namespace Xamarin.Forms.Platform.Android
 
         #region commands
 
-        static object Numbered(string number)
+        /// <summary>A command the screen can't carry out.</summary>
+        sealed class Refused : Exception
         {
-            if (!int.TryParse(number, out int n) || n < 1 || n > numbered.Count)
+            public Refused(string message) : base(message)
             {
-                throw new ArgumentException("no element " + number + " on the screen");
+            }
+        }
+
+        static object Numbered(string[] words)
+        {
+            if (words.Length < 2 || !int.TryParse(words[1], out int n) || n < 1 || n > numbered.Count)
+            {
+                throw new Refused("no element " + words.ElementAtOrDefault(1) + " on the screen");
             }
             return numbered[n - 1];
         }
@@ -524,36 +547,41 @@ namespace Xamarin.Forms.Platform.Android
             switch (words[0])
             {
                 case "tap":
-                    switch (Numbered(words[1]))
+                    switch (Numbered(words))
                     {
                         case Button button: ((IButtonController)button).SendClicked(); break;
                         case ToolbarItem item: ((IMenuItemController)item).Activate(); break;
                         case CheckBox check: check.IsChecked = !check.IsChecked; break;
                         case View view when Tappable(view): Tap(view); break;
-                        default: throw new ArgumentException("element " + words[1] + " does not take a tap");
+                        case global::Android.Views.View control: control.PerformClick(); break;
+                        default: throw new Refused("element " + words[1] + " does not take a tap");
                     }
                     break;
                 case "type":
-                    if (!(Numbered(words[1]) is InputView input))
+                    if (!(Numbered(words) is InputView input))
                     {
-                        throw new ArgumentException("element " + words[1] + " is not a text field");
+                        throw new Refused("element " + words[1] + " is not a text field");
                     }
                     input.Text = words.Length > 2 ? words[2] : "";
                     break;
                 case "pick":
-                    var target = Numbered(words[1]);
-                    int index = int.Parse(words[2].Trim(), CultureInfo.InvariantCulture);
+                    var target = Numbered(words);
+                    if (words.Length < 3 || !int.TryParse(words[2].Trim(), out int index) || index < 0)
+                    {
+                        throw new Refused("pick N i: i is the item's number, from 0");
+                    }
                     switch (target)
                     {
                         case Picker picker when index < picker.Items.Count: picker.SelectedIndex = index; break;
                         case ListView list when index < list.TemplatedItems.Count: list.NotifyRowTapped(index, list.TemplatedItems[index]); break;
                         case Element e when IsList(e) && !(target is Picker || target is ListView) && index < Rows(e).Count: Tap(Rows(e)[index]); break;
-                        default: throw new ArgumentException("element " + words[1] + " has no item " + index);
+                        default: throw new Refused("element " + words[1] + " has no item " + index);
                     }
                     break;
                 case "sign":
-                    var pad = (View)Numbered(words[1]);
-                    var pan = (IPanGestureController)pad.GestureRecognizers.OfType<PanGestureRecognizer>().First();
+                    var pad = Numbered(words) as View;
+                    var pan = pad?.GestureRecognizers.OfType<PanGestureRecognizer>().FirstOrDefault() as IPanGestureController
+                        ?? throw new Refused("element " + words[1] + " is not a signature pad");
                     pan.SendPanStarted(pad, 1);
                     foreach (var (x, y) in new[] { (10.0, 5.0), (40.0, 25.0), (80.0, 10.0), (120.0, 30.0) })
                     {
@@ -562,9 +590,9 @@ namespace Xamarin.Forms.Platform.Android
                     pan.SendPanCompleted(pad, 1);
                     break;
                 case "answer":
-                    var dialog = dialogs.LastOrDefault() ?? throw new ArgumentException("no dialog is open");
+                    var dialog = dialogs.LastOrDefault() ?? throw new Refused("no dialog is open");
                     string chosen = dialog.Buttons.FirstOrDefault(b => string.Equals(b.Trim(), rest, StringComparison.OrdinalIgnoreCase))
-                        ?? throw new ArgumentException("the dialog has no button " + rest);
+                        ?? throw new Refused("the dialog has no button " + rest);
                     dialogs.Remove(dialog);
                     dialog.Answer.SetResult(chosen);
                     break;
@@ -601,7 +629,7 @@ namespace Xamarin.Forms.Platform.Android
                     Looper.MainLooper.Quit();
                     break;
                 default:
-                    throw new ArgumentException("unknown command: " + words[0]);
+                    throw new Refused("unknown command: " + words[0]);
             }
         }
 
@@ -636,24 +664,41 @@ namespace Xamarin.Forms.Platform.Android
             var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words[0] == "wait")
             {
-                Thread.Sleep(TimeSpan.FromSeconds(double.Parse(words.ElementAtOrDefault(1) ?? "1", CultureInfo.InvariantCulture)));
+                double.TryParse(words.ElementAtOrDefault(1), NumberStyles.Float, CultureInfo.InvariantCulture, out double seconds);
+                Thread.Sleep(TimeSpan.FromSeconds(Math.Max(0, seconds)));
                 return true;
             }
-            var idle = new OnIdle();
             new Handler(Looper.MainLooper).Post(() =>
             {
                 try
                 {
                     Execute(line);
                 }
-                catch (Exception ex) when (ex is ArgumentException || ex is FormatException || ex is IndexOutOfRangeException || ex is InvalidCastException || ex is InvalidOperationException)
+                catch (Refused ex)
                 {
                     Output.WriteLine("?? " + ex.Message);
                 }
-                Looper.MainLooper.Queue.AddIdleHandler(idle);
             });
-            idle.Done.Wait(TimeSpan.FromSeconds(30));
+            WaitIdle();
             return !quit;
+        }
+
+        /// <summary>Returns when the main thread has run what was posted to it so far and is idle.</summary>
+        internal static void WaitIdle()
+        {
+            var idle = new OnIdle();
+            new Handler(Looper.MainLooper).Post(() => Looper.MainLooper.Queue.AddIdleHandler(idle));
+            idle.Done.Wait(TimeSpan.FromSeconds(30));
+        }
+
+        /// <summary>Takes dialogs, popups, loading lines and modal pages off the screen (the tests start each run from a clean screen).</summary>
+        internal static void Clear()
+        {
+            dialogs.ForEach(d => d.Answer.TrySetResult(null));
+            dialogs.Clear();
+            popups.Clear();
+            statuses.Clear();
+            modals.Stack.Clear();
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using Android.OS;
 using Android.Runtime;
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Xamarin.Forms.Platform.Android")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ixreNia.Tests")]
 
 namespace Android.App
 {

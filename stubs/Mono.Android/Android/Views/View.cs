@@ -1,4 +1,5 @@
-// Stand-in for Android.Views.View: a native view, here only the base of the Forms renderers and their native controls.
+// Stand-in for Android.Views.View: a native view, here the base of the Forms renderers and their native controls.
+using System;
 using Android.Content;
 
 namespace Android.Views
@@ -11,5 +12,15 @@ namespace Android.Views
         }
 
         public Context Context { get; }
+
+        public event EventHandler Click;
+
+        /// <summary>A tap on the view: runs its click handlers.</summary>
+        public bool PerformClick()
+        {
+            var handler = Click;
+            handler?.Invoke(this, EventArgs.Empty);
+            return handler != null;
+        }
     }
 }
