@@ -7,6 +7,7 @@ dotnet build stubs/server --artifacts-path "$art" -nologo -v q -clp:NoSummary >&
 dotnet build example --artifacts-path "$art" -nologo -v q -clp:NoSummary >&2
 mkdir -p "$art"/run
 phone=$(realpath -m "${PHONE_HOME:-$art/phone}")
+rm -f "$art"/run/server.log   # the wait below must not read the last run's ports
 dotnet "$art"/bin/server/debug/server.dll 0 0 "$art"/run/s3 > "$art"/run/server.log 2>&1 &
 server=$!
 trap 'kill $server 2>/dev/null || true' EXIT

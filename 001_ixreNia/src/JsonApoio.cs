@@ -112,7 +112,7 @@ namespace ixreNia
             {
                 // maskededit must have at least as many entries as the list, matched by index.
                 // Keys and values are not escaped, so a quote in a value breaks the JSON.
-                lresultJson.Add(new KeyValuePair<string, string>(ListacRetorno[i].cNomeCampo.ToString().Trim(), maskededit[i].Value.ToString().Trim()));
+                lresultJson.Add(new KeyValuePair<string, string>(ListacRetorno[i].cNomeCampo.ToString().Trim(), Convert.ToString(maskededit[i].Value).Trim()));
             }
 
             string jsonString = "{";

@@ -76,6 +76,11 @@ namespace ixreNia
             string cNome = ClasseAssessoria.getComplementoGuid() + Guid.NewGuid().ToString() + ".json";
             File.WriteAllText(Path.Combine(Paramsettings.cPastaTemp, cNome), cjson);
             File.Move(Path.Combine(Paramsettings.cPastaTemp, cNome), Path.Combine(cPasta, cNome), true);
+            //Sem envio em curso, a etapa já entra na fila que a tela de pendências e o envio leem
+            if (confirmouOCR && !ClasseAssessoria.WorkFuncionando)
+            {
+                MoveTodosArquivosEnviarParaWork();
+            }
         }
 
         //Move todas as imagens de EnviarAws para EnviarWork

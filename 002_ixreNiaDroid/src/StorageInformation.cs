@@ -20,9 +20,8 @@ public static class StorageInformation
         {
             totalSpaceInGB = Android.OS.Environment.StorageDirectory.TotalSpace;
 
-            double freeSpaceInGB = Android.OS.Environment.RootDirectory.FreeSpace;
+            double freeSpaceInGB = Android.OS.Environment.RootDirectory.FreeSpace / (1024.0 * 1024 * 1024);
             var store = freeSpaceInGB / totalSpaceInGB;
-            // The reading is a raw byte count, so this test is false for any nonzero free space.
             if (freeSpaceInGB < .1)
             {
                 boo = false;

@@ -43,6 +43,8 @@ namespace Syncfusion.XForms.MaskedEdit
                 if (value != null)
                 {
                     Text = value.ToString();
+                    if (cValor == null)
+                        Muda(string.Empty);
                     return;
                 }
                 cAplicando = true;

@@ -91,7 +91,7 @@ namespace Xamarin.Essentials
     {
         public static Task OpenAsync(double latitude, double longitude, MapLaunchOptions options)
         {
-            Console.WriteLine(FormattableString.Invariant($"[opens] map at {latitude},{longitude} ({options?.NavigationMode})"));
+            Android.App.SystemUi.ShowNotice(FormattableString.Invariant($"(the phone opens the map at {latitude},{longitude} ({options?.NavigationMode}))"));
             return Task.CompletedTask;
         }
     }

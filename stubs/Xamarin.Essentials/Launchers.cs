@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials' Email and Launcher: print what the phone would open.
+// Stand-in for Xamarin.Essentials' Email and Launcher: the screen tells what the phone would open.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -16,7 +16,7 @@ namespace Xamarin.Essentials
     {
         public static Task ComposeAsync(EmailMessage message)
         {
-            Console.WriteLine($"[opens] e-mail to {string.Join(", ", message.To ?? new List<string>())}: \"{message.Subject}\"");
+            Android.App.SystemUi.ShowNotice($"(the phone opens an e-mail to {string.Join(", ", message.To ?? new List<string>())}: \"{message.Subject}\")");
             return Task.CompletedTask;
         }
     }
@@ -25,7 +25,7 @@ namespace Xamarin.Essentials
     {
         public static Task OpenAsync(Uri uri)
         {
-            Console.WriteLine($"[opens] {uri.OriginalString}");
+            Android.App.SystemUi.ShowNotice($"(the phone opens {uri.OriginalString})");
             return Task.CompletedTask;
         }
     }

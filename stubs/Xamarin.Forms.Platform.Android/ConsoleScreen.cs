@@ -43,6 +43,7 @@ namespace Xamarin.Forms.Platform.Android
         static int hideTexts;
         static string lastScreen;
         static bool attached, quit;
+        static volatile bool up;
 
         static void OnMain(Action action)
         {
@@ -154,6 +155,14 @@ namespace Xamarin.Forms.Platform.Android
             application = app;
             modals.Stack.Clear();
             app.NavigationProxy.Inner = modals;
+            // As Forms' platform does, a new main page replaces the modal pages over the old one.
+            app.PropertyChanged += (sender, e) =>
+            {
+                if (sender == application && e.PropertyName == nameof(Application.MainPage))
+                {
+                    modals.Stack.Clear();
+                }
+            };
             Invalidate();
         }
 
@@ -260,6 +269,7 @@ namespace Xamarin.Forms.Platform.Android
             for (int i = 0; i < 5 && SyncPages(); i++)
             {
             }
+            up |= ActivityThread.Top != null && (!FormsInFront || application.MainPage != null);
             var screen = Render();
             if (screen != lastScreen)
             {
@@ -289,7 +299,8 @@ namespace Xamarin.Forms.Platform.Android
             else
             {
                 var page = VisiblePages().LastOrDefault(p => !popups.Contains(p) && !(p is IPageContainer<Page> c && c.CurrentPage != null));
-                text.AppendLine(page == null ? "== (no page)" : "== " + page.GetType().Name + " \"" + page.Title + "\"");
+                var titleView = page == null ? null : NavigationPage.GetTitleView(page);
+                text.AppendLine(page == null ? "== (no page)" : "== " + page.GetType().Name + " \"" + (titleView != null ? Texts(titleView).Trim() : page.Title) + "\"");
                 if (page?.Parent is NavigationPage && NavigationPage.GetHasNavigationBar(page))
                 {
                     foreach (var item in page.ToolbarItems)
@@ -298,6 +309,11 @@ namespace Xamarin.Forms.Platform.Android
                     }
                 }
                 Walk(page);
+                // The navigation bar's back arrow of a pushed page (Forms pops the page; OnBackButtonPressed is for the hardware key), numbered last.
+                if (popups.Count == 0 && page?.Parent is NavigationPage nav && nav.RootPage != page && NavigationPage.GetHasNavigationBar(page) && NavigationPage.GetHasBackButton(page))
+                {
+                    Line(nav, "tool: <- (back arrow)");
+                }
             }
             foreach (var popup in popups)
             {
@@ -551,6 +567,7 @@ namespace Xamarin.Forms.Platform.Android
                     {
                         case Button button: ((IButtonController)button).SendClicked(); break;
                         case ToolbarItem item: ((IMenuItemController)item).Activate(); break;
+                        case NavigationPage nav: nav.PopAsync(); break;
                         case CheckBox check: check.IsChecked = !check.IsChecked; break;
                         case View view when Tappable(view): Tap(view); break;
                         case global::Android.Views.View control: control.PerformClick(); break;
@@ -668,6 +685,7 @@ namespace Xamarin.Forms.Platform.Android
                 Thread.Sleep(TimeSpan.FromSeconds(Math.Max(0, seconds)));
                 return true;
             }
+            WaitIdle();
             new Handler(Looper.MainLooper).Post(() =>
             {
                 try
@@ -710,6 +728,12 @@ namespace Xamarin.Forms.Platform.Android
             Attach();
             var reader = new Thread(() =>
             {
+                // The user acts once the app shows its first screen.
+                for (int i = 0; i < 600 && !up; i++)
+                {
+                    Thread.Sleep(50);
+                    WaitIdle();
+                }
                 string line;
                 while ((line = input.ReadLine()) != null)
                 {

@@ -18,7 +18,7 @@ namespace ixreNia.Tests
         public async Task ToqueNaCameraDevolveAFotoComprimida()
         {
             string cLente = Path.Combine(TestPhone.Home, "lente.jpg");
-            using (var cBitmap = new SKBitmap(2000, 1500))
+            using (var cBitmap = new SKBitmap(2400, 1800))
             using (var cImagem = SKImage.FromBitmap(cBitmap))
                 File.WriteAllBytes(cLente, cImagem.Encode(SKEncodedImageFormat.Jpeg, 90).ToArray());
             Environment.SetEnvironmentVariable("PHONE_CAMERA", cLente);

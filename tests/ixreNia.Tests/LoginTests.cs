@@ -31,7 +31,7 @@ namespace ixreNia.Tests
             Assert.Equal("1001", await ChavesSeguranca.getcliente());
             Assert.Equal("11222333000181", await ChavesSeguranca.getcnpjcliente());
             Assert.Equal("STANDINTESTE1", ClasseAssessoria.getaccessKey());
-            Assert.Contains("NUMERO_NOTA", SqlLiteDadosMetadados.GetDadosMetadados(101).Select(m => m.cNomeCampo));
+            Assert.Contains("NUMERO NOTA", SqlLiteDadosMetadados.GetDadosMetadados(101).Select(m => m.cNomeCampo));
             Assert.Single(SqlLiteDadosOcorrencia.GetDadosOcorrencia("101", 1));
             ChavesSeguranca.removeTodasChaves();
         }

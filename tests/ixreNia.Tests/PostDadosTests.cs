@@ -54,9 +54,9 @@ namespace ixreNia.Tests
             Assert.Equal("JOSE", (string)o.dadosintegracao[0].nomerecebedor);
             Assert.Equal("11222333000181", (string)o.indiceadicional[0].cnpjcliente);
 
-            string cConfirmado = await Finaliza(true, Paramsettings.cPastaEnviar);
-            Assert.True(File.Exists(Path.Combine(Paramsettings.cPastaEnviar, (string)JsonConvert.DeserializeObject<dynamic>(File.ReadAllText(cConfirmado)).imagens[0])));
-            foreach (string cFila in Directory.GetFiles(Paramsettings.cPastaErroOCR).Concat(Directory.GetFiles(Paramsettings.cPastaEnviar)))
+            string cConfirmado = await Finaliza(true, Paramsettings.cPastaEnviarWork);
+            Assert.True(File.Exists(Path.Combine(Paramsettings.cPastaEnviarWork, (string)JsonConvert.DeserializeObject<dynamic>(File.ReadAllText(cConfirmado)).imagens[0])));
+            foreach (string cFila in Directory.GetFiles(Paramsettings.cPastaErroOCR).Concat(Directory.GetFiles(Paramsettings.cPastaEnviarWork)))
                 File.Delete(cFila);
         }
 

@@ -87,7 +87,8 @@ namespace ixreNia.Droid.Renderers.Camera
 
         void OnImagem(object sender, byte[] data)
         {
-            imageData0 = new MemoryStream(data);
+            imageData0 = new MemoryStream();
+            imageData0.Write(data, 0, data.Length);
             CameraViewServiceRenderer.RotateImageToPortrait();
             Photo?.Invoke(this, Xamarin.Forms.ImageSource.FromStream(() => new MemoryStream(imageData0.ToArray())));
         }

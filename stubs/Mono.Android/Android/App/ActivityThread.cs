@@ -7,6 +7,7 @@ using Android.Runtime;
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Xamarin.Forms.Platform.Android")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ixreNia.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Xamarin.Essentials")]
 
 namespace Android.App
 {

@@ -67,11 +67,14 @@ namespace Android.Graphics
 
     public static class BitmapFactory
     {
-        /// <summary>The decoded image, or null when the stream holds none.</summary>
+        /// <summary>The decoded image, or null when the stream holds none; the stream stays open.</summary>
         public static Bitmap DecodeStream(Stream stream)
         {
-            SKBitmap pixels = SKBitmap.Decode(stream);
-            return pixels == null ? null : new Bitmap(pixels);
+            using (var origem = new SKManagedStream(stream, false))
+            {
+                SKBitmap pixels = SKBitmap.Decode(origem);
+                return pixels == null ? null : new Bitmap(pixels);
+            }
         }
     }
 
