@@ -54,12 +54,12 @@ namespace ixreNia
                 bConfirma.BorderColor = Color.DarkRed;
                 bConfirma.BorderWidth = 1;
             }
-            // With cOcrFim set and a normal delivery, selection is switched off entirely, so
-            // nothing can be picked here.
+            // With cOcrFim set and a normal delivery, one row is picked at a time: its receipt is
+            // checked by OCR against that row's invoice number.
             if (cocr && cOcorrencia == "01 - ENTREGA REALIZADA NORMALMENTE")
             {
                 bselecionartodos.IsVisible = false;
-                listViewEntrega.SelectionMode = Syncfusion.ListView.XForms.SelectionMode.None;
+                listViewEntrega.SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Single;
             }
             else {
                 bselecionartodos.IsVisible = true;

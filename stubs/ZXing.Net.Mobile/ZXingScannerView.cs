@@ -9,7 +9,7 @@ using ZXing.Mobile;
 namespace ZXing.Net.Mobile.Forms
 {
     /// <summary>
-    /// The camera preview. While scanning and analyzing, a background thread looks at the picture
+    /// The camera preview. While scanning and analyzing and on the screen, a background thread looks at the picture
     /// the camera sees (PHONE_CAMERA, looked at again every frame) and raises OnScanResult, on that
     /// thread, for each code read, no sooner than DelayBetweenContinuousScans after the last one.
     /// </summary>
@@ -54,7 +54,7 @@ namespace ZXing.Net.Mobile.Forms
             DateTime cProximo = DateTime.MinValue;
             while (cVez == Volatile.Read(ref cSessao))
             {
-                if (IsAnalyzing && DateTime.UtcNow >= cProximo)
+                if (IsAnalyzing && NaTela() && DateTime.UtcNow >= cProximo)
                 {
                     // A picture is decoded once per change of file or content; the same picture
                     // seen again reads the same.
@@ -73,6 +73,15 @@ namespace ZXing.Net.Mobile.Forms
                 }
                 Thread.Sleep(Math.Max(Options.DelayBetweenAnalyzingFrames, cQuadro));
             }
+        }
+
+        /// <summary>The preview has frames only once it is on the screen: its page shown in the application.</summary>
+        bool NaTela()
+        {
+            Element cElemento = this;
+            while (cElemento != null && !(cElemento is Application))
+                cElemento = cElemento.Parent;
+            return cElemento != null;
         }
 
         Result Decodifica(string cFoto)

@@ -9,6 +9,8 @@ namespace ixreNia.Tests
     [Collection(Sozinho.Nome)]
     public class ColetaEntregaShellTests
     {
+        static string Numero(string cTela, string cLinha) => cTela.Split('\n').First(l => l.EndsWith("] " + cLinha)).Split(']')[0].TrimStart('[');
+
         [Fact]
         public async Task TipoCompostoAbreEmTransitoComAsTresAbasEContagens()
         {
@@ -22,12 +24,12 @@ namespace ixreNia.Tests
                 string cTela = Phone.WaitFor("[Em Trânsito]");
                 Assert.StartsWith("== ColetaEntregaShell \"Entrega/Coleta\"", cTela);
                 Assert.Contains("NUMERO_NOTA: 4712", cTela);
-                Assert.True(cTela.Contains("[9] button: Realizadas\n    2\n    1\n    1\n"), cTela);
-                cTela = Phone.Send("tap 7");
+                Assert.Contains("button: Realizadas\n    2\n    1\n    1\n", cTela);
+                cTela = Phone.Send("tap " + Numero(cTela, "button: Embarcados"));
                 Assert.Contains("button: [Embarcados]", cTela);
                 Assert.Contains("NUMERO_NOTA: 4711", cTela);
                 Assert.Contains("NUMERO_NOTA: 4713", cTela);
-                Phone.Send("tap " + cTela.Split('\n').First(l => l.EndsWith("] button: Realizadas")).Split(']')[0].TrimStart('['));
+                Phone.Send("tap " + Numero(cTela, "button: Realizadas"));
                 Assert.Contains("NUMERO_NOTA: 4799", Phone.WaitFor("[Realizadas]"));
             }
             finally

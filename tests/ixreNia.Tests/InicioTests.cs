@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using ixreNia.Droid;
 using Xunit;
@@ -14,6 +15,28 @@ namespace ixreNia.Tests
             ChavesSeguranca.removeTodasChaves();
             Phone.Launch(typeof(MainActivity));
             Assert.StartsWith("== Login ", Phone.WaitFor("== Login"));
+        }
+
+        [Fact]
+        public void SemGPSESemEspacoAvisaEOKAbreOsAjustesDeLocalizacao()
+        {
+            ChavesSeguranca.removeTodasChaves();
+            Environment.SetEnvironmentVariable("PHONE_GPS_ENABLED", "false");
+            Environment.SetEnvironmentVariable("ANDROID_ROOT", "/proc"); // a volume with no free space
+            try
+            {
+                Phone.Launch(typeof(MainActivity));
+                string cTela = Phone.WaitFor("## ESPAÇO INDISPONÍVEL");
+                Assert.Contains("## AVISO: Seu GPS não está ativado", cTela);
+                Assert.StartsWith("== Login ", cTela);
+                Phone.Send("answer ENTENDI");
+                Assert.Contains("(the phone opens the location settings screen)", Phone.Send("answer OK"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_GPS_ENABLED", null);
+                Environment.SetEnvironmentVariable("ANDROID_ROOT", null);
+            }
         }
 
         [Fact]

@@ -55,6 +55,7 @@ namespace ixreNia.Tests
             }
             finally
             {
+                File.Delete(cSinal);
                 ChavesSeguranca.removeTodasChaves();
             }
         }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
 
@@ -43,14 +44,15 @@ namespace Android.App
         public override void Show()
         {
             var texts = buttons.Select(b => b.text).ToArray();
-            SystemUi.ShowDialog(title, message, texts).ContinueWith(t => new Handler(Looper.MainLooper).Post(() =>
+            // Queued on the main thread as the answer is taken, so the handler runs before the next command.
+            SystemUi.ShowDialog(title, message, texts).ContinueWith(t =>
             {
                 int which = Array.IndexOf(texts, t.Result);
                 if (which >= 0)
                 {
                     buttons[which].handler?.Invoke(this, new DialogClickEventArgs(-1 - which));
                 }
-            }));
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         public class Builder : Java.Lang.Object

@@ -21,7 +21,7 @@ namespace Android.Hardware.Camera2
             {
                 throw new ArgumentException("Unknown camera " + cameraId);
             }
-            var device = new CameraDevice(cameraId);
+            var device = new CameraDevice();
             CameraDevice.Deliver(handler, () => callback.OnOpened(device));
         }
     }
@@ -38,13 +38,6 @@ namespace Android.Hardware.Camera2
     public class CameraDevice : Java.Lang.Object
     {
         bool closed;
-
-        internal CameraDevice(string id)
-        {
-            Id = id;
-        }
-
-        public string Id { get; }
 
         internal static void Deliver(Handler handler, Action action) => (handler ?? new Handler(Looper.MyLooper())).Post(action);
 
