@@ -1012,7 +1012,7 @@ namespace ixreNia
                     {
                         if (this.cListaC[i].cConsistencia.ToUpper(System.Globalization.CultureInfo.CurrentCulture).Trim() == "CPF")
                         {
-                            if (this.maskededit[i].Value != null && ConsistenciaValidacao.ValidarCPF(this.maskededit[i].Value.ToString()) == false)
+                            if (this.maskededit[i].Value != null && this.maskededit[i].Value.ToString() != "" && ConsistenciaValidacao.ValidarCPF(this.maskededit[i].Value.ToString()) == false)
                             {
                                 cErro = true;
                                 cErroGeral = true;

@@ -1,18 +1,22 @@
-using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using ixreNia.Droid;
+using Newtonsoft.Json.Linq;
 using SkiaSharp;
 using Xunit;
 
 namespace ixreNia.Tests
 {
-    /// <summary>The pickups of a composite document type: included by barcode, edited, deleted, taken on the trip and back.</summary>
+    /// <summary>The pickups of a composite document type: included by barcode, edited, deleted, filtered, taken on the trip and back.</summary>
     [Collection(Sozinho.Nome)]
     public class ColetaEntregaTests
     {
-        // An ITF picture of the code, as the scanner reads it (the type's quebracode splits it into its five fields).
+        static string N(string cTela, string cInicio) => Regex.Match(cTela, @"^\[(\d+)\] " + Regex.Escape(cInicio), RegexOptions.Multiline).Groups[1].Value;
+
+        // An ITF picture of the code, as the scanner reads it.
         static string Codigo(string cCodigo)
         {
             var cEscritor = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.ITF, Options = new ZXing.Common.EncodingOptions { Width = 800, Height = 200, Margin = 40 } };
@@ -27,8 +31,8 @@ namespace ixreNia.Tests
             return cFoto;
         }
 
-        // The Embarcados tab of ENTREGA NOTA FISCAL, from the home screen, with the given pickups (status 0).
-        static async Task<string> Embarcados(params string[] cNotas)
+        // The Entrega/Coleta page of ENTREGA NOTA FISCAL, from the home screen, with the given pickups (no CPF) in the status.
+        static async Task<string> Abre(int cStatus, params string[] cNotas)
         {
             Assert.True(Ambiente.CriaBancoePastas());
             await ChavesSeguranca.chave("TESTE1");
@@ -37,37 +41,142 @@ namespace ixreNia.Tests
             GetDados.InsertListaDocumentos(await GetDados.GetDocumentos("1001"));
             GetDados.GetAllDadosMetadados(await GetDados.GetDadosDocumentosAPI("1001", "101"), "101");
             foreach (string cNota in cNotas)
-                SqlLiteDadosColetaEntrega.InserirDadosColeta("{\"NUMERO NOTA\":\"" + cNota + "\",\"CNPJ EMITENTE\":\"11222333000181\",\"DATA EMISSAO\":\"15032024\",\"CPF RECEBEDOR\":\"52998224725\",\"OBSERVACAO\":\"A\"}", 101, 11, 0);
+                SqlLiteDadosColetaEntrega.InserirDadosColeta("{\"NUMERO NOTA\":\"" + cNota + "\",\"CNPJ EMITENTE\":\"11222333000181\",\"DATA EMISSAO\":\"15032024\",\"CPF RECEBEDOR\":\"\",\"OBSERVACAO\":\"A\"}", 101, 11, cStatus, cStatus == 1 ? "AVENIDA PAULISTA, 1000" : "");
             Phone.Launch(typeof(MainActivity));
             Phone.WaitFor("► ENTREGA NOTA FISCAL");
             Phone.Send("pick 3 0");
-            return Phone.WaitFor("[Embarcados]");
+            return Phone.WaitFor(cStatus == 1 ? "[Em Trânsito]" : "[Embarcados]");
+        }
+
+        // The queued records (the folders start empty), by occurrence.
+        static string[] Fila() => Directory.GetFiles(Paramsettings.cPastaEnviar, "*.json").Concat(Directory.GetFiles(Paramsettings.cPastaEnviarWork, "*.json")).ToArray();
+
+        static ILookup<string, JObject> Registros() => Fila().Select(f => JObject.Parse(File.ReadAllText(f))).ToLookup(o => (string)o["dadosintegracao"][0]["tipoocorrencia"]);
+
+        static void Limpa()
+        {
+            foreach (string cArquivo in Fila())
+                File.Delete(cArquivo);
+            Phone.Send("camera");
+            ChavesSeguranca.removeTodasChaves();
         }
 
         [Fact]
         public async Task IncluirLeCodigoDeBarrasDivideOsCamposESalvaUmaVez()
         {
-            string cCodigo = "00000471111222333000181150320245299822472501";
-            await Embarcados();
+            string cTela = await Abre(0);
             try
             {
-                Phone.Send("camera " + Codigo(cCodigo));
-                Phone.Send("tap 3");
-                string cTela = Phone.WaitFor("button: Salvar");
+                Phone.Send("camera " + Codigo("00000471111222333000181150320245299822472501"));
+                Phone.Send("tap " + N(cTela, "button: Incluir"));
+                cTela = Phone.WaitFor("button: Salvar");
                 Assert.Contains("entry: \"000004711\"", cTela);
                 Assert.Contains("entry: \"11.222.333/0001-81\"", cTela);
-                Phone.Send("tap 8");
+                Assert.Contains("entry: \"529.982.247-25\"", cTela);
+                Phone.Send("tap " + N(cTela, "button: Salvar"));
                 cTela = Phone.WaitFor("button: Iniciar Viagem");
                 Assert.Contains("NUMERO NOTA: 000004711", cTela);
-                Phone.Send("tap 9");
-                Phone.WaitFor("button: Salvar");
-                Phone.Send("tap 8");
+                Phone.Send("tap " + N(cTela, "button: Incluir"));
+                Phone.Send("tap " + N(Phone.WaitFor("button: Salvar"), "button: Salvar"));
                 Assert.Contains("ENTREGA/COLETA JÁ CADASTRADA", Phone.WaitFor("JÁ CADASTRADA"));
+                Assert.Single(SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 0, 999));
             }
             finally
             {
-                File.WriteAllText("/tmp/pickup-scratch/printed.txt", Phone.Printed); Phone.Send("camera");
-                ChavesSeguranca.removeTodasChaves();
+                Limpa();
+            }
+        }
+
+        [Fact]
+        public async Task AlterarGravaOCampoMudadoEExcluirApaga()
+        {
+            string cTela = await Abre(0, "000004711");
+            try
+            {
+                Phone.Send("tap " + N(cTela, "tap: [ ] | NUMERO NOTA: 000004711"));
+                cTela = Phone.Send("tap " + N(cTela, "button: Alterar"));
+                Assert.Contains("Salvar as alterações nesta coleta?", cTela);
+                Phone.Send("type 6 B");
+                Phone.Send("tap " + N(cTela, "button: Sim"));
+                Assert.Contains("ALTERAÇÃO REALIZADA COM SUCESSO", Phone.WaitFor("OBSERVACAO: B"));
+                Assert.EndsWith("\"OBSERVACAO\":\"B\"}", SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 0, 999).Single().jsonColeta);
+                Phone.Send("answer FECHAR");
+                Phone.Send("tap " + N(Phone.Screen, "tap: [ ] | NUMERO NOTA: 000004711"));
+                Phone.Send("tap " + N(Phone.Screen, "button: Excluir"));
+                Phone.Send("answer FECHAR");
+                Phone.Send("tap " + N(Phone.WaitFor("Deseja excluir esta coleta?"), "button: Sim"));
+                Assert.Contains("EXCLUSÃO REALIZADA COM SUCESSO", Phone.WaitFor("EXCLUSÃO"));
+                Assert.Empty(SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 0, 999));
+            }
+            finally
+            {
+                Limpa();
+            }
+        }
+
+        [Fact]
+        public async Task FiltroESelecionarTodosMarcamSoAsQueCombinam()
+        {
+            string cTela = await Abre(0, "000004711", "000004712", "000005800");
+            try
+            {
+                cTela = Phone.Send("type " + N(cTela, "search:") + " 471");
+                Assert.DoesNotContain("5800", cTela);
+                cTela = Phone.Send("tap " + N(cTela, "button: Selecionar Todos"));
+                Assert.Contains("button: Desmarcar Todos", cTela);
+                cTela = Phone.Send("type " + N(cTela, "search:") + " ");
+                Assert.Contains("tap: [x] | NUMERO NOTA: 000004711", cTela);
+                Assert.Contains("tap: [x] | NUMERO NOTA: 000004712", cTela);
+                Assert.Contains("tap: [ ] | NUMERO NOTA: 000005800", cTela);
+            }
+            finally
+            {
+                Limpa();
+            }
+        }
+
+        [Fact]
+        public async Task IniciarViagemNaoDeixaEmbarcadosESimLevaAoTransitoEEnfileira()
+        {
+            string cTela = await Abre(0, "000004711", "000004712");
+            try
+            {
+                Phone.Send("tap " + N(cTela, "button: Selecionar Todos"));
+                Phone.Send("tap " + N(Phone.Screen, "button: Iniciar Viagem"));
+                Phone.Send("tap " + N(Phone.WaitFor("Confirma o Início de Viagem"), "button: Não"));
+                Assert.Contains("[Embarcados]", Phone.WaitFor("[Embarcados]"));
+                Assert.Equal(2, SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 0, 999).Count);
+                Phone.Send("tap " + N(Phone.Screen, "button: Selecionar Todos"));
+                Phone.Send("tap " + N(Phone.Screen, "button: Iniciar Viagem"));
+                Phone.Send("tap " + N(Phone.WaitFor("Confirma o Início de Viagem"), "button: Sim"));
+                Assert.Contains("button: Realizadas\n    0\n    2\n", Phone.WaitFor("[Em Trânsito]"));
+                Assert.Equal(2, SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 1, 999).Count);
+                var cFila = Registros();
+                Assert.Equal(new[] { "000004711", "000004712" }, cFila["00 - COLETA REALIZADA"].Single()["dadosindexacao"].Select(d => (string)d["numero_nota"]));
+                Assert.Equal(new[] { "000004711", "000004712" }, cFila["88 - EM TRANSITO"].Single()["dadosindexacao"].Select(d => (string)d["numero_nota"]));
+            }
+            finally
+            {
+                Limpa();
+            }
+        }
+
+        [Fact]
+        public async Task CancelarAEntregaVoltaAosEmbarcadosEEnfileiraReinicio()
+        {
+            string cTela = await Abre(1, "000004711", "000004712");
+            try
+            {
+                Phone.Send("tap " + N(Phone.WaitFor("NUMERO NOTA: 000004712"), "button: Cancelar a Entrega"));
+                Phone.Send("answer Sim");
+                Assert.Contains("button: Realizadas\n    2\n    0\n", Phone.WaitFor("[Embarcados]"));
+                Assert.Equal(2, SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 0, 999).Count);
+                var cReinicio = Registros()["89 - COLETA REINICIADA"].Single();
+                Assert.Equal(new[] { "000004711", "000004712" }, cReinicio["dadosindexacao"].Select(d => (string)d["numero_nota"]));
+            }
+            finally
+            {
+                Limpa();
             }
         }
     }

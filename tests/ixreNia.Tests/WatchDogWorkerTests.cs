@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using ixreNia.Droid;
 using Xunit;
 
 namespace ixreNia.Tests
@@ -25,7 +24,8 @@ namespace ixreNia.Tests
             string cVerificar = Path.Combine(Paramsettings.cPastaVerificarTemp, cNome);
             try
             {
-                Phone.Run(WatchDogWorker.enqueueSelf);
+                // BootCompleteReceiver enqueues the worker, as MainActivity does at start.
+                Phone.Send("boot");
                 Phone.Send("work");
                 // s3trasmitework moves the file to vertemp only once S3 has it.
                 Assert.True(Espera(() => File.Exists(cVerificar)));
