@@ -19,6 +19,15 @@ namespace ixreNia.Tests
         }
 
         [Fact]
+        public void ListaDoJsonTrazOsValoresEOJsonLimpoEDoCabecalhoDeEnderecoSoOPrimeiroObjeto()
+        {
+            Assert.Equal(new[] { "000004711", "52998224725", "{\"NUMERO NOTA\":\"000004711\",\"CPF\":\"52998224725\"}" },
+                JsonApoio.convertJsontoList("[{\"NUMERO NOTA\":\"000004711\",\"CPF\":\"52998224725\"}]"));
+            Assert.Equal(new[] { " ", "RUA A 10", "{\"ENDEREÇO DE ENTREGA\":\" \",\"-\":\"RUA A 10\"}" },
+                JsonApoio.convertJsontoList("[{\"ENDEREÇO DE ENTREGA\":\" \",\"-\":\"RUA A 10\"},{\"NUMERO NOTA\":\"000004711\"}]"));
+        }
+
+        [Fact]
         public void ColetaPassaDeNovaAEmTransitoComEndereco()
         {
             SqlLiteDadosColetaEntrega.CriaTabelaDadosColetaEntrega();
