@@ -11,7 +11,7 @@ rm -f "$art"/run/server.log   # the wait below must not read the last run's port
 dotnet "$art"/bin/server/debug/server.dll 0 0 "$art"/run/s3 > "$art"/run/server.log 2>&1 &
 server=$!
 trap 'kill $server 2>/dev/null || true' EXIT
-until grep -q '^proxy ' "$art"/run/server.log; do
+until grep -qs '^proxy ' "$art"/run/server.log; do
     kill -0 $server 2>/dev/null || { cat "$art"/run/server.log >&2; exit 1; }
     sleep 0.2
 done

@@ -54,8 +54,6 @@ namespace ixreNia
                 bConfirma.BorderColor = Color.DarkRed;
                 bConfirma.BorderWidth = 1;
             }
-            // With cOcrFim set and a normal delivery, one row is picked at a time: its receipt is
-            // checked by OCR against that row's invoice number.
             if (cocr && cOcorrencia == "01 - ENTREGA REALIZADA NORMALMENTE")
             {
                 bselecionartodos.IsVisible = false;

@@ -53,13 +53,14 @@ namespace ixreNia
                 cDados[cEtapa[2]] = cGeo[0].valor + "," + cGeo[1].valor;
             }
 
-            //Fotos em WebP na pasta do registro, mantendo o nome (o canhoto termina em cnt)
+            //Fotos em WebP na pasta do registro, mantendo o nome (o canhoto termina em cnt); gravadas em tmp e movidas, como o json
             string cPasta = confirmouOCR ? Paramsettings.cPastaEnviar : Paramsettings.cPastaErroOCR;
             List<string> cImagens = new List<string>();
             foreach (string cFoto in fotos ?? new List<string>())
             {
                 string cImagem = Path.GetFileNameWithoutExtension(cFoto) + ".webp";
-                File.WriteAllBytes(Path.Combine(cPasta, cImagem), Imagem.CompressImagetobyte(cFoto));
+                File.WriteAllBytes(Path.Combine(Paramsettings.cPastaTemp, cImagem), Imagem.CompressImagetobyte(cFoto));
+                File.Move(Path.Combine(Paramsettings.cPastaTemp, cImagem), Path.Combine(cPasta, cImagem), true);
                 cImagens.Add(cImagem);
             }
 

@@ -13,113 +13,6 @@ namespace ixreNia.Droid
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "1.0.0.0")]
     public partial class Resource
     {
-        public partial class Drawable
-        {
-            // aapt resource value: 0x7F020000
-            public const int assinaturaico = 2130837504;
-
-            // aapt resource value: 0x7F020001
-            public const int barcode = 2130837505;
-
-            // aapt resource value: 0x7F020002
-            public const int camera = 2130837506;
-
-            // aapt resource value: 0x7F020003
-            public const int camera40x40 = 2130837507;
-
-            // aapt resource value: 0x7F020004
-            public const int cameravermelha = 2130837508;
-
-            // aapt resource value: 0x7F020005
-            public const int caminhao = 2130837509;
-
-            // aapt resource value: 0x7F020006
-            public const int caminhaobranco = 2130837510;
-
-            // aapt resource value: 0x7F020007
-            public const int caminhaopreto = 2130837511;
-
-            // aapt resource value: 0x7F020008
-            public const int canhotodeitado = 2130837512;
-
-            // aapt resource value: 0x7F020009
-            public const int confirmacamera2 = 2130837513;
-
-            // aapt resource value: 0x7F02000A
-            public const int definalizadoparatransito = 2130837514;
-
-            // aapt resource value: 0x7F02000B
-            public const int entregabranco = 2130837515;
-
-            // aapt resource value: 0x7F02000C
-            public const int entregue = 2130837516;
-
-            // aapt resource value: 0x7F02000D
-            public const int entreguepreto = 2130837517;
-
-            // aapt resource value: 0x7F02000E
-            public const int enviar = 2130837518;
-
-            // aapt resource value: 0x7F02000F
-            public const int enviarbflut = 2130837519;
-
-            // aapt resource value: 0x7F020010
-            public const int excluir = 2130837520;
-
-            // aapt resource value: 0x7F020011
-            public const int imagemnaodisponivel = 2130837521;
-
-            // aapt resource value: 0x7F020012
-            public const int imgemnaodisponivel = 2130837522;
-
-            // aapt resource value: 0x7F020013
-            public const int logoico = 2130837523;
-
-            // aapt resource value: 0x7F020014
-            public const int ocorrencia = 2130837524;
-
-            // aapt resource value: 0x7F020015
-            public const int ocorrencia50x50 = 2130837525;
-
-            // aapt resource value: 0x7F020016
-            public const int ocrerroleitura = 2130837526;
-
-            // aapt resource value: 0x7F020017
-            public const int proxbflut = 2130837527;
-
-            // aapt resource value: 0x7F020018
-            public const int qrcode = 2130837528;
-
-            // aapt resource value: 0x7F020019
-            public const int tabfeed = 2130837529;
-
-            // aapt resource value: 0x7F02001A
-            public const int tabfeedbranco = 2130837530;
-
-            // aapt resource value: 0x7F02001B
-            public const int tecladom = 2130837531;
-
-            // aapt resource value: 0x7F02001C
-            public const int voltar = 2130837532;
-
-            private Drawable()
-            {
-            }
-        }
-
-        public partial class Id
-        {
-            // aapt resource value: 0x7F050000
-            public const int sliding_tabs = 2131034112;
-
-            // aapt resource value: 0x7F050001
-            public const int toolbar = 2131034113;
-
-            private Id()
-            {
-            }
-        }
-
         public partial class Layout
         {
             // aapt resource value: 0x7F030000
@@ -129,16 +22,6 @@ namespace ixreNia.Droid
             public const int Toolbar = 2130903041;
 
             private Layout()
-            {
-            }
-        }
-
-        public partial class Style
-        {
-            // aapt resource value: 0x7F040000
-            public const int MainTheme = 2130968576;
-
-            private Style()
             {
             }
         }

@@ -43,16 +43,11 @@ namespace Acr.UserDialogs
 
     public enum MaskType
     {
-        Black,
-        Clear,
-        Gradient,
-        None,
     }
 
     public enum ToastPosition
     {
         Bottom,
-        Top,
     }
 
     public class AlertConfig

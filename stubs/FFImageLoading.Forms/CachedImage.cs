@@ -29,9 +29,6 @@ namespace FFImageLoading.Cache
     /// <summary>Where a loaded image may be cached.</summary>
     public enum CacheType
     {
-        Memory,
-        Disk,
-        All,
         None,
     }
 }

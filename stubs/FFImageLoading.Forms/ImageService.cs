@@ -23,8 +23,6 @@ namespace FFImageLoading
     public sealed class PreserveAttribute : Attribute
     {
         public bool AllMembers;
-
-        public bool Conditional;
     }
 }
 

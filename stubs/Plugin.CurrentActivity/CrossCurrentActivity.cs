@@ -6,7 +6,7 @@ namespace Plugin.CurrentActivity
 {
     public interface ICurrentActivity
     {
-        Activity Activity { get; set; }
+        Activity Activity { get; }
 
         void Init(Activity activity, Bundle bundle);
     }
@@ -17,7 +17,7 @@ namespace Plugin.CurrentActivity
 
         sealed class CurrentActivityImplementation : ICurrentActivity
         {
-            public Activity Activity { get; set; }
+            public Activity Activity { get; private set; }
 
             public void Init(Activity activity, Bundle bundle)
             {

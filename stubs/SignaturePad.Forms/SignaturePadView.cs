@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Threading.Tasks;
 using SkiaSharp;
 using Xamarin.Forms;
@@ -12,7 +11,6 @@ namespace SignaturePad.Forms
     public enum SignatureImageFormat
     {
         Png,
-        Jpeg,
     }
 
     /// <summary>
@@ -70,10 +68,6 @@ namespace SignaturePad.Forms
                 case GestureStatus.Running:
                     cTraco?.Add(new SKPoint(cCentro.X + (float)e.TotalX, cCentro.Y + (float)e.TotalY));
                     break;
-                case GestureStatus.Canceled:
-                    cTracos.Remove(cTraco);
-                    cTraco = null;
-                    break;
                 case GestureStatus.Completed:
                     cTraco = null;
                     break;
@@ -81,8 +75,8 @@ namespace SignaturePad.Forms
         }
 
         /// <summary>
-        /// The strokes on the pad's background, whole pad or cropped to the strokes; null when
-        /// nothing was drawn. keepAspectRatio applies only when scaling to a size, and none is asked.
+        /// The strokes on the whole pad's background as a PNG; null when nothing was drawn. The app
+        /// asks for no crop, and keepAspectRatio applies only when scaling to a size, which it does not ask.
         /// </summary>
         public Task<Stream> GetImageStreamAsync(SignatureImageFormat format, bool shouldCrop = true, bool keepAspectRatio = true)
         {
@@ -90,23 +84,18 @@ namespace SignaturePad.Forms
             {
                 return Task.FromResult<Stream>(null);
             }
-            var cPontos = cTracos.SelectMany(t => t).ToList();
-            var cArea = shouldCrop
-                ? new SKRect(cPontos.Min(p => p.X), cPontos.Min(p => p.Y), cPontos.Max(p => p.X), cPontos.Max(p => p.Y))
-                : Area;
-            cArea.Inflate(StrokeWidth, StrokeWidth);
+            var cArea = Area;
             using (var cBitmap = new SKBitmap((int)Math.Ceiling(cArea.Width), (int)Math.Ceiling(cArea.Height)))
             using (var cTela = new SKCanvas(cBitmap))
             using (var cTinta = new SKPaint { Color = Cor(StrokeColor), StrokeWidth = StrokeWidth, Style = SKPaintStyle.Stroke, StrokeCap = SKStrokeCap.Round, StrokeJoin = SKStrokeJoin.Round, IsAntialias = true })
             {
                 cTela.Clear(BackgroundColor == Color.Default ? SKColors.Transparent : Cor(BackgroundColor));
-                cTela.Translate(-cArea.Left, -cArea.Top);
                 foreach (var cPassada in cTracos)
                 {
                     cTela.DrawPoints(cPassada.Count == 1 ? SKPointMode.Points : SKPointMode.Polygon, cPassada.ToArray(), cTinta);
                 }
                 using (var cImagem = SKImage.FromBitmap(cBitmap))
-                using (var cDados = cImagem.Encode(format == SignatureImageFormat.Png ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Jpeg, 100))
+                using (var cDados = cImagem.Encode(SKEncodedImageFormat.Png, 100))
                 {
                     return Task.FromResult<Stream>(new MemoryStream(cDados.ToArray()));
                 }

@@ -125,7 +125,7 @@ namespace Syncfusion.SfDataGrid.XForms
         public static double GetRowHeight(SfDataGrid dataGrid, int rowIndex, GridRowSizingOptions options)
         {
             object cLinha = rowIndex < dataGrid.cLinhas.Count ? dataGrid.cLinhas[rowIndex] : null;
-            int cMax = cLinha is RecordEntry r ? dataGrid.Visiveis().Max(c => (dataGrid.Valor(r.Data, c.MappingName) ?? "").ToString().Split('\n').Length) : 1;
+            int cMax = cLinha is RecordEntry r ? dataGrid.Visiveis().Select(c => (dataGrid.Valor(r.Data, c.MappingName) ?? "").ToString().Split('\n').Length).DefaultIfEmpty(1).Max() : 1;
             return dataGrid.RowHeight * cMax;
         }
     }
@@ -144,6 +144,7 @@ namespace Syncfusion.SfDataGrid.XForms
         public SfDataGrid()
         {
             CellRenderers.Add("CaptionSummary", new GridCaptionSummaryCellRenderer());
+            Columns.CollectionChanged += (s, e) => Desenha();
         }
 
         public event QueryRowHeightEventHandler QueryRowHeight;

@@ -10,7 +10,6 @@ namespace Syncfusion.ListView.XForms
 {
     public enum SelectionMode
     {
-        None,
         Single,
         SingleDeselect,
         Multiple,
@@ -18,25 +17,16 @@ namespace Syncfusion.ListView.XForms
 
     public enum AutoFitMode
     {
-        None,
         Height,
     }
 
-    /// <summary>How the rows are laid out.</summary>
-    public abstract class LayoutBase
-    {
-    }
-
     /// <summary>One row under the other.</summary>
-    public class LinearLayout : LayoutBase
+    public class LinearLayout
     {
     }
 
     public class ItemSelectionChangedEventArgs : EventArgs
     {
-        public IList<object> AddedItems { get; internal set; }
-
-        public IList<object> RemovedItems { get; internal set; }
     }
 
     public class ItemSelectionChangingEventArgs : EventArgs
@@ -55,7 +45,6 @@ namespace Syncfusion.ListView.XForms
         readonly StackLayout cLinhas = new StackLayout();
         readonly Dictionary<object, Label> cMarcas = new Dictionary<object, Label>();
         DataTemplate cModelo;
-        SelectionMode cModo = SelectionMode.Single;
 
         public SfListView()
         {
@@ -80,14 +69,14 @@ namespace Syncfusion.ListView.XForms
             get => SelectedItems.LastOrDefault();
             set
             {
-                if (cModo != SelectionMode.Multiple)
+                if (SelectionMode != SelectionMode.Multiple)
                     SelectedItems.Clear();
                 if (value != null && !SelectedItems.Contains(value))
                     SelectedItems.Add(value);
             }
         }
 
-        public SelectionMode SelectionMode { get => cModo; set { cModo = value; Marca(); } }
+        public SelectionMode SelectionMode { get; set; } = SelectionMode.Single;
 
         public Color SelectionBackgroundColor { get; set; }
 
@@ -95,7 +84,7 @@ namespace Syncfusion.ListView.XForms
 
         public Thickness ItemSpacing { get; set; }
 
-        public LayoutBase LayoutManager { get; set; }
+        public LinearLayout LayoutManager { get; set; }
 
         public void SelectAll()
         {
@@ -118,12 +107,10 @@ namespace Syncfusion.ListView.XForms
                 return;
             foreach (object item in DataSource.DisplayItems)
             {
-                DataTemplate cTemplate = cModelo is DataTemplateSelector cSeletor ? cSeletor.SelectTemplate(item, this) : cModelo;
-                object cConteudo = cTemplate.CreateContent();
                 var cMarca = new Label();
                 var cLinha = new StackLayout { Orientation = StackOrientation.Horizontal, BindingContext = item, Margin = ItemSpacing };
                 cLinha.Children.Add(cMarca);
-                cLinha.Children.Add(cConteudo as View ?? ((ViewCell)cConteudo).View);
+                cLinha.Children.Add((View)cModelo.CreateContent());
                 cLinha.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => Toca(item)) });
                 cLinhas.Children.Add(cLinha);
                 cMarcas[item] = cMarca;
@@ -135,30 +122,20 @@ namespace Syncfusion.ListView.XForms
         {
             foreach (var cPar in cMarcas)
             {
-                cPar.Value.IsVisible = cModo != SelectionMode.None;
                 cPar.Value.Text = SelectedItems.Contains(cPar.Key) ? "[x]" : "[ ]";
             }
         }
 
+        /// <summary>A tap selects the row, or deselects it unless the mode is Single; a change raises SelectionChanged.</summary>
         void Toca(object item)
         {
-            if (cModo == SelectionMode.None)
-                return;
-            var cAntes = SelectedItems.ToList();
-            if (SelectedItems.Contains(item))
-            {
-                if (cModo != SelectionMode.Single)
-                    SelectedItems.Remove(item);
-            }
-            else
+            if (!SelectedItems.Contains(item))
                 SelectedItem = item;
-            var cArgs = new ItemSelectionChangedEventArgs
-            {
-                AddedItems = SelectedItems.Except(cAntes).ToList(),
-                RemovedItems = cAntes.Except(SelectedItems).ToList(),
-            };
-            if (cArgs.AddedItems.Count + cArgs.RemovedItems.Count > 0)
-                SelectionChanged?.Invoke(this, cArgs);
+            else if (SelectionMode != SelectionMode.Single)
+                SelectedItems.Remove(item);
+            else
+                return;
+            SelectionChanged?.Invoke(this, new ItemSelectionChangedEventArgs());
         }
     }
 }

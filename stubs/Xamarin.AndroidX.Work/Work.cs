@@ -184,17 +184,17 @@ namespace AndroidX.Work
                 PeriodicWorkRequest request = null;
                 lock (works)
                 {
-                    long wait = Timeout.Infinite;
+                    long wait = Timeout.Infinite, now = Agora;
                     foreach (var work in works)
                     {
-                        if (work.Value.due > Agora)
+                        if (work.Value.due > now)
                         {
-                            wait = wait == Timeout.Infinite ? work.Value.due - Agora : Math.Min(wait, work.Value.due - Agora);
+                            wait = wait == Timeout.Infinite ? work.Value.due - now : Math.Min(wait, work.Value.due - now);
                         }
                         else if (work.Value.request.Constraints.Atendidas)
                         {
                             (name, request) = (work.Key, work.Value.request);
-                            works[name] = (request, Agora + request.IntervalMillis);
+                            works[name] = (request, now + request.IntervalMillis);
                             break;
                         }
                     }

@@ -6,17 +6,14 @@ namespace Xamarin.Essentials
 {
     public enum BatteryState
     {
-        Unknown,
         Charging,
         Discharging,
         Full,
         NotCharging,
-        NotPresent,
     }
 
     public enum EnergySaverStatus
     {
-        Unknown,
         On,
         Off,
     }

@@ -20,27 +20,21 @@ namespace Xamarin.Essentials
 
     public enum DisplayOrientation
     {
-        Unknown,
         Portrait,
-        Landscape,
     }
 
     public enum DisplayRotation
     {
-        Unknown,
         Rotation0,
-        Rotation90,
         Rotation180,
-        Rotation270,
     }
 
     public readonly struct DisplayInfo
     {
-        public DisplayInfo(double width, double height, double density, DisplayOrientation orientation, DisplayRotation rotation)
+        public DisplayInfo(double width, double height, DisplayOrientation orientation, DisplayRotation rotation)
         {
             Width = width;
             Height = height;
-            Density = density;
             Orientation = orientation;
             Rotation = rotation;
         }
@@ -49,8 +43,6 @@ namespace Xamarin.Essentials
 
         public double Height { get; }
 
-        public double Density { get; }
-
         public DisplayOrientation Orientation { get; }
 
         public DisplayRotation Rotation { get; }
@@ -58,8 +50,8 @@ namespace Xamarin.Essentials
 
     public static class DeviceDisplay
     {
-        /// <summary>A phone held upright: 1080 x 2340 pixels at density 2.75.</summary>
-        public static DisplayInfo MainDisplayInfo => new DisplayInfo(1080, 2340, 2.75, DisplayOrientation.Portrait, DisplayRotation.Rotation0);
+        /// <summary>A phone held upright: 1080 x 2340 pixels.</summary>
+        public static DisplayInfo MainDisplayInfo => new DisplayInfo(1080, 2340, DisplayOrientation.Portrait, DisplayRotation.Rotation0);
     }
 
     /// <summary>What a display change reports; this phone's display never changes.</summary>

@@ -10,25 +10,15 @@ namespace Xamarin.Essentials
 {
     public enum GeolocationAccuracy
     {
-        Default,
-        Lowest,
-        Low,
-        Medium,
-        High,
         Best,
     }
 
+    /// <summary>The run's fix comes at once, at whatever accuracy is asked.</summary>
     public class GeolocationRequest
     {
         public GeolocationRequest(GeolocationAccuracy accuracy, TimeSpan timeout)
         {
-            DesiredAccuracy = accuracy;
-            Timeout = timeout;
         }
-
-        public GeolocationAccuracy DesiredAccuracy { get; }
-
-        public TimeSpan Timeout { get; }
     }
 
     public class Location
@@ -74,12 +64,7 @@ namespace Xamarin.Essentials
 
     public enum NavigationMode
     {
-        None,
-        Default,
-        Bicycling,
         Driving,
-        Transit,
-        Walking,
     }
 
     public class MapLaunchOptions

@@ -6,11 +6,7 @@ namespace Xamarin.Essentials
 {
     public enum PermissionStatus
     {
-        Unknown,
-        Denied,
-        Disabled,
         Granted,
-        Restricted,
     }
 
     public static class Permissions

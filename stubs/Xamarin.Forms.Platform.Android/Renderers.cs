@@ -19,13 +19,10 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        public ElementChangedEventArgs(TElement newElement)
         {
-            OldElement = oldElement;
             NewElement = newElement;
         }
-
-        public TElement OldElement { get; }
 
         public TElement NewElement { get; }
     }
@@ -47,8 +44,6 @@ namespace Xamarin.Forms.Platform.Android
         {
         }
 
-        public TView Element { get; private set; }
-
         public TNativeView Control { get; private set; }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TView> e)
@@ -59,11 +54,6 @@ namespace Xamarin.Forms.Platform.Android
 
         object IElementRenderer.NativeControl => Control;
 
-        void IElementRenderer.SetElement(VisualElement element)
-        {
-            var old = Element;
-            Element = (TView)element;
-            OnElementChanged(new ElementChangedEventArgs<TView>(old, Element));
-        }
+        void IElementRenderer.SetElement(VisualElement element) => OnElementChanged(new ElementChangedEventArgs<TView>((TView)element));
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Amazon S3, path style (/bucket/key): PUT, HEAD and GET of objects and their listing (V1 and V2), kept in a folder.
+// Stand-in for Amazon S3, path style (/bucket/key): PUT, HEAD and GET of objects, kept in a folder.
 using System;
 using System.IO;
 using System.Linq;
@@ -13,8 +13,6 @@ namespace ixreNia.Server
 {
     public sealed partial class StandInServer
     {
-        static readonly XNamespace Ns = "http://s3.amazonaws.com/doc/2006-03-01/";
-
         async Task S3(HttpContext c)
         {
             // SigV4: the key id of the Credential must be an account's S3 access key.
@@ -36,7 +34,6 @@ namespace ixreNia.Server
                 await File.WriteAllBytesAsync(arquivo, corpo);
                 c.Response.Headers.ETag = Etag(corpo);
             }
-            else if (key.Length == 0 && HttpMethods.IsGet(c.Request.Method)) await Lista(c, balde, pastaBalde);
             else if (!File.Exists(arquivo)) await Erro(c, 404, "NoSuchKey");
             else
             {
@@ -47,33 +44,6 @@ namespace ixreNia.Server
                 c.Response.ContentLength = corpo.Length;
                 if (HttpMethods.IsGet(c.Request.Method)) await c.Response.Body.WriteAsync(corpo);
             }
-        }
-
-        /// <summary>ListObjects (V1: marker/NextMarker) and ListObjectsV2 (list-type=2: continuation-token/start-after).</summary>
-        async Task Lista(HttpContext c, string balde, string pastaBalde)
-        {
-            var q = c.Request.Query;
-            bool v2 = q["list-type"] == "2";
-            string prefixo = q["prefix"].ToString(), depois = v2 ? (q["continuation-token"].ToString() is { Length: > 0 } t ? t : q["start-after"].ToString()) : q["marker"].ToString();
-            int max = int.TryParse(q["max-keys"], out var m) ? m : 1000;
-            var keys = (Directory.Exists(pastaBalde) ? Directory.GetFiles(pastaBalde, "*", SearchOption.AllDirectories) : Array.Empty<string>())
-                .Select(f => Path.GetRelativePath(pastaBalde, f).Replace(Path.DirectorySeparatorChar, '/'))
-                .Where(k => k.StartsWith(prefixo, StringComparison.Ordinal) && string.CompareOrdinal(k, depois) > 0)
-                .OrderBy(k => k, StringComparer.Ordinal).ToList();
-            var pagina = keys.Take(max).ToList();
-            bool truncado = keys.Count > pagina.Count;
-            var r = new XElement(Ns + "ListBucketResult", new XElement(Ns + "Name", balde), new XElement(Ns + "Prefix", prefixo),
-                new XElement(Ns + "MaxKeys", max), new XElement(Ns + "IsTruncated", truncado ? "true" : "false"));
-            if (v2) r.Add(new XElement(Ns + "KeyCount", pagina.Count));
-            if (truncado) r.Add(new XElement(Ns + (v2 ? "NextContinuationToken" : "NextMarker"), pagina.Last()));
-            foreach (var k in pagina)
-            {
-                var f = Path.Combine(pastaBalde, k);
-                r.Add(new XElement(Ns + "Contents", new XElement(Ns + "Key", k), new XElement(Ns + "LastModified", File.GetLastWriteTimeUtc(f).ToString("yyyy-MM-ddTHH:mm:ss.fffZ")),
-                    new XElement(Ns + "ETag", Etag(File.ReadAllBytes(f))), new XElement(Ns + "Size", new FileInfo(f).Length), new XElement(Ns + "StorageClass", "STANDARD")));
-            }
-            c.Response.ContentType = "application/xml";
-            await c.Response.WriteAsync(new XDocument(new XDeclaration("1.0", "UTF-8", null), r).Declaration + r.ToString(SaveOptions.DisableFormatting));
         }
 
         static Task Erro(HttpContext c, int status, string codigo)

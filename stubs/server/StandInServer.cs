@@ -36,14 +36,14 @@ namespace ixreNia.Server
         JsonNode data;
 
         /// <summary>Starts the server (port 0 = a free port; storage = the folder S3 keeps its objects in).</summary>
-        public static StandInServer Start(int proxyPort = 0, int s3Port = 0, string storage = null, string dataFile = null)
+        public static StandInServer Start(int proxyPort = 0, int s3Port = 0, string storage = null)
         {
             var s = new StandInServer
             {
                 ProxyPort = proxyPort == 0 ? PortaLivre() : proxyPort,
                 S3Port = s3Port == 0 ? PortaLivre() : s3Port,
                 Storage = Path.GetFullPath(storage ?? Path.Combine(Path.GetTempPath(), "ixreNia-s3")),
-                data = JsonNode.Parse(File.ReadAllText(dataFile ?? Path.Combine(AppContext.BaseDirectory, "data.json")))
+                data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")))
             };
             Directory.CreateDirectory(s.Storage);
             var builder = WebApplication.CreateSlimBuilder();

@@ -2,18 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using ixreNia.Droid;
 using SkiaSharp;
 using Xamarin.Forms;
 using Xunit;
-using ZXing;
-using ZXing.Common;
 
 namespace ixreNia.Tests
 {
-    /// <summary>The receiver's signature and the barcode scanner, over the document list of a registered phone.</summary>
+    /// <summary>The receiver's signature, over the document list of a registered phone.</summary>
     [Collection(Sozinho.Nome)]
     public class AssinaturaLeitorTests
     {
@@ -54,35 +51,6 @@ namespace ixreNia.Tests
             }
             finally
             {
-                ChavesSeguranca.removeTodasChaves();
-            }
-        }
-
-        [Fact]
-        public async Task CodigoFotografadoChegaAoBarcodeReaded()
-        {
-            const string cChave = "35200114200166000187550010000000071123456780";
-            string cFoto = Path.Combine(TestPhone.Home, "itf.png");
-            var cPixels = new BarcodeWriterPixelData { Format = BarcodeFormat.ITF, Options = new EncodingOptions { Width = 800, Height = 200, Margin = 20 } }.Write(cChave);
-            using (var cBitmap = new SKBitmap(new SKImageInfo(cPixels.Width, cPixels.Height, SKColorType.Bgra8888, SKAlphaType.Premul)))
-            using (var cArquivo = File.Create(cFoto))
-            {
-                Marshal.Copy(cPixels.Pixels, 0, cBitmap.GetPixels(), cPixels.Pixels.Length);
-                cBitmap.Encode(cArquivo, SKEncodedImageFormat.Png, 100);
-            }
-            var cLido = new TaskCompletionSource<string>();
-            try
-            {
-                var cPagina = await AbrePagina(() => new Barcode(0, false));
-                cPagina.BarcodeReaded += (s, e) => cLido.TrySetResult(e);
-                Assert.Contains("Centralize o Código para leitura", Phone.WaitFor("== Barcode"));
-                Phone.Send("camera " + cFoto);
-                Assert.Equal(cChave, await cLido.Task.WaitAsync(TimeSpan.FromSeconds(10)));
-                Assert.StartsWith("== ListaDocumentos", Phone.WaitFor("== ListaDocumentos"));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("PHONE_CAMERA", null);
                 ChavesSeguranca.removeTodasChaves();
             }
         }

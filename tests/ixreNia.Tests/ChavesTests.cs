@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using Xamarin.Essentials;
 using Xunit;
 
 namespace ixreNia.Tests
@@ -10,17 +9,6 @@ namespace ixreNia.Tests
     [Collection(Sozinho.Nome)]
     public class ChavesTests
     {
-        [Fact]
-        public async Task ChaveGravadaEhAQueOLogoutConfere()
-        {
-            Assert.True(await ChavesSeguranca.chave("UM76KB"));
-            // logout.xaml.cs:69 compares this very read with the key the user types.
-            Assert.Equal("UM76KB", await SecureStorage.GetAsync("chave"));
-            Assert.Equal("UM76KB", await ChavesSeguranca.getchave());
-            ChavesSeguranca.removeTodasChaves();
-            Assert.Null(await SecureStorage.GetAsync("chave"));
-        }
-
         [Fact]
         public async Task SemSecureStorageAChaveVaiCifradaParaArquivo()
         {

@@ -29,6 +29,7 @@ namespace ixreNia.Tests
                 Assert.Contains("button: [Embarcados]", cTela);
                 Assert.Contains("NUMERO_NOTA: 4711", cTela);
                 Assert.Contains("NUMERO_NOTA: 4713", cTela);
+                Assert.DoesNotContain("4799", cTela);
                 Phone.Send("tap " + Numero(cTela, "button: Realizadas"));
                 Assert.Contains("NUMERO_NOTA: 4799", Phone.WaitFor("[Realizadas]"));
             }

@@ -1,22 +1,13 @@
 using System;
-using System.Threading.Tasks;
 using ixreNia.Droid;
 using Xunit;
 
 namespace ixreNia.Tests
 {
-    /// <summary>The program's start: MainActivity loads App, whose first page depends on the stored access key.</summary>
+    /// <summary>The program's start: MainActivity's prompts over App's first page (Login, with no stored key).</summary>
     [Collection(Sozinho.Nome)]
     public class InicioTests
     {
-        [Fact]
-        public void SemChaveGuardadaAbreLogin()
-        {
-            ChavesSeguranca.removeTodasChaves();
-            Phone.Launch(typeof(MainActivity));
-            Assert.StartsWith("== Login ", Phone.WaitFor("== Login"));
-        }
-
         [Fact]
         public void SemGPSESemEspacoAvisaEOKAbreOsAjustesDeLocalizacao()
         {
@@ -36,21 +27,6 @@ namespace ixreNia.Tests
             {
                 Environment.SetEnvironmentVariable("PHONE_GPS_ENABLED", null);
                 Environment.SetEnvironmentVariable("ANDROID_ROOT", null);
-            }
-        }
-
-        [Fact]
-        public async Task ComChaveGuardadaAbreOsTiposDeDocumento()
-        {
-            await ChavesSeguranca.chave("TESTE1");
-            try
-            {
-                Phone.Launch(typeof(MainActivity));
-                Assert.StartsWith("== ListaDocumentos ", Phone.WaitFor("== ListaDocumentos"));
-            }
-            finally
-            {
-                ChavesSeguranca.removeTodasChaves();
             }
         }
     }

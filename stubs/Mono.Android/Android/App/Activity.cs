@@ -51,21 +51,4 @@ namespace Android.App
         /// <summary>The application context; the stand-in phone runs this one app.</summary>
         public static Context Context => current ??= new Application();
     }
-
-    /// <summary>How the system starts an activity: attaches its context and runs its lifecycle.</summary>
-    public class Instrumentation : Java.Lang.Object
-    {
-        public void CallActivityOnCreate(Activity activity, Bundle icicle)
-        {
-            if (activity.BaseContext == null)
-            {
-                activity.Attach(Application.Context);
-            }
-            activity.PerformCreate(icicle);
-        }
-
-        public void CallActivityOnResume(Activity activity) => activity.PerformResume();
-
-        public void CallActivityOnDestroy(Activity activity) => activity.PerformDestroy();
-    }
 }

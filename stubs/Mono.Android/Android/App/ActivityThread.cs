@@ -15,7 +15,6 @@ namespace Android.App
     {
         Canceled = 0,
         Ok = -1,
-        FirstUser = 1,
     }
 
     /// <summary>Declares an activity in the app's manifest. Applied to any class, as the build accepts.</summary>
@@ -34,17 +33,9 @@ namespace Android.App
 
     public partial class Activity
     {
-        internal Activity caller;
-        internal int requestCode = -1;
-        internal Result resultCode = Result.Canceled;
-        internal Intent resultData;
         internal bool started, resumed, finishing;
 
         protected virtual void OnStart()
-        {
-        }
-
-        protected virtual void OnPause()
         {
         }
 
@@ -63,14 +54,6 @@ namespace Android.App
         {
         }
 
-        public void SetResult(Result resultCode) => SetResult(resultCode, null);
-
-        public void SetResult(Result resultCode, Intent data)
-        {
-            this.resultCode = resultCode;
-            resultData = data;
-        }
-
         public void Finish() => ActivityThread.Finish(this);
 
         public override void StartActivity(Intent intent) => ActivityThread.Start(this, intent, -1);
@@ -86,14 +69,7 @@ namespace Android.App
             }
         }
 
-        internal void PerformPause()
-        {
-            if (resumed)
-            {
-                resumed = false;
-                OnPause();
-            }
-        }
+        internal void PerformPause() => resumed = false;
 
         internal void PerformStop()
         {
@@ -140,10 +116,9 @@ namespace Android.App
                 var previous = Top;
                 previous?.PerformPause();
                 var activity = (Activity)Activator.CreateInstance(intent.Component);
-                activity.caller = caller as Activity;
-                activity.requestCode = requestCode;
                 stack.Add(activity);
-                new Instrumentation().CallActivityOnCreate(activity, null);
+                activity.Attach(Application.Context);
+                activity.PerformCreate(null);
                 activity.PerformStart();
                 ResumeTop();
                 previous?.PerformStop();
@@ -163,10 +138,6 @@ namespace Android.App
                 activity.PerformPause();
                 stack.Remove(activity);
                 Top?.PerformStart();
-                if (activity.caller != null && activity.requestCode >= 0 && stack.Contains(activity.caller))
-                {
-                    activity.caller.PerformActivityResult(activity.requestCode, activity.resultCode, activity.resultData);
-                }
                 ResumeTop();
                 activity.PerformStop();
                 activity.PerformDestroy();
@@ -234,12 +205,5 @@ namespace Android.Content
 {
     public enum TrimMemory
     {
-        RunningModerate = 5,
-        RunningLow = 10,
-        RunningCritical = 15,
-        UiHidden = 20,
-        Background = 40,
-        Moderate = 60,
-        Complete = 80,
     }
 }

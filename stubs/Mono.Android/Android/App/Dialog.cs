@@ -8,32 +8,16 @@ using Android.OS;
 
 namespace Android.App
 {
-    public class Dialog : Java.Lang.Object
-    {
-        protected string title;
-
-        public Dialog(Context context)
-        {
-            Context = context;
-        }
-
-        public Context Context { get; }
-
-        public void SetTitle(string title) => this.title = title;
-
-        public virtual void Show()
-        {
-        }
-    }
-
-    public class AlertDialog : Dialog
+    public class AlertDialog : Java.Lang.Object
     {
         readonly List<(string text, EventHandler<DialogClickEventArgs> handler)> buttons = new List<(string, EventHandler<DialogClickEventArgs>)>();
-        string message;
+        string title, message;
 
-        protected AlertDialog(Context context) : base(context)
+        AlertDialog()
         {
         }
+
+        public void SetTitle(string title) => this.title = title;
 
         public void SetMessage(string message) => this.message = message;
 
@@ -41,7 +25,7 @@ namespace Android.App
         public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) => buttons.Add((text, handler));
 
         /// <summary>Shows the dialog; the button the user presses runs its handler on the main thread. Back dismisses it.</summary>
-        public override void Show()
+        public void Show()
         {
             var texts = buttons.Select(b => b.text).ToArray();
             // Queued on the main thread as the answer is taken, so the handler runs before the next command.
@@ -50,21 +34,18 @@ namespace Android.App
                 int which = Array.IndexOf(texts, t.Result);
                 if (which >= 0)
                 {
-                    buttons[which].handler?.Invoke(this, new DialogClickEventArgs(-1 - which));
+                    buttons[which].handler?.Invoke(this, new DialogClickEventArgs());
                 }
             }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         public class Builder : Java.Lang.Object
         {
-            readonly Context context;
-
             public Builder(Context context)
             {
-                this.context = context;
             }
 
-            public AlertDialog Create() => new AlertDialog(context);
+            public AlertDialog Create() => new AlertDialog();
         }
     }
 }
@@ -73,11 +54,5 @@ namespace Android.Content
 {
     public class DialogClickEventArgs : EventArgs
     {
-        public DialogClickEventArgs(int which)
-        {
-            Which = which;
-        }
-
-        public int Which { get; }
     }
 }

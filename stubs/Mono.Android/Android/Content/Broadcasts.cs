@@ -38,14 +38,6 @@ namespace Android.Content
             return null;
         }
 
-        public virtual void UnregisterReceiver(BroadcastReceiver receiver)
-        {
-            lock (registered)
-            {
-                registered.RemoveAll(r => r.receiver == receiver);
-            }
-        }
-
         /// <summary>
         /// Delivers the intent on the main thread to the receivers registered for its action and to
         /// the receivers the app declares for it ([BroadcastReceiver] with a matching [IntentFilter]).

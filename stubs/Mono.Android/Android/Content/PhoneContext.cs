@@ -66,15 +66,6 @@ namespace Android.Content
     /// <summary>The activity that handles an intent.</summary>
     public sealed class ComponentName : Java.Lang.Object
     {
-        public ComponentName(string pkg, string cls)
-        {
-            PackageName = pkg;
-            ClassName = cls;
-        }
-
-        public string PackageName { get; }
-
-        public string ClassName { get; }
     }
 
     [Flags]
@@ -91,14 +82,8 @@ namespace Android.Content
 
         readonly Dictionary<string, Java.Lang.Object> parcelableExtras = new Dictionary<string, Java.Lang.Object>();
 
-        public ActivityFlags Flags { get; private set; }
-
-        /// <summary>Replaces the intent's flags.</summary>
-        public Intent SetFlags(ActivityFlags flags)
-        {
-            Flags = flags;
-            return this;
-        }
+        /// <summary>The activity stack here has no tasks for the flags to act on.</summary>
+        public Intent SetFlags(ActivityFlags flags) => this;
 
         public Intent PutExtra(string name, Android.OS.IParcelable value)
         {

@@ -5,11 +5,9 @@ namespace Android.Views
 {
     public class Window : Java.Lang.Object
     {
-        internal WindowManagerFlags Flags { get; private set; }
-
+        /// <summary>The phone's display here never sleeps, so keeping it on changes nothing.</summary>
         public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask)
         {
-            Flags = (Flags & ~mask) | (flags & mask);
         }
     }
 

@@ -6,14 +6,8 @@ namespace Android.Content.PM
     public class PackageManager : Java.Lang.Object
     {
         /// <summary>An explicit intent resolves to its class; an implicit one to the system app that handles its action.</summary>
-        internal ComponentName ResolveActivity(Intent intent)
-        {
-            if (intent.Component != null)
-            {
-                return new ComponentName(intent.Component.Namespace, intent.Component.FullName);
-            }
-            return Android.App.SystemApps.Handles(intent.Action) ? new ComponentName("android", intent.Action) : null;
-        }
+        internal ComponentName ResolveActivity(Intent intent) =>
+            intent.Component != null || Android.App.SystemApps.Handles(intent.Action) ? new ComponentName() : null;
     }
 
     [Flags]
