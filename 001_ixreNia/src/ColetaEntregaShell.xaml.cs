@@ -345,8 +345,7 @@ namespace ixreNia
                 cDadosColetados = SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(cdocumentoAtivo, 0, 999);
                 ClasseAssessoria.cBotaoClick = 0;
                 // Assigning the index that is already selected may not raise SelectionChanged, so
-                // the first tab's page is rebuilt here by hand. The other branch relies on the
-                // selection change to build it.
+                // the selected tab's page is rebuilt here by hand, in both branches.
                 if (tabView.SelectedIndex == 0)
                 {
                     tabItems[0].Content = new ColetaEntrega(cdocumentoAtivo, idpasta, cnomedocumento, clistan, cDadosColetados, cdadoscoleta, 0, 0, csuporte, "Coleta", tipobarcode); //caminho feed e coleta
@@ -360,6 +359,12 @@ namespace ixreNia
             }
             else
             {
+                if (tabView.SelectedIndex == 1)
+                {
+                    cDadosEmTransito = SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(cdocumentoAtivo, 1, 999);
+                    ClasseAssessoria.cBotaoClick = 1;
+                    tabItems[1].Content = new ColetaTransito(cdocumentoAtivo, idpasta, cnomedocumento, clistan, cDadosEmTransito, cDadosColetados, cdadoscoleta, 0, 0, csuporte, "transito");
+                }
                 tabView.SelectedIndex = 1;
             }
                      

@@ -95,11 +95,11 @@ namespace ixreNia.Tests
                 Toca("button: Alterar o Endereço");
                 string cTela = Phone.WaitFor("== SocilitaCEP");
                 Phone.Send("type " + N(cTela, "entry: \"\"  (CEP)") + " 01310100");
-                Phone.Send("type " + N(cTela, "entry: \"\"  (Número)") + " 100");
+                Phone.Send("type " + N(cTela, "entry: \"\"  (Número)") + " 200");
                 Toca("button: Confirma");
-                Phone.WaitFor("[Em Trânsito]");
-                Assert.Equal("CEP 01310-100, 100-", (string)Registro(Paramsettings.cPastaEnviarWork)["dadosintegracao"][0]["endereco"]);
-                Assert.Equal("CEP 01310-100 100-", SqlLiteDadosColetaEntrega.GetEnderecoemTransito(101));
+                Assert.Contains("-: CEP 01310-100 200-", Phone.WaitFor("-: CEP 01310-100 200-"));
+                Assert.Equal("CEP 01310-100, 200-", (string)Registro(Paramsettings.cPastaEnviarWork)["dadosintegracao"][0]["endereco"]);
+                Assert.Equal("CEP 01310-100 200-", SqlLiteDadosColetaEntrega.GetEnderecoemTransito(101));
             }
             finally
             {
