@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 using Xamarin.Forms;
 using Xunit;
 
@@ -9,7 +8,6 @@ namespace ixreNia.Tests
     [Collection(Sozinho.Nome)]
     public class CamposMascaradosTests
     {
-        static string Numero(string cTela, string cTipo) => Regex.Match(cTela, @"\[(\d+)\] " + cTipo).Groups[1].Value;
 
         static DadosMetadados Campo(string cNome, string cMascara, string cConsistencia, string cObrigatorio) =>
             new DadosMetadados { cIdDocumento = 601, cNomeCampo = cNome, cMascara = cMascara, cConsistencia = cConsistencia, cObrigatorio = cObrigatorio, cTipo = "TEXTO", ceditavel = true };
@@ -32,7 +30,7 @@ namespace ixreNia.Tests
             Phone.Send("type 3 11222333000181");
             string cTela = Phone.Send("type 4 52998224725");
             Assert.Contains("\"11.222.333/0001-81\"", cTela);
-            Phone.Send("tap " + Numero(cTela, "button: Salvar"));
+            Phone.Send("tap " + Phone.Numero(cTela, "button: Salvar"));
             Phone.WaitFor("\"raiz\"");
             var cLinhas = SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(601, 0, 999);
             Assert.Equal("{\"NUMERO_NOTA\":\"000004711\",\"CNPJ_EMITENTE\":\"11222333000181\",\"CPF_RECEBEDOR\":\"52998224725\",\"OBSERVACAO\":\"\"}", Assert.Single(cLinhas).jsonColeta);
@@ -49,7 +47,7 @@ namespace ixreNia.Tests
             Phone.Show(() => new ContentPage { Content = new ColetaTransito(602, 62, "NOTA", null, SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(602, 1, 999), null, cDados, 0, 0, false, "transito") });
             string cTela = Phone.WaitFor("NUMERO_NOTA: 4712");
             Assert.Contains("NUMERO_NOTA: 4711", cTela);
-            cTela = Phone.Send("type " + Numero(cTela, "search:") + " 4712");
+            cTela = Phone.Send("type " + Phone.Numero(cTela, "search:") + " 4712");
             Assert.Contains("NUMERO_NOTA: 4712", cTela);
             Assert.DoesNotContain("4711", cTela);
         }

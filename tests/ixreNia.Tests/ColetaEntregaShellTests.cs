@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Threading.Tasks;
 using ixreNia.Droid;
 using Xunit;
@@ -9,7 +8,6 @@ namespace ixreNia.Tests
     [Collection(Sozinho.Nome)]
     public class ColetaEntregaShellTests
     {
-        static string Numero(string cTela, string cLinha) => cTela.Split('\n').First(l => l.EndsWith("] " + cLinha)).Split(']')[0].TrimStart('[');
 
         [Fact]
         public async Task TipoCompostoAbreEmTransitoComAsTresAbasEContagens()
@@ -25,12 +23,12 @@ namespace ixreNia.Tests
                 Assert.StartsWith("== ColetaEntregaShell \"Entrega/Coleta\"", cTela);
                 Assert.Contains("NUMERO_NOTA: 4712", cTela);
                 Assert.Contains("button: Realizadas\n    2\n    1\n    1\n", cTela);
-                cTela = Phone.Send("tap " + Numero(cTela, "button: Embarcados"));
+                cTela = Phone.Send("tap " + Phone.Numero(cTela, "button: Embarcados"));
                 Assert.Contains("button: [Embarcados]", cTela);
                 Assert.Contains("NUMERO_NOTA: 4711", cTela);
                 Assert.Contains("NUMERO_NOTA: 4713", cTela);
                 Assert.DoesNotContain("4799", cTela);
-                Phone.Send("tap " + Numero(cTela, "button: Realizadas"));
+                Phone.Send("tap " + Phone.Numero(cTela, "button: Realizadas"));
                 Assert.Contains("NUMERO_NOTA: 4799", Phone.WaitFor("[Realizadas]"));
             }
             finally

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using ixreNia.Droid;
 using Newtonsoft.Json.Linq;
@@ -14,7 +13,6 @@ namespace ixreNia.Tests
     [Collection(Sozinho.Nome)]
     public class ColetaEntregaTests
     {
-        static string N(string cTela, string cInicio) => Regex.Match(cTela, @"^\[(\d+)\] " + Regex.Escape(cInicio), RegexOptions.Multiline).Groups[1].Value;
 
         // An ITF picture of the code, as the scanner reads it.
         static string Codigo(string cCodigo)
@@ -68,16 +66,16 @@ namespace ixreNia.Tests
             try
             {
                 Phone.Send("camera " + Codigo("00000471111222333000181150320245299822472501"));
-                Phone.Send("tap " + N(cTela, "button: Incluir"));
+                Phone.Send("tap " + Phone.Numero(cTela, "button: Incluir"));
                 cTela = Phone.WaitFor("button: Salvar");
                 Assert.Contains("entry: \"000004711\"", cTela);
                 Assert.Contains("entry: \"11.222.333/0001-81\"", cTela);
                 Assert.Contains("entry: \"529.982.247-25\"", cTela);
-                Phone.Send("tap " + N(cTela, "button: Salvar"));
+                Phone.Send("tap " + Phone.Numero(cTela, "button: Salvar"));
                 cTela = Phone.WaitFor("button: Iniciar Viagem");
                 Assert.Contains("NUMERO NOTA: 000004711", cTela);
-                Phone.Send("tap " + N(cTela, "button: Incluir"));
-                Phone.Send("tap " + N(Phone.WaitFor("button: Salvar"), "button: Salvar"));
+                Phone.Send("tap " + Phone.Numero(cTela, "button: Incluir"));
+                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("button: Salvar"), "button: Salvar"));
                 Assert.Contains("ENTREGA/COLETA JÁ CADASTRADA", Phone.WaitFor("JÁ CADASTRADA"));
                 Assert.Single(SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 0, 999));
             }
@@ -93,18 +91,18 @@ namespace ixreNia.Tests
             string cTela = await Abre(0, "000004711");
             try
             {
-                Phone.Send("tap " + N(cTela, "tap: [ ] | NUMERO NOTA: 000004711"));
-                cTela = Phone.Send("tap " + N(cTela, "button: Alterar"));
+                Phone.Send("tap " + Phone.Numero(cTela, "tap: [ ] | NUMERO NOTA: 000004711"));
+                cTela = Phone.Send("tap " + Phone.Numero(cTela, "button: Alterar"));
                 Assert.Contains("Salvar as alterações nesta coleta?", cTela);
                 Phone.Send("type 6 B");
-                Phone.Send("tap " + N(cTela, "button: Sim"));
+                Phone.Send("tap " + Phone.Numero(cTela, "button: Sim"));
                 Assert.Contains("ALTERAÇÃO REALIZADA COM SUCESSO", Phone.WaitFor("OBSERVACAO: B"));
                 Assert.EndsWith("\"OBSERVACAO\":\"B\"}", SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 0, 999).Single().jsonColeta);
                 Phone.Send("answer FECHAR");
-                Phone.Send("tap " + N(Phone.Screen, "tap: [ ] | NUMERO NOTA: 000004711"));
-                Phone.Send("tap " + N(Phone.Screen, "button: Excluir"));
+                Phone.Send("tap " + Phone.Numero(Phone.Screen, "tap: [ ] | NUMERO NOTA: 000004711"));
+                Phone.Send("tap " + Phone.Numero(Phone.Screen, "button: Excluir"));
                 Phone.Send("answer FECHAR");
-                Phone.Send("tap " + N(Phone.WaitFor("Deseja excluir esta coleta?"), "button: Sim"));
+                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("Deseja excluir esta coleta?"), "button: Sim"));
                 Assert.Contains("EXCLUSÃO REALIZADA COM SUCESSO", Phone.WaitFor("EXCLUSÃO"));
                 Assert.Empty(SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 0, 999));
             }
@@ -120,11 +118,11 @@ namespace ixreNia.Tests
             string cTela = await Abre(0, "000004711", "000004712", "000005800");
             try
             {
-                cTela = Phone.Send("type " + N(cTela, "search:") + " 471");
+                cTela = Phone.Send("type " + Phone.Numero(cTela, "search:") + " 471");
                 Assert.DoesNotContain("5800", cTela);
-                cTela = Phone.Send("tap " + N(cTela, "button: Selecionar Todos"));
+                cTela = Phone.Send("tap " + Phone.Numero(cTela, "button: Selecionar Todos"));
                 Assert.Contains("button: Desmarcar Todos", cTela);
-                cTela = Phone.Send("type " + N(cTela, "search:") + " ");
+                cTela = Phone.Send("type " + Phone.Numero(cTela, "search:") + " ");
                 Assert.Contains("tap: [x] | NUMERO NOTA: 000004711", cTela);
                 Assert.Contains("tap: [x] | NUMERO NOTA: 000004712", cTela);
                 Assert.Contains("tap: [ ] | NUMERO NOTA: 000005800", cTela);
@@ -141,14 +139,14 @@ namespace ixreNia.Tests
             string cTela = await Abre(0, "000004711", "000004712");
             try
             {
-                Phone.Send("tap " + N(cTela, "button: Selecionar Todos"));
-                Phone.Send("tap " + N(Phone.Screen, "button: Iniciar Viagem"));
-                Phone.Send("tap " + N(Phone.WaitFor("Confirma o Início de Viagem"), "button: Não"));
+                Phone.Send("tap " + Phone.Numero(cTela, "button: Selecionar Todos"));
+                Phone.Send("tap " + Phone.Numero(Phone.Screen, "button: Iniciar Viagem"));
+                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("Confirma o Início de Viagem"), "button: Não"));
                 Assert.Contains("[Embarcados]", Phone.WaitFor("[Embarcados]"));
                 Assert.Equal(2, SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 0, 999).Count);
-                Phone.Send("tap " + N(Phone.Screen, "button: Selecionar Todos"));
-                Phone.Send("tap " + N(Phone.Screen, "button: Iniciar Viagem"));
-                Phone.Send("tap " + N(Phone.WaitFor("Confirma o Início de Viagem"), "button: Sim"));
+                Phone.Send("tap " + Phone.Numero(Phone.Screen, "button: Selecionar Todos"));
+                Phone.Send("tap " + Phone.Numero(Phone.Screen, "button: Iniciar Viagem"));
+                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("Confirma o Início de Viagem"), "button: Sim"));
                 Assert.Contains("button: Realizadas\n    0\n    2\n", Phone.WaitFor("[Em Trânsito]"));
                 Assert.Equal(2, SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 1, 999).Count);
                 var cFila = Registros();
@@ -167,7 +165,7 @@ namespace ixreNia.Tests
             string cTela = await Abre(1, "000004711", "000004712");
             try
             {
-                Phone.Send("tap " + N(Phone.WaitFor("NUMERO NOTA: 000004712"), "button: Cancelar a Entrega"));
+                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("NUMERO NOTA: 000004712"), "button: Cancelar a Entrega"));
                 Phone.Send("answer Sim");
                 Assert.Contains("button: Realizadas\n    2\n    0\n", Phone.WaitFor("[Embarcados]"));
                 Assert.Equal(2, SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 0, 999).Count);

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using ixreNia.Droid;
 using Newtonsoft.Json.Linq;
@@ -13,9 +12,8 @@ namespace ixreNia.Tests
     [Collection(Sozinho.Nome)]
     public class EntregaTests
     {
-        static string N(string cTela, string cInicio) => Regex.Match(cTela, @"^\[(\d+)\] " + Regex.Escape(cInicio), RegexOptions.Multiline).Groups[1].Value;
 
-        static void Toca(string cInicio, string cEspera = null) => Phone.Send("tap " + N(cEspera == null ? Phone.Screen : Phone.WaitFor(cEspera), cInicio));
+        static void Toca(string cInicio, string cEspera = null) => Phone.Send("tap " + Phone.Numero(cEspera == null ? Phone.Screen : Phone.WaitFor(cEspera), cInicio));
 
         // A phone registered with the key, with the invoices in transit to the same address, on the Em Trânsito tab.
         static async Task EmTransito(string cChave, params string[] cNotas)
@@ -72,8 +70,8 @@ namespace ixreNia.Tests
             try
             {
                 Toca("button: Alterar o Endereço");
-                Phone.Send("type " + N(Phone.WaitFor("== ConfirmaEndereco"), "entry: \"\"  (CEP)") + " 01310100");
-                Phone.Send("type " + N(Phone.WaitFor("Bela Vista"), "entry: \"\"") + " 100");
+                Phone.Send("type " + Phone.Numero(Phone.WaitFor("== ConfirmaEndereco"), "entry: \"\"  (CEP)") + " 01310100");
+                Phone.Send("type " + Phone.Numero(Phone.WaitFor("Bela Vista"), "entry: \"\"") + " 100");
                 Toca("button: Confirma");
                 Phone.WaitFor("Deseja abrir o Navegador");
                 Phone.Send("answer Não");
@@ -94,8 +92,8 @@ namespace ixreNia.Tests
             {
                 Toca("button: Alterar o Endereço");
                 string cTela = Phone.WaitFor("== SocilitaCEP");
-                Phone.Send("type " + N(cTela, "entry: \"\"  (CEP)") + " 01310100");
-                Phone.Send("type " + N(cTela, "entry: \"\"  (Número)") + " 200");
+                Phone.Send("type " + Phone.Numero(cTela, "entry: \"\"  (CEP)") + " 01310100");
+                Phone.Send("type " + Phone.Numero(cTela, "entry: \"\"  (Número)") + " 200");
                 Toca("button: Confirma");
                 Assert.Contains("-: CEP 01310-100 200-", Phone.WaitFor("-: CEP 01310-100 200-"));
                 Assert.Equal("CEP 01310-100, 200-", (string)Registro(Paramsettings.cPastaEnviarWork)["dadosintegracao"][0]["endereco"]);
@@ -121,8 +119,8 @@ namespace ixreNia.Tests
             void Finaliza()
             {
                 Phone.WaitFor("tool: <- (back arrow)", 40);
-                Phone.Send("type " + N(Phone.Screen, "entry: \"\"") + " Maria Souza");
-                Phone.Send("type " + N(Phone.Screen, "entry: \"\"") + " 123456789");
+                Phone.Send("type " + Phone.Numero(Phone.Screen, "entry: \"\"") + " Maria Souza");
+                Phone.Send("type " + Phone.Numero(Phone.Screen, "entry: \"\"") + " 123456789");
                 Toca("button: FINALIZAR");
             }
             try

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Android.App;
 using Android.Content;
@@ -118,6 +119,10 @@ namespace ixreNia.Tests
             ConsoleScreen.Send(command);
             return Printed.Substring(mark);
         }
+
+        /// <summary>The number of the element whose line on the screen starts with the text.</summary>
+        public static string Numero(string tela, string inicio) =>
+            Regex.Match(tela, @"^\[(\d+)\] " + Regex.Escape(inicio), RegexOptions.Multiline).Groups[1].Value;
 
         /// <summary>Waits (10 s at most) until the screen shows the text; returns the screen.</summary>
         public static string WaitFor(string text, int seconds = 10)
