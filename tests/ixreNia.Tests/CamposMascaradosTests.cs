@@ -8,7 +8,6 @@ namespace ixreNia.Tests
     [Collection(Sozinho.Nome)]
     public class CamposMascaradosTests
     {
-
         static DadosMetadados Campo(string cNome, string cMascara, string cConsistencia, string cObrigatorio) =>
             new DadosMetadados { cIdDocumento = 601, cNomeCampo = cNome, cMascara = cMascara, cConsistencia = cConsistencia, cObrigatorio = cObrigatorio, cTipo = "TEXTO", ceditavel = true };
 

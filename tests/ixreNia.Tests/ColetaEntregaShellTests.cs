@@ -8,7 +8,6 @@ namespace ixreNia.Tests
     [Collection(Sozinho.Nome)]
     public class ColetaEntregaShellTests
     {
-
         [Fact]
         public async Task TipoCompostoAbreEmTransitoComAsTresAbasEContagens()
         {

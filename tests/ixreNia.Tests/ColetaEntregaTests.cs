@@ -13,7 +13,6 @@ namespace ixreNia.Tests
     [Collection(Sozinho.Nome)]
     public class ColetaEntregaTests
     {
-
         // An ITF picture of the code, as the scanner reads it.
         static string Codigo(string cCodigo)
         {

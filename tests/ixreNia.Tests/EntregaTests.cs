@@ -12,7 +12,6 @@ namespace ixreNia.Tests
     [Collection(Sozinho.Nome)]
     public class EntregaTests
     {
-
         static void Toca(string cInicio, string cEspera = null) => Phone.Send("tap " + Phone.Numero(cEspera == null ? Phone.Screen : Phone.WaitFor(cEspera), cInicio));
 
         // A phone registered with the key, with the invoices in transit to the same address, on the Em Trânsito tab.
