@@ -16,5 +16,5 @@ until grep -qs '^proxy ' "$art"/run/server.log; do
     sleep 0.2
 done
 read -r _ proxy _ s3 _ < "$art"/run/server.log
-HOME=$phone HTTP_PROXY=$proxy HTTPS_PROXY=$proxy NO_PROXY=127.0.0.1,localhost AWS_ENDPOINT_URL_S3=$s3 \
+HOME=$phone HTTP_PROXY=$proxy HTTPS_PROXY=$proxy NO_PROXY=127.0.0.1,localhost AWS_ENDPOINT_URL_S3=$s3 PHONE_GEOCODER=$proxy/geocoder \
     dotnet "$art"/bin/ixreNia.Example/debug/ixreNia.Example.dll

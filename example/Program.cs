@@ -16,6 +16,8 @@ namespace ixreNia.Example
         {
             // Paramsettings resolves MyDocuments once, and only to an existing $HOME/Documents.
             Directory.CreateDirectory(Path.Combine(System.Environment.GetEnvironmentVariable("HOME") ?? ".", "Documents"));
+            // The phone reaches the run's servers over its network link, which PHONE_NETWORK cuts.
+            Android.Net.NetworkLink.Start();
             // Android loads the app's assemblies at start; Forms then finds their [assembly: Dependency] and renderers.
             foreach (var dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
             {

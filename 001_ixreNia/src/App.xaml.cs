@@ -25,6 +25,8 @@ namespace ixreNia
         /// </summary>
         protected override async void OnStart()
         {
+            ClasseAssessoria.possuiInternet = ClasseAssessoria.VerificaInternet(1) > 0;
+
             #region chaves
             ChavesSeguranca.Chchave = await ChavesSeguranca.getchave().ConfigureAwait(true);
             ChavesSeguranca.Chnrocelular = await ChavesSeguranca.getnrocelular().ConfigureAwait(true);

@@ -338,6 +338,9 @@ namespace ixreNia
             // from cdadoscoleta.
             cdadoscoleta = SqlLiteDadosColeta.GetDadosDocumentoSelecionado(cdocumentoAtivo);
 
+            // Reset before the tabs below are rebuilt, since DadosColetaViewModel reads it.
+            teladeentrega = false; //utilizado para pular a etapa da tela de documentos
+
             // cretornov now holds the in-transit count (status 1). When nothing is in transit the
             // page opens on the first tab; otherwise it opens on "Em Trânsito".
             if (cretornov.Trim() == "0")
@@ -373,7 +376,6 @@ namespace ixreNia
 
             // Re-enables the content that OnDisappearing disabled.
             Content.IsEnabled = true; // habilita a tela
-            teladeentrega = false; //utilizado para pular a etapa da tela de documentos
             ColetaEntrega.ctapped = false;
 
             //Apaga a pilha de navegação para evitar alguns códigos bugados

@@ -808,24 +808,22 @@ namespace ixreNia
                     break;
 
                 case "AlterarRegistro":
-                    // The success alert and the pop run even when Consistencia fails and nothing
-                    // is saved.
                     if (Consistencia(0))
                     {
                         ListacRetorno = cListaC;
                         SqlLiteDadosColetaEntrega.AlterarRegistroColeta(JsonApoio.ConvertListtoJsonDadosMetadados(ListacRetorno, maskededit), cdadosexistentes[cdadosexistentes.Count - 1]);
-                    }
 
-                    UserDialogs.Instance.Alert("ALTERAÇÃO REALIZADA COM SUCESSO", "AVISO", "FECHAR");
-                    if (Xamarin.Essentials.MainThread.IsMainThread)
-                    {
-                        await Application.Current.MainPage.Navigation.PopAsync(false).ConfigureAwait(true);
-                    }
-                    else
-                    {
+                        UserDialogs.Instance.Alert("ALTERAÇÃO REALIZADA COM SUCESSO", "AVISO", "FECHAR");
+                        if (Xamarin.Essentials.MainThread.IsMainThread)
+                        {
+                            await Application.Current.MainPage.Navigation.PopAsync(false).ConfigureAwait(true);
+                        }
+                        else
+                        {
 
-                        Device.BeginInvokeOnMainThread(async () =>
-                        await Application.Current.MainPage.Navigation.PopAsync(false).ConfigureAwait(true));
+                            Device.BeginInvokeOnMainThread(async () =>
+                            await Application.Current.MainPage.Navigation.PopAsync(false).ConfigureAwait(true));
+                        }
                     }
                     break;
 

@@ -7,7 +7,7 @@ using Xamarin.Forms.Xaml;
 namespace ixreNia
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [Xamarin.Forms.Internals.Preserve(AllMembers = true)]
+    [Preserve(AllMembers = true)]
     public partial class VisualizarImagem2 : ContentPage
     {
         /// <summary>

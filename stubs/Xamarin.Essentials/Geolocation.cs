@@ -1,8 +1,11 @@
-// Stand-in for Xamarin.Essentials' Geolocation, Geocoding and Map: the phone's GPS (PHONE_GPS, PHONE_GPS_ENABLED); no geocoder, no map app.
+// Stand-in for Xamarin.Essentials' Geolocation, Geocoding and Map: the phone's GPS (PHONE_GPS, PHONE_GPS_ENABLED), its geocoder (the
+// service at PHONE_GEOCODER), no map app.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -58,8 +61,18 @@ namespace Xamarin.Essentials
 
     public static class Geocoding
     {
-        /// <summary>This phone has no geocoder: no address resolves to a location.</summary>
-        public static Task<IEnumerable<Location>> GetLocationsAsync(string address) => Task.FromResult(Enumerable.Empty<Location>());
+        /// <summary>Asks the geocoding service (PHONE_GEOCODER; none set, no geocoder) for the address's locations; none when it can't resolve it.</summary>
+        public static async Task<IEnumerable<Location>> GetLocationsAsync(string address)
+        {
+            string servico = Environment.GetEnvironmentVariable("PHONE_GEOCODER");
+            if (string.IsNullOrEmpty(servico))
+            {
+                return Enumerable.Empty<Location>();
+            }
+            using var cliente = new HttpClient();
+            using var resposta = JsonDocument.Parse(await cliente.GetStringAsync(servico + "?address=" + Uri.EscapeDataString(address)));
+            return resposta.RootElement.EnumerateArray().Select(l => new Location(l.GetProperty("latitude").GetDouble(), l.GetProperty("longitude").GetDouble())).ToList();
+        }
     }
 
     public enum NavigationMode

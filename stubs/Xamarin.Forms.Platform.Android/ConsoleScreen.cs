@@ -633,6 +633,7 @@ namespace Xamarin.Forms.Platform.Android
                     break;
                 case "network":
                     Setting("PHONE_NETWORK", rest);
+                    global::Android.Net.NetworkLink.Update();
                     global::Android.App.Application.Context.SendBroadcast(new Intent("android.net.conn.CONNECTIVITY_CHANGE"));
                     break;
                 case "work":

@@ -103,6 +103,13 @@ namespace ixreNia.Server
                 await Responde(c, endereco?.DeepClone() ?? JsonNode.Parse("{\"Resultado\":[{\"Return\":false,\"Msg\":\"Informacao Indisponivel\",\"Stat\":\"000\",\"httpstatus\":\"404\"}]}"));
             });
             app.MapPost("/public/canhoto", LeCanhoto).RequireHost(Ocr);
+            // The phone's geocoding service (PHONE_GEOCODER): the coordinates of the CEP at the end of the address; none when unknown.
+            app.MapGet("/geocoder", async c =>
+            {
+                string endereco = c.Request.Query["address"].ToString();
+                var local = data["geocoder"][Digitos(endereco.Substring(endereco.LastIndexOf('-') + 1))];
+                await Responde(c, local == null ? new JsonArray() : new JsonArray(local.DeepClone()));
+            });
         }
 
         #region API

@@ -93,6 +93,13 @@ namespace ixreNia.Tests
                 Phone.Send("tap " + Phone.Numero(cTela, "tap: [ ] | NUMERO NOTA: 000004711"));
                 cTela = Phone.Send("tap " + Phone.Numero(cTela, "button: Alterar"));
                 Assert.Contains("Salvar as alterações nesta coleta?", cTela);
+                Phone.Send("type 5 12345678900");
+                string cRecusa = Phone.Send("tap " + Phone.Numero(cTela, "button: Sim"));
+                Assert.Contains("INFORMAÇÃO INVÁLIDA", cRecusa);
+                Assert.DoesNotContain("ALTERAÇÃO REALIZADA", cRecusa);
+                Phone.Send("answer FECHAR");
+                Assert.StartsWith("== MetadadosDocumentos", Phone.Screen);
+                Phone.Send("type 5 52998224725");
                 Phone.Send("type 6 B");
                 Phone.Send("tap " + Phone.Numero(cTela, "button: Sim"));
                 Assert.Contains("ALTERAÇÃO REALIZADA COM SUCESSO", Phone.WaitFor("OBSERVACAO: B"));

@@ -12,10 +12,10 @@ namespace ixreNia.Tests
     [Collection(Sozinho.Nome)]
     public class EntregaTests
     {
-        static void Toca(string cInicio, string cEspera = null) => Phone.Send("tap " + Phone.Numero(cEspera == null ? Phone.Screen : Phone.WaitFor(cEspera), cInicio));
+        internal static void Toca(string cInicio, string cEspera = null) => Phone.Send("tap " + Phone.Numero(cEspera == null ? Phone.Screen : Phone.WaitFor(cEspera), cInicio));
 
-        // A phone registered with the key, with the invoices in transit to the same address, on the Em Trânsito tab.
-        static async Task EmTransito(string cChave, params string[] cNotas)
+        // A phone registered with the key, with the invoices (their fields as the document type has them) in transit to the same address, started with or without network, on the Em Trânsito tab.
+        internal static async Task EmTransito(string cChave, bool cRede, params string[] cNotas)
         {
             Assert.True(Ambiente.CriaBancoePastas());
             await ChavesSeguranca.chave(cChave);
@@ -26,7 +26,8 @@ namespace ixreNia.Tests
             SqlLiteDadosOcorrencia.LimpaDadosOcorrencia("101");
             GetDados.InsertOcorrencias(await GetDados.GetOcorrencias("1001", "101"));
             foreach (string cNota in cNotas)
-                SqlLiteDadosColetaEntrega.InserirDadosColeta("{\"NUMERO_NOTA\":\"" + cNota + "\"}", 101, 11, 1, "CEP 01310-100 100-");
+                SqlLiteDadosColetaEntrega.InserirDadosColeta("{\"NUMERO NOTA\":\"" + cNota + "\",\"CNPJ EMITENTE\":\"11222333000181\",\"DATA EMISSAO\":\"15032024\",\"CPF RECEBEDOR\":\"\",\"OBSERVACAO\":\"\"}", 101, 11, 1, "CEP 01310-100 100-");
+            Phone.Send(cRede ? "network on" : "network off");
             Phone.Launch(typeof(MainActivity));
             Phone.WaitFor("► ENTREGA NOTA FISCAL");
             Phone.Send("pick 3 0");
@@ -49,14 +50,14 @@ namespace ixreNia.Tests
             return cFoto;
         }
 
-        static JObject Registro(string cPasta) => JObject.Parse(File.ReadAllText(Directory.GetFiles(cPasta, "*.json").Single()));
+        internal static JObject Registro(string cPasta) => JObject.Parse(File.ReadAllText(Directory.GetFiles(cPasta, "*.json").Single()));
 
-        static void Limpa()
+        internal static void Limpa()
         {
             foreach (string cPasta in new[] { Paramsettings.cPastaEnviar, Paramsettings.cPastaEnviarWork, Paramsettings.cPastaErroOCR })
                 foreach (string cArquivo in Directory.GetFiles(cPasta))
                     File.Delete(cArquivo);
-            ClasseAssessoria.possuiInternet = false;
+            Phone.Send("network on");
             Phone.Send("camera");
             ChavesSeguranca.removeTodasChaves();
         }
@@ -64,8 +65,7 @@ namespace ixreNia.Tests
         [Fact]
         public async Task CepConhecidoPreencheOEnderecoEConfirmaEnfileiraEOfereceOMapa()
         {
-            await EmTransito("TESTE1", "4711");
-            ClasseAssessoria.possuiInternet = true; // as the worker's last run left it
+            await EmTransito("TESTE1", true, "4711");
             try
             {
                 Toca("button: Alterar o Endereço");
@@ -73,7 +73,8 @@ namespace ixreNia.Tests
                 Phone.Send("type " + Phone.Numero(Phone.WaitFor("Bela Vista"), "entry: \"\"") + " 100");
                 Toca("button: Confirma");
                 Phone.WaitFor("Deseja abrir o Navegador");
-                Phone.Send("answer Não");
+                Phone.Send("answer Sim");
+                Assert.Contains("(the phone opens the map at -23.5631,-46.6544 (Driving))", Phone.WaitFor("opens the map"));
                 Assert.Equal("AVENIDA PAULISTA DE 612 A 1510 - LADO PAR, 100-BELA VISTA-SAO PAULO-SP- CEP 01310100", (string)Registro(Paramsettings.cPastaEnviarWork)["dadosintegracao"][0]["endereco"]);
                 Assert.Equal("AVENIDA PAULISTA DE 612 A 1510 - LADO PAR 100-BELA VISTA-SAO PAULO-SP- CEP 01310100", SqlLiteDadosColetaEntrega.GetEnderecoemTransito(101));
             }
@@ -84,9 +85,31 @@ namespace ixreNia.Tests
         }
 
         [Fact]
+        public async Task CepDesconhecidoSeDigitaAMaoEONavegadorNaoAcha()
+        {
+            await EmTransito("TESTE1", true, "4711");
+            try
+            {
+                Toca("button: Alterar o Endereço");
+                Phone.Send("type " + Phone.Numero(Phone.WaitFor("== ConfirmaEndereco"), "entry: \"\"  (CEP)") + " 99999999");
+                Phone.WaitFor("CEP não disponível em nosso Sistema");
+                foreach (string cPasso in new[] { "answer Digitar manualmente o Endereço", "type 3 Rua Nova", "type 5 10", "type 7 Centro", "type 8 Campinas", "pick 9 0" })
+                    Phone.Send(cPasso);
+                Toca("button: Confirma");
+                Phone.WaitFor("Deseja abrir o Navegador");
+                Assert.DoesNotContain("opens the map", Phone.Send("answer Sim") + Phone.Send("wait 2"));
+                Assert.Equal("RUA NOVA 10-CENTRO-CAMPINAS-SP- CEP 99999999", SqlLiteDadosColetaEntrega.GetEnderecoemTransito(101));
+            }
+            finally
+            {
+                Limpa();
+            }
+        }
+
+        [Fact]
         public async Task SemInternetOEnderecoVemDoCepDigitado()
         {
-            await EmTransito("TESTE1", "4711");
+            await EmTransito("TESTE1", false, "4711");
             try
             {
                 Toca("button: Alterar o Endereço");
@@ -107,8 +130,7 @@ namespace ixreNia.Tests
         [Fact]
         public async Task FinalizarComCanhotoValidadoVaiARealizadasESegundoErroFicaPendenteDeOCR()
         {
-            await EmTransito("UM76KB", "4711", "4712");
-            ClasseAssessoria.possuiInternet = true;
+            await EmTransito("UM76KB", true, "4711", "4712");
             void Fotografa(string cNota)
             {
                 Phone.Send("camera " + Canhoto(cNota));
@@ -126,7 +148,7 @@ namespace ixreNia.Tests
             {
                 Toca("button: Finalizar a Entrega");
                 Toca("button: Entrega/Coleta SEM Ocorrência", "== RegistroEntrega");
-                Toca("tap: [ ] | NUMERO_NOTA: 4711", "button: Confirma");
+                Toca("tap: [ ] | NUMERO NOTA: 4711", "button: Confirma");
                 Toca("button: Confirma");
                 Fotografa("4711");
                 Phone.WaitFor("DOCUMENTO VALIDADO", 40);
@@ -136,9 +158,12 @@ namespace ixreNia.Tests
                 Assert.Equal("APROVADO OCR", (string)cValidado["statusImagem"]);
                 Assert.Equal("4711", (string)cValidado["dadosindexacao"].Single()["numero_nota"]);
                 Assert.EndsWith("cnt.webp", (string)cValidado["imagens"].Single());
+                Toca("tool: <- (back arrow)");
+                Assert.Contains("ENDEREÇO DE ENTREGA", Phone.WaitFor("[Em Trânsito]"));
 
-                Toca("button: Entrega/Coleta SEM Ocorrência");
-                Toca("button: Confirma", "NUMERO_NOTA: 4712");
+                Toca("button: Finalizar a Entrega");
+                Toca("button: Entrega/Coleta SEM Ocorrência", "== RegistroEntrega");
+                Toca("button: Confirma", "NUMERO NOTA: 4712");
                 Fotografa("999888");
                 Phone.WaitFor("TENTAR NOVAMENTE (2 DE 2)", 40);
                 Phone.Send("answer TENTAR NOVAMENTE (2 DE 2)");
@@ -146,8 +171,8 @@ namespace ixreNia.Tests
                 Finaliza();
                 Phone.WaitFor("[Embarcados]");
                 Assert.Equal("PENDENTE", (string)Registro(Paramsettings.cPastaErroOCR)["statusImagem"]);
-                Assert.Equal("{\"NUMERO_NOTA\":\"4711\"}", SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 3).Single().jsonColeta);
-                Assert.Equal("{\"NUMERO_NOTA\":\"4712\"}", SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 7).Single().jsonColeta);
+                Assert.StartsWith("{\"NUMERO NOTA\":\"4711\",", SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 3).Single().jsonColeta);
+                Assert.StartsWith("{\"NUMERO NOTA\":\"4712\",", SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 7).Single().jsonColeta);
             }
             finally
             {

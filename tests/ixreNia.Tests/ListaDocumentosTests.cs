@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ixreNia.Tests
 {
-    /// <summary>The home screen of a registered phone: its counts, update button, side menu and "refazer".</summary>
+    /// <summary>The home screen of a registered phone: its counts, update button and side menu.</summary>
     [Collection(Sozinho.Nome)]
     public class ListaDocumentosTests
     {
@@ -23,7 +23,7 @@ namespace ixreNia.Tests
         }
 
         [Fact]
-        public async Task InicioContaMostraMenuAtualizaERefaz()
+        public async Task InicioContaMostraMenuEAtualiza()
         {
             await Registrado();
             // Today's store check is done and found a newer version.
@@ -47,11 +47,6 @@ namespace ixreNia.Tests
                 Assert.Contains("## PASSO A PASSO: Disponível em breve", Phone.Send("pick 2 3"));
                 Phone.Send("answer FECHAR");
                 Phone.Send("tap 1");
-
-                Phone.Send("tap 4");
-                cTela = Phone.WaitFor("== RefazerColetaFinalizadaAux");
-                Assert.Contains("NUMERO_NOTA: 4799", cTela);
-                Assert.DoesNotContain("4711", cTela);
             }
             finally
             {

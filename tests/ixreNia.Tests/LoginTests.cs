@@ -37,10 +37,17 @@ namespace ixreNia.Tests
         }
 
         [Fact]
-        public async Task CampoVazioOuChaveRecusadaNaoGuardaNada()
+        public async Task CampoVazioChaveRecusadaOuSemRedeNaoGuardaNada()
         {
             Preenche("");
             Assert.Contains("Chave de Acesso Inválida", Phone.Send("tap 6"));
+            Phone.Send("type 1 teste1");
+            Phone.Send("network off");
+            Phone.Send("tap 6");
+            Assert.Contains("NÃO FOI POSSÍVEL CONECTAR AO SERVIDOR", Phone.WaitFor("NÃO FOI POSSÍVEL CONECTAR"));
+            Phone.Send("network on");
+            Assert.Null(await SecureStorage.GetAsync("chave"));
+            Phone.Send("answer FECHAR");
             Phone.Send("type 1 errada");
             Phone.Send("tap 6");
             Assert.Contains("Chave de acesso inválida", Phone.WaitFor("Chave de acesso inválida"));

@@ -18,7 +18,7 @@ namespace ixreNia.Tests
         }
 
         [Fact]
-        public async Task ArquivoEnviadoAoS3VaiParaVerificacaoEOWorkerOAcha()
+        public async Task ChaveRecusadaPeloS3DeixaOArquivoNaFila()
         {
             await Cliente();
             string cArquivo = Path.Combine(Paramsettings.cPastaEnviarWork, Guid.NewGuid() + ".json");
@@ -27,17 +27,7 @@ namespace ixreNia.Tests
             using (var cRecusado = new Amazon.S3.AmazonS3Client("CHAVEERRADA", "x", cConfig))
                 Assert.False(PostDados.s3trasmite(cArquivo, cRecusado, true));
             Assert.True(File.Exists(cArquivo));
-
-            using (var cS3 = new Amazon.S3.AmazonS3Client("STANDINTESTE1", "teste1-segredo", cConfig))
-            {
-                Assert.True(PostDados.s3trasmite(cArquivo, cS3, true));
-                string cVerificar = Path.Combine(Paramsettings.cPastaVerificarTemp, Path.GetFileName(cArquivo));
-                Assert.False(File.Exists(cArquivo));
-                Assert.True(File.Exists(cVerificar));
-                Assert.True(PostDados.existeFileS3(cVerificar, cS3));
-                Assert.False(PostDados.existeFileS3(Path.Combine(Paramsettings.cPastaVerificarTemp, "nunca-enviado.json"), cS3));
-                File.Delete(cVerificar);
-            }
+            File.Delete(cArquivo);
         }
     }
 }

@@ -19,12 +19,14 @@ namespace ixreNia.Tests
             Home = Path.Combine(Path.GetTempPath(), "ixreNia-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(Home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", Home);
-            // The server stand-in, on free ports: the app's fixed addresses reach it through the proxy, S3 through its endpoint.
+            // The server stand-in, on free ports: the app's fixed addresses reach it through the proxy, S3 through its endpoint, over the phone's network link.
             Server = ixreNia.Server.StandInServer.Start(storage: Home + "-s3");
             Environment.SetEnvironmentVariable("HTTP_PROXY", Server.ProxyUrl);
             Environment.SetEnvironmentVariable("HTTPS_PROXY", Server.ProxyUrl);
             Environment.SetEnvironmentVariable("NO_PROXY", "127.0.0.1,localhost");
             Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", Server.S3Url);
+            Environment.SetEnvironmentVariable("PHONE_GEOCODER", Server.ProxyUrl + "/geocoder");
+            Android.Net.NetworkLink.Start();
         }
     }
 
