@@ -74,6 +74,13 @@ namespace ixreNia.Tests
                 Assert.Contains("image: " + cFoto, Phone.Screen);
                 // Its way out is the navigation bar's back arrow; the hardware key is swallowed.
                 Assert.Contains("== PendenciaAquivosNaoTransmitidos", Phone.Send("tap 2"));
+                Phone.Send("network off");
+                Phone.Send("tap 7");
+                Assert.Contains("INTERNET INDISPONÍVEL: NÃO FOI POSSÍVEL REALIZAR A TRANSMISSÃO!", Phone.WaitFor("INTERNET INDISPONÍVEL"));
+                Assert.True(File.Exists(cFoto));
+                Assert.False(File.Exists(Path.Combine(cS3, Path.GetFileName(cFoto))));
+                Phone.Send("answer FECHAR");
+                Phone.Send("network on");
                 Phone.Send("tap 7");
                 Assert.Contains("[2] button: NÃO EXISTEM PENDÊNCIAS DE ENVIO DE ARQUIVOS", Phone.WaitFor("ENVIO FINALIZADO"));
                 Assert.True(File.Exists(Path.Combine(cS3, Path.GetFileName(cFoto))));
@@ -81,6 +88,7 @@ namespace ixreNia.Tests
             }
             finally
             {
+                Phone.Send("network on");
                 Limpa();
             }
         }

@@ -73,7 +73,9 @@ namespace Android.Net
                     listener = new TcpListener(IPAddress.Loopback, Port);
                     listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                     listener.Start();
-                    _ = Accept(listener);
+                    // On the thread pool: whichever thread turns the network on, the relay never waits for it.
+                    var from = listener;
+                    _ = Task.Run(() => Accept(from));
                 }
             }
 
