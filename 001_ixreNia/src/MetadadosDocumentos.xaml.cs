@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using FFImageLoading.Forms;
@@ -1165,14 +1166,13 @@ namespace ixreNia
                     if (ccpostagem == "{")
                     {
                         // Field names are lower-cased and spaces become '_', so they are used as
-                        // JSON keys. Each Value is read with ToString(), so it must not be null at
-                        // this point; Consistencia passing is what makes that hold for required
-                        // fields.
-                        ccpostagem += "\"" + cListaC[i].cNomeCampo.ToString().ToLower().Replace(" ","_") + "\":\"" + this.maskededit[i].Value.ToString() + "\"";
+                        // JSON keys. An empty field, or a list field (it has no editor), is sent
+                        // as an empty value.
+                        ccpostagem += "\"" + cListaC[i].cNomeCampo.ToString().ToLower().Replace(" ","_") + "\":\"" + Convert.ToString(this.maskededit[i]?.Value) + "\"";
                     }
                     else
                     {
-                        ccpostagem += ",\"" + cListaC[i].cNomeCampo.ToString().ToLower().Replace(" ", "_") + "\":\"" + this.maskededit[i].Value.ToString() + "\"";
+                        ccpostagem += ",\"" + cListaC[i].cNomeCampo.ToString().ToLower().Replace(" ", "_") + "\":\"" + Convert.ToString(this.maskededit[i]?.Value) + "\"";
                     }
                 }
                 // The closing brace is added after minusculajson runs, so that call sees the
@@ -1413,7 +1413,7 @@ namespace ixreNia
             {
                 for (int i = 0; i < cContadorcListaC; i++)
                 {
-                    if (cListaC[i].cvalorpadrao != null && cListaC[i].cvalorpadrao.Length > 0)
+                    if (cListaC[i].cvalorpadrao != null && cListaC[i].cvalorpadrao.Length > 0 && cListaC[i].cTipo.ToUpper(System.Globalization.CultureInfo.CurrentCulture) != "LISTA")
                     {
                         maskededit[i].Value = ClasseAssessoria.RemoverAcentos(cListaC[i].cvalorpadrao.Trim());
                     }
@@ -1453,9 +1453,11 @@ namespace ixreNia
                                     // Each ';'-separated entry of cQuebraCode is "start:length"
                                     // and fills the field at the same index. For example "1:4;5:3"
                                     // fills field 0 with characters 1 to 4 of the code and field 1
-                                    // with characters 5 to 7. Any parse or range failure drops
-                                    // into the catch, which blanks those same fields.
-                                    maskededit[i].Value = ClasseAssessoria.Mid(cQrCode, Convert.ToInt32(array2[0], System.Globalization.CultureInfo.CurrentCulture), Convert.ToInt32(array2[1], System.Globalization.CultureInfo.CurrentCulture));
+                                    // with characters 5 to 7. A list field, which has no
+                                    // editor, is skipped. Any parse or range failure drops into
+                                    // the catch, which blanks the fields there are.
+                                    if (maskededit[i] != null)
+                                        maskededit[i].Value = ClasseAssessoria.Mid(cQrCode, Convert.ToInt32(array2[0], System.Globalization.CultureInfo.CurrentCulture), Convert.ToInt32(array2[1], System.Globalization.CultureInfo.CurrentCulture));
                                 }
                             }
                             else
@@ -1477,12 +1479,13 @@ namespace ixreNia
                             {
                                 string[] array = cQuebraCode.Split(';');
 
-                                for (int i = 0; i < array.Length; i++)
+                                for (int i = 0; i < array.Length && i < cContadorcListaC; i++)
                                 {
-                                    maskededit[i].Value = "";
+                                    if (maskededit[i] != null)
+                                        maskededit[i].Value = "";
                                 }
                             }
-                            else
+                            else if (maskededit[0] != null)
                             {
                                 maskededit[0].Value = "";
                             }
@@ -1514,11 +1517,12 @@ namespace ixreNia
 
 
             // Default values are reapplied after every scan, whether it succeeded or not. They
-            // overwrite any slice written into a field that has a default.
+            // overwrite any slice written into a text field that has a default.
             for (int i = 0; i < cContadorcListaC; i++)
             {
                 if (ListacRetorno[i].cvalorpadrao != null &&
-                    ListacRetorno[i].cvalorpadrao.Length > 0)
+                    ListacRetorno[i].cvalorpadrao.Length > 0 &&
+                    ListacRetorno[i].cTipo.ToUpper(System.Globalization.CultureInfo.CurrentCulture) != "LISTA")
                 {
                     maskededit[i].Value = ClasseAssessoria.RemoverAcentos(ListacRetorno[i].cvalorpadrao.Trim());
                 }
@@ -1530,8 +1534,13 @@ namespace ixreNia
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            // Handlers are detached whenever the page disappears, including when it is covered by
-            // the camera or scanner page. They are added again when those pages are opened next.
+            // Handlers are detached only when the page leaves navigation. While the camera or
+            // scanner page covers it, their results still come here.
+            if (Application.Current.MainPage.Navigation.NavigationStack.Contains(this))
+            {
+                return;
+            }
+
             if (modalPageCamera2Horizontal != null)
             {
                 modalPageCamera2Horizontal.cImagemCapturada -= Camera2Retorno;

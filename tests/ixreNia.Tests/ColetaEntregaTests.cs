@@ -183,5 +183,60 @@ namespace ixreNia.Tests
                 Limpa();
             }
         }
+
+        [Fact]
+        public async Task LerCodigoNaTelaDaColetaTrocaOsCampos()
+        {
+            string cTela = await Abre(0);
+            try
+            {
+                Phone.Send("camera " + Codigo("00000471111222333000181150320245299822472501"));
+                Phone.Send("tap " + Phone.Numero(cTela, "button: Incluir"));
+                cTela = Phone.WaitFor("button: Salvar");
+                Phone.Send("camera " + Codigo("00000471211222333000181150320245299822472501"));
+                Phone.Send("tap " + Phone.Numero(cTela, "button:  Ler Código de Barras"));
+                Phone.WaitFor("== Barcode");
+                Assert.Contains("entry: \"000004712\"", Phone.WaitFor("entry: \"000004712\""));
+            }
+            finally
+            {
+                Limpa();
+            }
+        }
+
+        [Fact]
+        public async Task CampoDeListaNaoImpedeALeituraNemOEnvio()
+        {
+            await Abre(0, "000004711");
+            // The server's fields and a list field with a default, which the code's last slice names.
+            var cCampos = SqlLiteDadosMetadados.GetDadosMetadados(101);
+            cCampos.Add(new DadosMetadados { cIdDocumento = 101, cNomeCampo = "TIPO", cTipo = "LISTA", cObrigatorio = "false", cConsistencia = "", cMascara = "", ccombo = "A|B", cvalorpadrao = "A" });
+            var cDados = SqlLiteDadosColeta.GetDadosDocumentos();
+            cDados[0].quebracode += ";0:1";
+            string cColeta = SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 0, 999).Single().jsonColeta;
+            var cExistentes = JsonApoio.convertJsontoList(cColeta);
+            try
+            {
+                Phone.Run(() => Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new MetadadosDocumentos(101, 11, "► ENTREGA NOTA FISCAL", cCampos, cDados, 0, 0, false, true, "coletar", new List<string>(), 1), false));
+                Phone.Send("camera " + Codigo("00000471311222333000181150320245299822472501"));
+                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("button:  Ler Código de Barras"), "button:  Ler Código de Barras"));
+                Phone.WaitFor("== Barcode");
+                Assert.Contains("entry: \"11.222.333/0001-81\"", Phone.WaitFor("entry: \"000004713\""));
+                Phone.Send("tap " + Phone.Numero(Phone.Screen, "tool: <-"));
+                // Starting the trip of the stored pickup sends it with the list field empty.
+                Phone.Run(() => Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new MetadadosDocumentos(101, 11, "► ENTREGA NOTA FISCAL", cCampos, cDados, 0, 0, false, false, "transito", cExistentes, 0), false));
+                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("Confirma o Início da Viagem?"), "button: Sim"));
+                var cRelogio = System.Diagnostics.Stopwatch.StartNew();
+                while (!Registros().Contains("88 - EM TRANSITO") && cRelogio.Elapsed.TotalSeconds < 10)
+                    System.Threading.Thread.Sleep(100);
+                var cIndexacao = Registros()["88 - EM TRANSITO"].Single()["dadosindexacao"][0];
+                Assert.Equal("000004711", (string)cIndexacao["numero_nota"]);
+                Assert.Equal("", (string)cIndexacao["tipo"]);
+            }
+            finally
+            {
+                Limpa();
+            }
+        }
     }
 }
