@@ -166,11 +166,18 @@ namespace ixreNia
                                     else
                                         Device.BeginInvokeOnMainThread(async () => await Application.Current.MainPage.Navigation.PushAsync(new ixreNia.ColetaEntregaShell(cDocumentoAtivo, cIdPasta, item, cRetornoDoc, 0, 0, cSuporte), true).ConfigureAwait(false));
                                 }
+                                else
+                                {
+                                    // No page opens for this type, so the list takes taps again.
+                                    ctapped = false;
+                                    lsDoc.IsEnabled = true;
+                                }
                             }
                             catch
                             {
                                 // Only this failure path re-enables the list and asks the user to
-                                // select again. ctapped is not reset here.
+                                // select again.
+                                ctapped = false;
                                 lsDoc.IsEnabled = true;
                                 await UserDialogs.Instance.AlertAsync("FAVOR SELECIONAR NOVAMENTE", "AVISO", "FECHAR");
                             }
@@ -178,8 +185,8 @@ namespace ixreNia
                     }
                     else
                     {
-                        // The list is re-enabled, but ctapped remains true, so further taps are
-                        // still ignored until OnAppearing runs.
+                        // The list is re-enabled and takes taps again.
+                        ctapped = false;
                         lsDoc.IsEnabled = true;
                         Device.BeginInvokeOnMainThread(async () =>
                         await UserDialogs.Instance.AlertAsync("Informação não disponível. Favor conectar-se a internet.  Verifique a qualidade do seu sinal.", "Aviso", "FECHAR"));
@@ -187,6 +194,7 @@ namespace ixreNia
                 }
                 catch
                 {
+                    ctapped = false;
                     lsDoc.IsEnabled = true;
                     Device.BeginInvokeOnMainThread(async () =>
                     await UserDialogs.Instance.AlertAsync("Informação não disponível. Favor conectar-se a internet.  Verifique a qualidade do seu sinal.", "Aviso", "FECHAR"));
@@ -596,7 +604,10 @@ namespace ixreNia
                 }
 
             }
-            catch { }
+            catch
+            {
+                transmitiuTodasasImagens = false;
+            }
             ClasseAssessoria.WorkFuncionando = false;
             return transmitiuTodasasImagens;
         }

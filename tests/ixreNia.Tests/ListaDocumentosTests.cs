@@ -54,5 +54,30 @@ namespace ixreNia.Tests
                 ChavesSeguranca.removeTodasChaves();
             }
         }
+
+        [Fact]
+        public async Task ToqueQueNaoAbrePaginaDeixaOutroToqueAbrir()
+        {
+            await Registrado();
+            SqlLiteDadosMetadados.InserirDadosMetadados("{\"Resultado\":[]}", "102");
+            try
+            {
+                Phone.Launch(typeof(MainActivity));
+                Phone.WaitFor("► ENTREGA NOTA FISCAL");
+                // COLETA DE DOCUMENTOS without its fields stored, then stored: a type that is not composite opens no page.
+                Phone.Send("pick 3 1");
+                Phone.WaitFor("Informação não disponível");
+                Phone.Send("answer FECHAR");
+                GetDados.GetAllDadosMetadados(await GetDados.GetDadosDocumentosAPI("1001", "102"), "102");
+                Phone.Send("pick 3 1");
+                Phone.Send("pick 3 0");
+                Assert.StartsWith("== ColetaEntregaShell", Phone.WaitFor("== ColetaEntregaShell"));
+            }
+            finally
+            {
+                SqlLiteDadosMetadados.InserirDadosMetadados("{\"Resultado\":[]}", "102");
+                ChavesSeguranca.removeTodasChaves();
+            }
+        }
     }
 }
