@@ -221,9 +221,10 @@ namespace ixreNia
 
                     if (Arquivos.Length != 0) // Existe imagens para enviar na pasta EnviarWork tenta transmistir. 
                     {
-                        // The upload loop runs inside this posted action. Any file that s3trasmite
-                        // reports as failed clears transmitiuTodasasImagens.
-                        Device.BeginInvokeOnMainThread(() =>
+                        // The upload loop runs on the thread pool and is awaited here, so the
+                        // screen keeps running and its errors reach the catch below. Any file that
+                        // s3trasmite reports as failed clears transmitiuTodasasImagens.
+                        await Task.Run(() =>
                         {
                             Amazon.S3.AmazonS3Config s3config = new Amazon.S3.AmazonS3Config()
                             {
@@ -242,11 +243,12 @@ namespace ixreNia
                                     }
                                 }
                             }
-                        });
+                        }).ConfigureAwait(true);
                     }
                 }
                 catch (Exception ex) // Utilizado somente para tratar exceção caso não exista plano de internet do cliente.
                 {
+                    transmitiuTodasasImagens = false;
                 }
 
                 // The page is popped before the result alert is shown. The 2500 ms wait keeps the

@@ -94,6 +94,30 @@ namespace ixreNia.Tests
         }
 
         [Fact]
+        public async Task TransmitirQueNaoCriaOClienteS3AvisaAFalha()
+        {
+            // The S3 key id is stored without its secret, so the S3 client cannot be created.
+            await ListaDocumentosTests.Registrado();
+            await ChavesSeguranca.accessKey("STANDINTESTE1");
+            string cPendente = Path.Combine(Paramsettings.cPastaEnviarWork, Guid.NewGuid() + ".json");
+            File.WriteAllText(cPendente, "{}");
+            try
+            {
+                Phone.Launch(typeof(MainActivity));
+                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("PENDÊNCIAS - EXISTEM ARQUIVOS"), "button: PENDÊNCIAS"));
+                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("Transmitir as Pendências"), "button: Transmitir"));
+                Assert.Contains("## FALHA DE TRANSMISSÃO", Phone.WaitFor("-> [FECHAR]"));
+                Assert.True(File.Exists(cPendente));
+                Phone.Send("answer FECHAR");
+            }
+            finally
+            {
+                File.Delete(cPendente);
+                Limpa();
+            }
+        }
+
+        [Fact]
         public async Task ValidacaoEnviaOConfirmadoEORecusadoSaiPeloNumeroDigitado()
         {
             await Registrado();
