@@ -122,6 +122,8 @@ namespace ixreNia.Droid
                     {
                         photoFile?.Dispose();
                         ImageName = "ERRO";
+                        ImageResultHandler?.Invoke(this, new EventArgs());
+                        Finish();
                         return;
                     }
 
@@ -147,9 +149,18 @@ namespace ixreNia.Droid
                         {
                             photoFile.Dispose();
                             ImageName = "ERRO";
+                            ImageResultHandler?.Invoke(this, new EventArgs());
+                            Finish();
                             return;
                         }
                     }
+                }
+                else
+                {
+                    // No camera app takes the capture: the caller is told and the activity closes.
+                    ImageName = "ERRO";
+                    ImageResultHandler?.Invoke(this, new EventArgs());
+                    Finish();
                 }
                 photoFile?.Dispose();
             }

@@ -32,14 +32,13 @@ namespace ixreNia.Droid.Renderers.Camera
 
             base.OnElementChanged(e);
 
-            _camera = new CameraDroid(Context);
-
             // Uses the back camera when there is no new element or it names no camera.
             var cameraOption = e.NewElement?.Camera ?? CameraOption.Rear;
 
-            // Only the first call opens a camera and installs it as the native control.
+            // Only the first call creates and opens a camera and installs it as the native control.
             if (Control == null)
             {
+                _camera = new CameraDroid(Context);
                 _camera.OpenCamera(cameraOption);
                 SetNativeControl(_camera);
             }
@@ -48,6 +47,7 @@ namespace ixreNia.Droid.Renderers.Camera
             {
                 if (_camera != null)
                 {
+                    _camera.Photo -= OnPhoto;
                     _camera.Photo += OnPhoto;
                 }
             }
@@ -103,15 +103,20 @@ namespace ixreNia.Droid.Renderers.Camera
             if (width < height)
             {
                 mMatrix.PreRotate(90);
+                var cAnterior = memoryImageData;
                 memoryImageData = Bitmap.CreateBitmap(memoryImageData, 0, 0, memoryImageData.Width, memoryImageData.Height, mMatrix, false);
+                cAnterior.Dispose();
             }
 
             if (display.Orientation == DisplayOrientation.Portrait && rotation == DisplayRotation.Rotation180)
             {
-                // PreRotate adds to the earlier 90-degree turn, so this pass applies 270 degrees
-                // to the already-turned bitmap.
+                // A fresh matrix, so this pass turns the already-turned bitmap by 180 degrees only.
+                mMatrix.Dispose();
+                mMatrix = new Matrix();
                 mMatrix.PreRotate(180);
+                var cAnterior = memoryImageData;
                 memoryImageData = Bitmap.CreateBitmap(memoryImageData, 0, 0, memoryImageData.Width, memoryImageData.Height, mMatrix, false);
+                cAnterior.Dispose();
             }
 
             mMatrix.PreRotate(0);
