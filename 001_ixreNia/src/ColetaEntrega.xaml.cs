@@ -358,22 +358,21 @@ namespace ixreNia
             // sees the array without its final "]". With no records the result is "[]".
             jsonexport = ClasseAssessoria.minusculajson(jsonexport) + "]";         
             jsonexport = "\"dadosindexacao\":" + jsonexport;
-            // Wait() on Task.Run keeps the calling thread blocked until Transmitir returns. Any
-            // exception from the post is swallowed, so the records below are marked as transmitted
-            // even when the send fails.
+            // Wait() on Task.Run keeps the calling thread blocked until Transmitir returns. When
+            // the post fails the records stay untransmitted, so the next trip start sends them.
             Task.Run(async () =>
             {
                 try
                 {
                     await PostDados.Transmitir("00 - COLETA REALIZADA", "EMBARQUE INICIADO", "INDISPONIVEL", jsonexport, null, null, null, nrodocumento, "", true, "APROVADO MANUAL").ConfigureAwait(true);
+                    // Marks the document's records with transmitted flag 1, which feeds the sum
+                    // check in biniciarentrega_Clicked.
+                    SqlLiteDadosColetaEntrega.AlterarColetaTransmitida(cdocumentoAtivo, 1);
                 }
                 catch
                 {
                 }
             }).Wait();           
-            // Marks the document's records with transmitted flag 1, which feeds the sum check in
-            // biniciarentrega_Clicked.
-            SqlLiteDadosColetaEntrega.AlterarColetaTransmitida(cdocumentoAtivo, 1);
         }
         void OnFilterTextChanged(object sender, TextChangedEventArgs e)
         {

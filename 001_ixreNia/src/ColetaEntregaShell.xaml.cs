@@ -309,16 +309,16 @@ namespace ixreNia
 
                 cJSONFinal = "{coleta:" + cJSONFinal + "}";
 
-                // Any exception from Transmitir is swallowed. The rows are still marked with
-                // status 1 below, and the method always returns true. With no rows, nothing is
-                // sent and nothing is marked.
+                // Any exception from Transmitir is swallowed and the rows are then left unmarked,
+                // so they are sent again; the method always returns true. With no rows, nothing
+                // is sent and nothing is marked.
                 try
                 {
                     await PostDados.Transmitir("00 - COLETA REALIZADA", "EMBARQUE INICIADO", "INDISPONIVEL", cJSONFinal, null, null, null, nrodocumento, "", true, "APROVADO MANUAL").ConfigureAwait(true);                    
+
+                    SqlLiteDadosColetaEntrega.AlterarColetaTransmitida(cdocumentoAtivo, 1);
                 }
                 catch { }
-
-                SqlLiteDadosColetaEntrega.AlterarColetaTransmitida(cdocumentoAtivo, 1);
             }
 
             return true;
@@ -443,7 +443,7 @@ namespace ixreNia
             {
                 MainThread.BeginInvokeOnMainThread(() =>
                 {                    
-                    Application.Current.MainPage.Navigation.RemovePage(this);
+                    Application.Current.MainPage.Navigation.RemovePage(Application.Current.MainPage.Navigation.NavigationStack[Application.Current.MainPage.Navigation.NavigationStack.Count - 2]);
                 });
             }
 

@@ -109,17 +109,17 @@ namespace ixreNia
 
                     try
                     {
-                        // Any exception from Transmitir is swallowed, and the rows are then marked
-                        // as transmitted either way.
+                        // The rows are marked as transmitted only when Transmitir succeeds; on a
+                        // failure they stay unmarked and are sent again on the next visit.
                         await PostDados.Transmitir("00 - COLETA REALIZADA", "EMBARQUE INICIADO", "INDISPONIVEL", json, 
                             null, null, null, nrodocumento, "", true, "APROVADO MANUAL").ConfigureAwait(true);
+
+                        SqlLiteDadosColetaEntrega.AlterarColetaTransmitida(cdocumentoAtivo, 1);
                     }
                     catch
                     {
 
                     }
-
-                    SqlLiteDadosColetaEntrega.AlterarColetaTransmitida(cdocumentoAtivo, 1);
                 }
 
                 return true;
@@ -386,14 +386,14 @@ namespace ixreNia
             {
                 if (MainThread.IsMainThread)
                 {
-                    Application.Current.MainPage.Navigation.RemovePage(this);
+                    Application.Current.MainPage.Navigation.RemovePage(Application.Current.MainPage.Navigation.NavigationStack[Application.Current.MainPage.Navigation.NavigationStack.Count - 2]);
                 }
                 else
                 {
                     Device.BeginInvokeOnMainThread(
                         delegate
                         {
-                            Application.Current.MainPage.Navigation.RemovePage(this);
+                            Application.Current.MainPage.Navigation.RemovePage(Application.Current.MainPage.Navigation.NavigationStack[Application.Current.MainPage.Navigation.NavigationStack.Count - 2]);
                         }
                     );
                 }

@@ -166,6 +166,31 @@ namespace ixreNia.Tests
         }
 
         [Fact]
+        public async Task IniciarViagemQueNaoGravouAColetaAGravaNaVezSeguinte()
+        {
+            string cTela = await Abre(0, "000004711", "000004712");
+            try
+            {
+                // The phone's storage refuses the first write of the queue.
+                Directory.Delete(Paramsettings.cPastaTemp, true);
+                Phone.Send("tap " + Phone.Numero(cTela, "button: Selecionar Todos"));
+                Phone.Send("tap " + Phone.Numero(Phone.Screen, "button: Iniciar Viagem"));
+                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("Confirma o Início de Viagem"), "button: Não"));
+                Directory.CreateDirectory(Paramsettings.cPastaTemp);
+                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("[Embarcados]"), "button: Selecionar Todos"));
+                Phone.Send("tap " + Phone.Numero(Phone.Screen, "button: Iniciar Viagem"));
+                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("Confirma o Início de Viagem"), "button: Sim"));
+                Phone.WaitFor("[Em Trânsito]");
+                Assert.Equal(new[] { "000004711", "000004712" }, Registros()["00 - COLETA REALIZADA"].Single()["dadosindexacao"].Select(d => (string)d["numero_nota"]));
+            }
+            finally
+            {
+                Directory.CreateDirectory(Paramsettings.cPastaTemp);
+                Limpa();
+            }
+        }
+
+        [Fact]
         public async Task CancelarAEntregaVoltaAosEmbarcadosEEnfileiraReinicio()
         {
             string cTela = await Abre(1, "000004711", "000004712");
