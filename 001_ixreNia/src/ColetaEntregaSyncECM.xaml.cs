@@ -91,7 +91,7 @@ namespace ixreNia
             actat2.TextColor = Color.White;
             actat2.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
             actat2.BackgroundColor = Color.Transparent;
-            actat1.IsVisible = false;
+            actat2.IsVisible = false;
 
             btit.Margin = new Thickness(-10, -10, -10, 0);
             btit.BackgroundColor = Color.CornflowerBlue;
@@ -291,9 +291,12 @@ namespace ixreNia
         void coletaselecionada(object sender, GridTappedEventsArgs e)
         {
             gridcoleta.ClearSelection();
+            // The header and group caption rows carry no record; only a record's tap selects.
+            if (!(e.RowData is IDictionary<string, object> cLinha))
+                return;
             // The group key is taken as the first value of the tapped row's dictionary, so column
             // order in the row data matters.
-            string cCodigoED = ((IDictionary<string, object>)e.RowData).Values.ToList()[0].ToString();
+            string cCodigoED = cLinha.Values.ToList()[0].ToString();
             // The row position is counted by hand. It starts at 1 for the header, adds 1 at each
             // change of key for the caption row, and adds 1 per record. For keys A, A, B with B
             // tapped: A makes it 2 then 3, the second A makes it 4, and B makes it 5 before

@@ -23,8 +23,6 @@ namespace ixreNia
 			InitializeComponent();
 			ToolbarItem imgRight = new ToolbarItem() { IconImageSource = "logoico.png", Order = ToolbarItemOrder.Secondary };
 			this.ToolbarItems.Add(imgRight);
-			
-			cepEdit.ValueChanged += pesquisarcep;
 		}
 
 		void estadochanged(object sender, EventArgs e)
@@ -211,11 +209,15 @@ namespace ixreNia
 						cepEdit.Value.ToString().Replace("-","");
 				// Builds a bare JSON property fragment, not a full object; PostDados.Transmitir
 				// receives it as a fragment.
-				string dadosendereco = "\"endereco\":\"" + rendereco.ToUpper() + "\"";
+				string dadosendereco = "\"endereco\":" + JsonConvert.ToString(rendereco.ToUpper());
 				await Task.Delay(500).ConfigureAwait(true);
-				// The server send comes before the local save; enviaendereco swallows transmit
-				// failures, so the local update still happens.
-				await enviaendereco(dadosendereco).ConfigureAwait(true);
+				// The server send comes before the local save; when it fails the page stays open
+				// so the driver can confirm again.
+				if (!await enviaendereco(dadosendereco).ConfigureAwait(true))
+				{
+					UserDialogs.Instance.Alert("FAVOR TENTAR NOVAMENTE", "INTERNET INSTÁVEL", "FECHAR");
+					return;
+				}
 				SqlLiteDadosColetaEntrega.AlterarEnderecoEntrega(Convert.ToInt32(nrodocumento), rendereco);
 				rendereco = null;
 				dadosendereco = null;
@@ -255,6 +257,7 @@ namespace ixreNia
 			}
 			catch
 			{
+				return false;
 			}
 			// The route prompt is queued and not awaited, so confirmation can pop the page before
 			// the driver answers.
@@ -262,11 +265,11 @@ namespace ixreNia
 			{
 				if (await UserDialogs.Instance.ConfirmAsync("Deseja abrir o Navegador para facilitar sua viagem?", "Navegação", "Sim", "Não").ConfigureAwait(true))
 				{
-					var locations = await Geocoding.GetLocationsAsync(eendereco.Text.ToString() + ", " + (enumero.Text.ToString()+" "+ ecomplemento.Text.ToString()).Trim() + "-" + ebairro.Text.ToString() + "-" + ecidade.Text.ToString() + "-" + estado.SelectedItem.ToString() + "-"+cepEdit.Value.ToString().Replace("-","")).ConfigureAwait(true);
 					try
 					{
-						// When geocoding finds nothing, location is null and the catch swallows
-						// the failure, so no map opens.
+						var locations = await Geocoding.GetLocationsAsync(eendereco.Text.ToString() + ", " + (enumero.Text.ToString()+" "+ ecomplemento.Text.ToString()).Trim() + "-" + ebairro.Text.ToString() + "-" + ecidade.Text.ToString() + "-" + estado.SelectedItem.ToString() + "-"+cepEdit.Value.ToString().Replace("-","")).ConfigureAwait(true);
+						// When geocoding finds nothing or can't be reached, the catch swallows the
+						// failure, so no map opens.
 						var location = locations?.FirstOrDefault();
 						await Map.OpenAsync(location.Latitude, location.Longitude, new MapLaunchOptions() { NavigationMode = NavigationMode.Driving }).ConfigureAwait(true);
 					}
@@ -315,14 +318,14 @@ namespace ixreNia
 		protected override void OnDisappearing()
 		{
 			base.OnDisappearing();
-			// Unsubscribed here, but the handler is attached only in the constructor, so after
-			// returning to this page the postal code lookup no longer fires.
+			// Unsubscribed here and attached again in OnAppearing.
 			cepEdit.ValueChanged -= pesquisarcep;
 			Content.IsEnabled = false;
 		}
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
+			cepEdit.ValueChanged += pesquisarcep;
 			Content.IsEnabled = true;
 		}
 

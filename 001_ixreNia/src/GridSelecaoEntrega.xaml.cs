@@ -71,14 +71,24 @@ namespace ixreNia
         /// </summary>
         void OnFilterTextChanged(object sender, TextChangedEventArgs e)
         {
+            this.searchBar = sender as SearchBar;
+            // Select-all is disabled while a filter text is applied to the data source. The
+            // filter runs first, so filtroDadosEntrega holds the rows of the text just typed.
+            if (listViewEntrega.DataSource != null)
+            {
+                listViewEntrega.DataSource.Filter = FilterColetas;
+                listViewEntrega.DataSource.RefreshFilter();
+                bselecionartodos.IsEnabled = filterText.Text == null || filterText.Text.Length == 0;
+            }
+            else
+                bselecionartodos.IsEnabled = true;
+
             if (bselecionartodos.Text == "Desmarcar Todos")
             {
                 listViewEntrega.SelectedItems.Clear();
                 bselecionartodos.Text = "Selecionar Todos";
             }
             else {
-                // filtroDadosEntrega holds the rows from the last filter pass, so this selects
-                // what the earlier text showed, not the text just typed.
                 if (filterText.Text != null && filterText.Text.Length > 0)
                 {
                     listViewEntrega.SelectedItems.Clear();
@@ -102,17 +112,6 @@ namespace ixreNia
                 }
                 bselecionartodos.Text = "Desmarcar Todos";
             }
-
-            this.searchBar = sender as SearchBar;
-            // Select-all is disabled while a filter is applied to the data source.
-            if (listViewEntrega.DataSource != null)
-            {
-                listViewEntrega.DataSource.Filter = FilterColetas;
-                listViewEntrega.DataSource.RefreshFilter();
-                bselecionartodos.IsEnabled = false;
-            }
-            else
-                bselecionartodos.IsEnabled = true;
 
         }
 

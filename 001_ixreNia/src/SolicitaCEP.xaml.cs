@@ -110,10 +110,13 @@ namespace ixreNia
 					
 					await Task.Delay(500).ConfigureAwait(true);
 
-					await enviaendereco(jdadosendereco).ConfigureAwait(true);
+					// When the send fails the page stays open so the driver can confirm again.
+					if (!await enviaendereco(jdadosendereco).ConfigureAwait(true))
+					{
+						UserDialogs.Instance.Alert("FAVOR TENTAR NOVAMENTE", "INTERNET INSTÁVEL", "FECHAR");
+						return;
+					}
 
-					// Runs even when the send fails, because enviaendereco swallows every
-					// exception and always returns true.
 					SqlLiteDadosColetaEntrega.AlterarEnderecoEntrega(Convert.ToInt32(nrodocumento), dadosendereco);
 
 
@@ -169,7 +172,7 @@ namespace ixreNia
 				await PostDados.Transmitir("", "", "", dadosindexacao, null, null, null, nrodocumento, dadosendereco, true, "APROVADO MANUAL").ConfigureAwait(true);
 
 			}
-			catch {; }
+			catch { return false; }
 			return true;
 		}
 		protected override void OnDisappearing()

@@ -107,6 +107,49 @@ namespace ixreNia.Tests
         }
 
         [Fact]
+        public async Task NavegadorPedidoSemRedeNaoDerrubaOApp()
+        {
+            await EmTransito("TESTE1", true, "4711");
+            var cErros = new StringWriter();
+            var cSaida = System.Console.Error;
+            System.Console.SetError(cErros);
+            try
+            {
+                Toca("button: Alterar o Endereço");
+                Phone.Send("type " + Phone.Numero(Phone.WaitFor("== ConfirmaEndereco"), "entry: \"\"  (CEP)") + " 01310100");
+                Phone.Send("type " + Phone.Numero(Phone.WaitFor("Bela Vista"), "entry: \"\"") + " 100");
+                Toca("button: Confirma");
+                Phone.WaitFor("Deseja abrir o Navegador");
+                Phone.Send("network off");
+                Phone.Send("answer Sim");
+                Phone.Send("wait 2");
+                Assert.DoesNotContain("Unhandled exception", cErros.ToString());
+            }
+            finally
+            {
+                System.Console.SetError(cSaida);
+                Limpa();
+            }
+        }
+
+        [Fact]
+        public async Task LocalizarNaSelecaoDeEntregaMarcaAsDoTextoDigitado()
+        {
+            await EmTransito("TESTE1", true, "4711", "5800");
+            try
+            {
+                Toca("button: Finalizar a Entrega");
+                Toca("button: Entrega/Coleta SEM Ocorrência", "== RegistroEntrega");
+                string cTela = Phone.Send("type " + Phone.Numero(Phone.WaitFor("button: Confirma"), "search:") + " 5800");
+                Assert.Contains("tap: [x] | NUMERO NOTA: 5800", cTela);
+            }
+            finally
+            {
+                Limpa();
+            }
+        }
+
+        [Fact]
         public async Task SemInternetOEnderecoVemDoCepDigitado()
         {
             await EmTransito("TESTE1", false, "4711");
