@@ -33,5 +33,31 @@ namespace ixreNia.Tests
             Assert.False(File.Exists(cArquivo));
             Assert.Null(await ChavesSeguranca.getcpf());
         }
+
+        [Fact]
+        public async Task ArquivoDeChaveMudaACadaGravacaoEOGravadoAntesAindaSeLe()
+        {
+            Directory.CreateDirectory(Paramsettings.cPastaAssess);
+            string cHome = Environment.GetEnvironmentVariable("HOME");
+            string cSemCofre = Path.Combine(TestPhone.Home, "sem-cofre");
+            File.WriteAllText(cSemCofre, "");
+            string cArquivo = Path.Combine(Paramsettings.cPastaAssess, "cpf.kys");
+            Environment.SetEnvironmentVariable("HOME", cSemCofre); // the phone's key store can't be written
+            try
+            {
+                Assert.True(await ChavesSeguranca.cpf("12345678900"));
+                string cPrimeira = File.ReadAllText(cArquivo);
+                Assert.True(await ChavesSeguranca.cpf("12345678900"));
+                Assert.NotEqual(cPrimeira, File.ReadAllText(cArquivo));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HOME", cHome);
+            }
+            Assert.Equal("12345678900", await ChavesSeguranca.getcpf());
+            File.WriteAllText(cArquivo, "rYVMjZh+FI6WAfiYfZMkiQ=="); // as the earlier versions wrote it
+            Assert.Equal("12345678900", await ChavesSeguranca.getcpf());
+            ChavesSeguranca.removeTodasChaves();
+        }
     }
 }
