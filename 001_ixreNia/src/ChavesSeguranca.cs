@@ -368,7 +368,7 @@ namespace ixreNia
             }
             catch
             {
-                return null;
+                throw; // the setters answer false when the file can't be written either
             }
         }
         private static string lerchave(string chave)
