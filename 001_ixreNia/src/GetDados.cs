@@ -12,7 +12,6 @@ namespace ixreNia
     [Preserve(AllMembers = true)]
     public static class GetDados
     {
-        private static int ctentativasget = 1;
         private const string cLinkAPI = "https://mobile.capture-host.example";
         private const string cLinkOCR = "https://ocr.capture-host.example/public/canhoto";
 
@@ -38,7 +37,7 @@ namespace ixreNia
         #endregion
 
         #region APIS
-        public static async Task<string> LoginInformacoes(string cChave, string nrocelular, string idcelular, string nomeusuario, string cpfusuario, string cnpj)
+        public static async Task<string> LoginInformacoes(string cChave, string nrocelular, string idcelular, string nomeusuario, string cpfusuario, string cnpj, int ctentativasget = 1)
         {
             try
             {
@@ -72,7 +71,7 @@ namespace ixreNia
                     if (ctentativasget < 5)
                     {
                         ctentativasget++;
-                        return await LoginInformacoes(cChave, nrocelular, idcelular, nomeusuario, cpfusuario, cnpj).ConfigureAwait(true);
+                        return await LoginInformacoes(cChave, nrocelular, idcelular, nomeusuario, cpfusuario, cnpj, ctentativasget).ConfigureAwait(true);
                     }
                     return "ERRO";
                 }
@@ -86,7 +85,7 @@ namespace ixreNia
                 if (ctentativasget < 5)
                 {
                     ctentativasget++;
-                    return await LoginInformacoes(cChave, nrocelular, idcelular, nomeusuario, cpfusuario, cnpj).ConfigureAwait(true);
+                    return await LoginInformacoes(cChave, nrocelular, idcelular, nomeusuario, cpfusuario, cnpj, ctentativasget).ConfigureAwait(true);
                 }
                 return "ERRO";
             }
@@ -97,7 +96,7 @@ namespace ixreNia
         /// </summary>
         /// <param name="orderid"></param>
         /// <returns></returns>
-        public static async Task<string> GetDocumentos(string orderid)
+        public static async Task<string> GetDocumentos(string orderid, int ctentativasget = 1)
         {
             try
             {
@@ -124,7 +123,7 @@ namespace ixreNia
                     if (ctentativasget < 5)
                     {
                         ctentativasget++;
-                        return await GetDocumentos(orderid).ConfigureAwait(true);
+                        return await GetDocumentos(orderid, ctentativasget).ConfigureAwait(true);
                     }
                     return await MensagensAPI.ErroConexaoBanco().ConfigureAwait(true);
                 }
@@ -139,7 +138,7 @@ namespace ixreNia
                 if (ctentativasget < 5)
                 {
                     ctentativasget++;
-                    return await GetDocumentos(orderid).ConfigureAwait(true);
+                    return await GetDocumentos(orderid, ctentativasget).ConfigureAwait(true);
                 }
                 return await MensagensAPI.ErroConexaoBanco().ConfigureAwait(true);
             }
@@ -150,7 +149,7 @@ namespace ixreNia
         /// </summary>
         /// <param name="cfile"></param>
         /// <returns></returns>
-        public static async Task<string> GetOCRDocumentos(string cfile)
+        public static async Task<string> GetOCRDocumentos(string cfile, int ctentativasget = 1)
         {
             try
             {
@@ -180,7 +179,7 @@ namespace ixreNia
                             if (ctentativasget < 5)
                             {
                                 ctentativasget++;
-                                return await GetOCRDocumentos(cfile).ConfigureAwait(true);
+                                return await GetOCRDocumentos(cfile, ctentativasget).ConfigureAwait(true);
                             }
                             return "ERRO";
                         }
@@ -197,7 +196,7 @@ namespace ixreNia
                 if (ctentativasget < 5)
                 {
                     ctentativasget++;
-                    return await GetOCRDocumentos(cfile).ConfigureAwait(true);
+                    return await GetOCRDocumentos(cfile, ctentativasget).ConfigureAwait(true);
                 }
                 return "ERRO";
             }
@@ -221,7 +220,7 @@ namespace ixreNia
         /// </summary>
         /// <param name="orderid"></param>
         /// <returns></returns>
-        public static async Task<string> GetOcorrencias(string orderid, string ciddocumento)
+        public static async Task<string> GetOcorrencias(string orderid, string ciddocumento, int ctentativasget = 1)
         {
             try
             {
@@ -250,7 +249,7 @@ namespace ixreNia
                     if (ctentativasget < 5)
                     {
                         ctentativasget++;
-                        return await GetOcorrencias(orderid, ciddocumento).ConfigureAwait(true);
+                        return await GetOcorrencias(orderid, ciddocumento, ctentativasget).ConfigureAwait(true);
                     }
                     return await MensagensAPI.ErroConexaoBanco().ConfigureAwait(true);
                 }
@@ -265,7 +264,7 @@ namespace ixreNia
                 if (ctentativasget < 5)
                 {
                     ctentativasget++;
-                    return await GetOcorrencias(orderid, ciddocumento).ConfigureAwait(true);
+                    return await GetOcorrencias(orderid, ciddocumento, ctentativasget).ConfigureAwait(true);
                 }
                 return await MensagensAPI.ErroConexaoBanco().ConfigureAwait(true);
             }
@@ -277,7 +276,7 @@ namespace ixreNia
         /// <param name="orderid"></param>
         /// <param name="cDocumentoAtivo"></param>
         /// <returns></returns>
-        public static async Task<string> GetDadosDocumentosAPI(string orderid, string cDocumentoAtivo)
+        public static async Task<string> GetDadosDocumentosAPI(string orderid, string cDocumentoAtivo, int ctentativasget = 1)
         {
             try
             {
@@ -307,7 +306,7 @@ namespace ixreNia
                     if (ctentativasget < 5)
                     {
                         ctentativasget++;
-                        return await GetDadosDocumentosAPI(orderid, cDocumentoAtivo).ConfigureAwait(true);
+                        return await GetDadosDocumentosAPI(orderid, cDocumentoAtivo, ctentativasget).ConfigureAwait(true);
                     }
                     return await MensagensAPI.ErroConexaoBanco().ConfigureAwait(true);
                 }
@@ -321,13 +320,13 @@ namespace ixreNia
                 if (ctentativasget < 5)
                 {
                     ctentativasget++;
-                    return await GetDadosDocumentosAPI(orderid, cDocumentoAtivo).ConfigureAwait(true);
+                    return await GetDadosDocumentosAPI(orderid, cDocumentoAtivo, ctentativasget).ConfigureAwait(true);
                 }
                 return await MensagensAPI.ErroConexaoBanco().ConfigureAwait(true);
             }
         }
 
-        public static async Task<string> GetEnderecoCompleto(string cCEP)
+        public static async Task<string> GetEnderecoCompleto(string cCEP, int ctentativasget = 1)
         {
             try
             {
@@ -356,7 +355,7 @@ namespace ixreNia
                     if (ctentativasget < 5)
                     {
                         ctentativasget++;
-                        return await GetEnderecoCompleto(cCEP).ConfigureAwait(true);
+                        return await GetEnderecoCompleto(cCEP, ctentativasget).ConfigureAwait(true);
                     }
                     return await MensagensAPI.ErroConexaoBanco().ConfigureAwait(true);
                 }
@@ -370,7 +369,7 @@ namespace ixreNia
                 if (ctentativasget < 5)
                 {
                     ctentativasget++;
-                    return await GetEnderecoCompleto(cCEP).ConfigureAwait(true);
+                    return await GetEnderecoCompleto(cCEP, ctentativasget).ConfigureAwait(true);
                 }
                 return await MensagensAPI.ErroConexaoBanco().ConfigureAwait(true);
             }
