@@ -83,12 +83,14 @@ namespace ixreNia
                 int newalt = 0;
 
                 // The bitmap is disposed right after Resize, so scaledBitmap is the only image
-                // kept from here on; a rotated bitmap replaces the decoded one, which is not
-                // disposed.
+                // kept from here on; a rotated bitmap replaces the decoded one, which is disposed.
                 var bitmap = SKBitmap.Decode(stream);
                 if (rotacao != 0)
                 {
-                    bitmap = Rotate(bitmap, rotacao);
+                    using (var bitmapdecodificado = bitmap)
+                    {
+                        bitmap = Rotate(bitmapdecodificado, rotacao);
+                    }
                 }
 
 
@@ -285,7 +287,7 @@ namespace ixreNia
                     foreach (var bitmap in imagens)
                     {
                         canvas.DrawBitmap(bitmap, SKRect.Create(left, top, bitmap.Width, bitmap.Height));
-                        top = top > 0 ? 0 : bitmap.Height + 50;
+                        top += bitmap.Height;
                     }
                     image = surface.Snapshot();
                 }

@@ -11,6 +11,25 @@ namespace ixreNia.Tests
     public class AssinaturaLeitorTests
     {
         [Fact]
+        public void ImagensCombinadasFicamUmaAbaixoDaOutra()
+        {
+            var cCores = new[] { SKColors.Red, SKColors.Lime, SKColors.Blue };
+            var cArquivos = cCores.Select((c, i) => Path.Combine(TestPhone.Home, "combina" + i + ".png")).ToList();
+            for (int i = 0; i < cCores.Length; i++)
+            {
+                using (var cBitmap = new SKBitmap(20, 10))
+                {
+                    cBitmap.Erase(cCores[i]);
+                    File.WriteAllBytes(cArquivos[i], SKImage.FromBitmap(cBitmap).Encode(SKEncodedImageFormat.Png, 100).ToArray());
+                }
+            }
+            using (var cCombinada = SKBitmap.FromImage(Imagem.CombinaImagens(cArquivos)))
+            {
+                Assert.Equal(cCores, new[] { 5, 15, 25 }.Select(y => cCombinada.GetPixel(5, y)));
+            }
+        }
+
+        [Fact]
         public async Task AssinaturaEmBrancoPedeAssinarETracoVaiNoRegistroDaEntrega()
         {
             await EntregaTests.EmTransito("DU76KB", true, "4711");
