@@ -96,7 +96,7 @@ namespace ixreNia
             ).Wait();
             DateTime dhemissao = DateTime.Now;
             dhemissao = Convert.ToDateTime(dhemissao.ToString());
-            return cnrocel + dhemissao.ToString("yyyyMMddhhmmss");
+            return cnrocel + dhemissao.ToString("yyyyMMddHHmmss");
         }
         #endregion
 
@@ -454,7 +454,7 @@ namespace ixreNia
                 string[] cpar = cjsonstring.Split(',');
                 for (int tag = 0; tag < cpar.Length; tag++)
                 {
-                    string[] taginterno = cpar[tag].Split(':');
+                    string[] taginterno = cpar[tag].Split(new[] { ':' }, 2);
                     taginterno[0] = taginterno[0].ToLower().Replace(" ", "_");
                     cpar[tag] = taginterno[0] + ":" + taginterno[1];
                 }

@@ -37,10 +37,10 @@ namespace ixreNia
             
             listaDados = SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(ColetaEntregaShell.cdocumentoAtivo, ClasseAssessoria.cBotaoClick, 999);
             
-            // On this path, if the first record has no address, nothing is assigned and
-            // ItemsSource stays null.
+            // On this path the address row comes first when the first record has an address; with
+            // no records nothing is assigned and ItemsSource stays null.
             if (ClasseAssessoria.cBotaoClick == 1 && ColetaEntregaShell.teladeentrega == false) {
-                if (listaDados.Count > 0 && listaDados[0].jsonEndereco != null && listaDados[0].jsonEndereco.Length > 0)
+                if (listaDados.Count > 0)
                 {
                     string str_ = "";
                     for (int i = 0; i < listaDados.Count; i++)
@@ -60,6 +60,8 @@ namespace ixreNia
                             // quote in it breaks parsing.
                             str_ = "[{\"ENDEREÇO DE ENTREGA\":\" \",\"-\":\"" + listaDados[0].jsonEndereco + "\"}," + str_ + "]";
                         }
+                        else
+                            str_ = "[" + str_ + "]";
                     }
                     else
                         str_ = "[" + str_ + "]";

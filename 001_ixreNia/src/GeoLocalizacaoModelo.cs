@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.IO;
+using Newtonsoft.Json;
 
 namespace ixreNia
 {
@@ -45,11 +46,11 @@ namespace ixreNia
             {
                 if (jsonexportacao.Length == 0)
                 {
-                    jsonexportacao = "\"" + cDados[nd].Key + "\":\"" + cDados[nd].Value + "\"";
+                    jsonexportacao = "\"" + cDados[nd].Key + "\":" + JsonConvert.ToString(cDados[nd].Value ?? "");
                 }
                 else
                 {
-                    jsonexportacao = jsonexportacao + ",\"" + cDados[nd].Key + "\":\"" + cDados[nd].Value + "\"";
+                    jsonexportacao = jsonexportacao + ",\"" + cDados[nd].Key + "\":" + JsonConvert.ToString(cDados[nd].Value ?? "");
                 }
             }
             if (cdadosjson != null && cdadosjson.Length > 0)
@@ -79,11 +80,11 @@ namespace ixreNia
             {
                 if (cjsonadicional.Length == 0)
                 {
-                    cjsonadicional = "\"" + cDadosAdicionais[nd].Key + "\":\"" + cDadosAdicionais[nd].Value + "\"";
+                    cjsonadicional = "\"" + cDadosAdicionais[nd].Key + "\":" + JsonConvert.ToString(cDadosAdicionais[nd].Value ?? "");
                 }
                 else
                 {
-                    cjsonadicional = cjsonadicional + ",\"" + cDadosAdicionais[nd].Key + "\":\"" + cDadosAdicionais[nd].Value + "\"";
+                    cjsonadicional = cjsonadicional + ",\"" + cDadosAdicionais[nd].Key + "\":" + JsonConvert.ToString(cDadosAdicionais[nd].Value ?? "");
                 }
             }
             jsonexportacao = jsonexportacao + ",\"dadosadicionais\":[{" + cjsonadicional + "}]";

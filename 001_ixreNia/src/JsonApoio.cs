@@ -56,7 +56,7 @@ namespace ixreNia
             for (int i = 0; i < itens; i++)
             {
                 var element = ((IDictionary<string, object>)jsondynamic).ElementAt(i);
-                lresultJson.Add(element.Value.ToString());
+                lresultJson.Add(Convert.ToString(element.Value));
             }
             lresultJson.Add(cconvertjson);
             return lresultJson;
@@ -74,7 +74,7 @@ namespace ixreNia
                     if (i == 0)
                     {
                         resultado = lb1.Text;
-                        var berror = resultado.Split(':');
+                        var berror = resultado.Split(new[] { ':' }, 2);
                         resultado = "\"" + berror[0].Trim() + "\":\"" + berror[1].Trim() + "\"";
                     }
                     else
@@ -83,9 +83,9 @@ namespace ixreNia
 
                         for (int y = 1; y < col.Length; y++)
                         {
-                            var dfg = col[y].Split(':');
-                            // Each extra colon repeats the same pair, so "a:b:c" adds "a":"b"
-                            // twice.
+                            var dfg = col[y].Split(new[] { ':' }, 2);
+                            // The value runs from the first colon to the end of the line, so
+                            // "a:b:c" adds "a":"b:c".
                             for (int z = 1; z < dfg.Length; z++)
                             {
                                 resultado = resultado + ",\"" + dfg[0].Trim() + "\":\"" + dfg[1].Trim() + "\"";

@@ -28,6 +28,15 @@ namespace ixreNia.Tests
         }
 
         [Fact]
+        public void ValorComDoisPontosOuNuloFicaInteiro()
+        {
+            Assert.Equal("{\"hora\":\"10:30\",\"site\":\"http://a.b\"}", ClasseAssessoria.minusculajson("{\"HORA\":\"10:30\",\"SITE\":\"http://a.b\"}"));
+            Assert.Equal(new[] { "1", "", "{\"NUMERO NOTA\":\"1\",\"OBS\":null}" }, JsonApoio.convertJsontoList("[{\"NUMERO NOTA\":\"1\",\"OBS\":null}]"));
+            var cItem = new Xamarin.Forms.StackLayout { Children = { new Xamarin.Forms.Label { Text = "HORA: 10:30" }, new Xamarin.Forms.Label { Text = "\nSITE: http://a.b" } } };
+            Assert.Equal("{\"HORA\":\"10:30\",\"SITE\":\"http://a.b\"}", JsonApoio.DocumentoConvertButtonClicktoJson(cItem));
+        }
+
+        [Fact]
         public void ColetaPassaDeNovaAEmTransitoComEndereco()
         {
             SqlLiteDadosColetaEntrega.CriaTabelaDadosColetaEntrega();
@@ -83,6 +92,45 @@ namespace ixreNia.Tests
 
             Assert.False(SqlLiteDadosColeta.InserirDadosDocumentos("{\"Status\":{\"Retorno\":\"false\"},\"Resultado\":[]}"));
             Assert.Equal(2, SqlLiteDadosColeta.GetDadosDocumentos().Count);
+        }
+
+        [Fact]
+        public void EmTransitoSemEnderecoListaAsColetas()
+        {
+            SqlLiteDadosColetaEntrega.CriaTabelaDadosColetaEntrega();
+            string cColeta = "{\"NUMERO_NOTA\":\"4721\"}";
+            Assert.True(SqlLiteDadosColetaEntrega.InserirDadosColeta(cColeta, 908, 11, 1));
+            int cDocumento = ColetaEntregaShell.cdocumentoAtivo, cBotao = ClasseAssessoria.cBotaoClick;
+            bool cTelaEntrega = ColetaEntregaShell.teladeentrega;
+            (ColetaEntregaShell.cdocumentoAtivo, ClasseAssessoria.cBotaoClick, ColetaEntregaShell.teladeentrega) = (908, 1, false);
+            try
+            {
+                Assert.Equal("[" + cColeta + "]", ((Newtonsoft.Json.Linq.JToken)new DadosColetaViewModel().ItemsSource).ToString(Newtonsoft.Json.Formatting.None));
+            }
+            finally
+            {
+                (ColetaEntregaShell.cdocumentoAtivo, ClasseAssessoria.cBotaoClick, ColetaEntregaShell.teladeentrega) = (cDocumento, cBotao, cTelaEntrega);
+                SqlLiteDadosColetaEntrega.ExcluiRegistroColeta(cColeta);
+            }
+        }
+
+        [Fact]
+        public async Task ArquivoGeoGuardaONomeComAspas()
+        {
+            Ambiente.CriaPastas();
+            Assert.True(await ChavesSeguranca.nomecompleto("Jose \"Zeca\" da Silva"));
+            try
+            {
+                Assert.True(await GeoLocalizacaoModelo.CriaArquivoModGeo("-23.56,-46.65", "", "909"));
+                string cArquivo = Assert.Single(Directory.GetFiles(Paramsettings.cPastaAssess, "909_*.geo"));
+                string cGeo = File.ReadAllText(cArquivo);
+                File.Delete(cArquivo);
+                Assert.Equal("Jose \"Zeca\" da Silva", (string)Newtonsoft.Json.Linq.JObject.Parse(cGeo)["dadosintegracao"][0]["nomecompleto"]);
+            }
+            finally
+            {
+                ChavesSeguranca.removeTodasChaves();
+            }
         }
 
         [Fact]
