@@ -198,12 +198,12 @@ namespace ixreNia
         {
             try
             {
-                HttpClient _client = new HttpClient();
+                using HttpClient _client = new HttpClient();
                 // A 10-second timeout keeps the daily check from hanging on a slow network; a
                 // timeout surfaces as "ERRO".
                 _client.Timeout = TimeSpan.FromSeconds(10);
                 string url = "https://play.google.com/store/apps/details?id=br.com.easydocs.mobile";
-                var request = new HttpRequestMessage(HttpMethod.Get, url);
+                using var request = new HttpRequestMessage(HttpMethod.Get, url);
                 var response = await _client
                     .SendAsync(request, HttpCompletionOption.ResponseContentRead).ConfigureAwait(true);
                 _client.Dispose();

@@ -54,7 +54,7 @@ namespace ixreNia
             {
                 DadosColetaEntrega fDados = new DadosColetaEntrega();
                 var dbpath = Path.Combine(Paramsettings.cPastaBanco, "easydoc.db");
-                var conn = new SQLiteConnection(dbpath);
+                using var conn = new SQLiteConnection(dbpath);
                 fDados.coletatrasmitida = 0;
                 fDados.jsonColeta = cDadosColetados;
                 fDados.cIdDocumento = cIdDocumento;
@@ -248,7 +248,7 @@ namespace ixreNia
             try
             {
                 string dbpath = System.IO.Path.Combine(Paramsettings.cPastaBanco, "easydoc.db");
-                var conn = new SQLiteConnection(dbpath);
+                using var conn = new SQLiteConnection(dbpath);
                 // Changes only the row whose content equals the previous value; if the new content
                 // already exists in another row, the unique index makes the update throw and false
                 // is returned.

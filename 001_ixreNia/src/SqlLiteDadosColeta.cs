@@ -42,7 +42,7 @@ namespace ixreNia
 
                 }
 
-                SQLiteConnection localConnection = new SQLiteConnection(System.IO.Path.Combine(Paramsettings.cPastaBanco, "jalroto.db"), true);
+                using SQLiteConnection localConnection = new SQLiteConnection(System.IO.Path.Combine(Paramsettings.cPastaBanco, "jalroto.db"), true);
                 // The stored list is replaced in full on every successful reply. There is no
                 // transaction, so a failure partway leaves the rows inserted so far, and the
                 // method returns false.

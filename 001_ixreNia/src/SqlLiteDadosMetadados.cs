@@ -36,7 +36,7 @@ namespace ixreNia
                 // Converte o JSON para variavel JsonObject
                 dynamic dynJson = JsonConvert.DeserializeObject(cDados);
 
-                SQLiteConnection db = new SQLiteConnection(System.IO.Path.Combine(Paramsettings.cPastaBanco, "jalroto.db"), true);
+                using SQLiteConnection db = new SQLiteConnection(System.IO.Path.Combine(Paramsettings.cPastaBanco, "jalroto.db"), true);
 
                 // Deleto os dados dos campos do tipo do documento antes de incluir os novos
                 db.Execute("DELETE FROM DadosMetadados where cIdDocumento= ?", cId);

@@ -60,7 +60,7 @@ namespace ixreNia
                         return false;
                 }
                 catch { }
-                var _conn = new SQLiteConnection(System.IO.Path.Combine(Paramsettings.cPastaBanco, "jalroto.db"), storeDateTimeAsTicks: true);
+                using var _conn = new SQLiteConnection(System.IO.Path.Combine(Paramsettings.cPastaBanco, "jalroto.db"), storeDateTimeAsTicks: true);
                 // One object is reused for every row; this works because each Insert writes the
                 // current values immediately.
                 for (int i = 0; i < _Resultado.Resultado.Count; i++)
@@ -87,7 +87,7 @@ namespace ixreNia
         {
             try
             {
-                var _conn = new SQLiteConnection(System.IO.Path.Combine(Paramsettings.cPastaBanco, "jalroto.db"), storeDateTimeAsTicks: true);
+                using var _conn = new SQLiteConnection(System.IO.Path.Combine(Paramsettings.cPastaBanco, "jalroto.db"), storeDateTimeAsTicks: true);
                 List<DadosOcorrencia> Lista = _conn.Query<DadosOcorrencia>("select * from DadosOcorrencia").ToList(); 
                 _conn.Close();
                 _conn.Dispose();
@@ -108,7 +108,7 @@ namespace ixreNia
         {
             try
             {
-                var _conn = new SQLiteConnection(System.IO.Path.Combine(Paramsettings.cPastaBanco, "jalroto.db"), storeDateTimeAsTicks: true);
+                using var _conn = new SQLiteConnection(System.IO.Path.Combine(Paramsettings.cPastaBanco, "jalroto.db"), storeDateTimeAsTicks: true);
                 List<DadosOcorrencia> Lista = _conn.Query<DadosOcorrencia>("select * from DadosOcorrencia where iddocumento = ? and tipo = ? order by item ", idDocumento ?? "", ctipo).ToList();
                 _conn.Close();
                 _conn.Dispose();
