@@ -455,6 +455,7 @@ namespace ixreNia
                 for (int tag = 0; tag < cpar.Length; tag++)
                 {
                     string[] taginterno = cpar[tag].Split(new[] { ':' }, 2);
+                    if (taginterno.Length < 2) { continue; } // the rest of a value that holds a comma
                     taginterno[0] = taginterno[0].ToLower().Replace(" ", "_");
                     cpar[tag] = taginterno[0] + ":" + taginterno[1];
                 }

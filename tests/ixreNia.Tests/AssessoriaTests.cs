@@ -28,9 +28,10 @@ namespace ixreNia.Tests
         }
 
         [Fact]
-        public void ValorComDoisPontosOuNuloFicaInteiro()
+        public void ValorComDoisPontosVirgulaOuNuloFicaInteiro()
         {
             Assert.Equal("{\"hora\":\"10:30\",\"site\":\"http://a.b\"}", ClasseAssessoria.minusculajson("{\"HORA\":\"10:30\",\"SITE\":\"http://a.b\"}"));
+            Assert.Equal("{\"obs\":\"PORTAO 2, FUNDOS\",\"numero_nota\":\"1\"}", ClasseAssessoria.minusculajson("{\"OBS\":\"PORTAO 2, FUNDOS\",\"NUMERO NOTA\":\"1\"}"));
             Assert.Equal(new[] { "1", "", "{\"NUMERO NOTA\":\"1\",\"OBS\":null}" }, JsonApoio.convertJsontoList("[{\"NUMERO NOTA\":\"1\",\"OBS\":null}]"));
             var cItem = new Xamarin.Forms.StackLayout { Children = { new Xamarin.Forms.Label { Text = "HORA: 10:30" }, new Xamarin.Forms.Label { Text = "\nSITE: http://a.b" } } };
             Assert.Equal("{\"HORA\":\"10:30\",\"SITE\":\"http://a.b\"}", JsonApoio.DocumentoConvertButtonClicktoJson(cItem));
@@ -92,6 +93,26 @@ namespace ixreNia.Tests
 
             Assert.False(SqlLiteDadosColeta.InserirDadosDocumentos("{\"Status\":{\"Retorno\":\"false\"},\"Resultado\":[]}"));
             Assert.Equal(2, SqlLiteDadosColeta.GetDadosDocumentos().Count);
+        }
+
+        [Fact]
+        public void ComplementoDoNomeTrazAHoraDaTarde()
+        {
+            string cTZ = Environment.GetEnvironmentVariable("TZ");
+            // The phone is in a zone where it is 15h now.
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + ((DateTime.UtcNow.Hour - 15 + 36) % 24 - 12).ToString("+0;-0"));
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                string cComplemento = ClasseAssessoria.getComplementoGuid();
+                var cHora = DateTime.ParseExact(cComplemento.Substring(cComplemento.Length - 14), "yyyyMMddHHmmss", null);
+                Assert.InRange((DateTime.Now - cHora).TotalMinutes, 0, 1);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", cTZ);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Fact]
