@@ -96,7 +96,7 @@ namespace ixreNia
             ).Wait();
             DateTime dhemissao = DateTime.Now;
             dhemissao = Convert.ToDateTime(dhemissao.ToString());
-            return cnrocel + dhemissao.ToString("yyyyMMddhhmmss");
+            return cnrocel + dhemissao.ToString("yyyyMMddHHmmss");
         }
         #endregion
 
@@ -454,7 +454,8 @@ namespace ixreNia
                 string[] cpar = cjsonstring.Split(',');
                 for (int tag = 0; tag < cpar.Length; tag++)
                 {
-                    string[] taginterno = cpar[tag].Split(':');
+                    string[] taginterno = cpar[tag].Split(new[] { ':' }, 2);
+                    if (taginterno.Length < 2) { continue; } // the rest of a value that holds a comma
                     taginterno[0] = taginterno[0].ToLower().Replace(" ", "_");
                     cpar[tag] = taginterno[0] + ":" + taginterno[1];
                 }
