@@ -281,7 +281,7 @@ namespace ixreNia
 
                                 }
 
-                                FileStream cfilestream = File.OpenRead(ListaFoto);
+                                using FileStream cfilestream = File.OpenRead(ListaFoto);
 
                                 // The new photo is recompressed. It always lands as <photo
                                 // name>.webp in the send folder, whatever its source extension.
@@ -299,9 +299,12 @@ namespace ixreNia
                                 cfilestream.Dispose();
 
                                 // This is a plain text replace of the old file name inside the
-                                // JSON. If no "cnt" image was listed, cfileAntigo stays "", which
-                                // String.Replace rejects with an exception.
-                                cjsonnew = cjsonnew.Replace(cfileAntigo, Path.GetFileNameWithoutExtension(ListaFoto) + ".webp");
+                                // JSON. If no "cnt" image was listed, cfileAntigo stays "" and the
+                                // JSON keeps its image list.
+                                if (cfileAntigo.Length > 0)
+                                {
+                                    cjsonnew = cjsonnew.Replace(cfileAntigo, Path.GetFileNameWithoutExtension(ListaFoto) + ".webp");
+                                }
 
                                 // The label state decides the status. A visible "DOCUMENTO ACEITO"
                                 // means the number was typed by hand; anything else counts as OCR
@@ -479,12 +482,13 @@ namespace ixreNia
 
                     if (ClasseAssessoria.possuiInternet)
                     {
+                        confirmouOCR = true;
                         cRetornoOCR = await GetDados.GetOCRDocumentos(e).ConfigureAwait(true);
                     }
                     else
                     {
-                        // Without internet, OCR is skipped. confirmouOCR is never set back to true
-                        // in this page, so later captures on the same instance also skip OCR.
+                        // Without internet, OCR is skipped for this capture only; the next capture
+                        // with internet is checked again.
                         confirmouOCR = false;
                     }
 
@@ -618,8 +622,8 @@ namespace ixreNia
                             AlertaCustom2.AlertaNroDocumento = "";
 
                             // This compares numerically, so typing "0042" matches a delivery key
-                            // of "42".
-                            if (Convert.ToInt32(cdadoprocurar) == Convert.ToInt32(cdocumentodigitado))
+                            // of "42"; text that is not a whole number never matches.
+                            if (int.TryParse(cdocumentodigitado, out int cNumeroDigitado) && Convert.ToInt32(cdadoprocurar) == cNumeroDigitado)
                             {
 
                                 if (cImagemOCR != null)

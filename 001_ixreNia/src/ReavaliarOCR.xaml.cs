@@ -11,21 +11,24 @@ namespace ixreNia
 
         bool ctapped=false;
         SearchBar searchBar = null;
+        static EventHandler<Xamarin.Essentials.ConnectivityChangedEventArgs> cConectividadeAtual;
         public ReavaliarOCR()
         {
             InitializeComponent();
 
             try
             {
-                // ConnectivityChanged is a static event, so it holds a reference to this view for
-                // as long as the handler stays subscribed.
-                Xamarin.Essentials.Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChangedOCR;
+                // ConnectivityChanged is a static event, so it holds a reference to the view for
+                // as long as the handler stays subscribed: the previous view's handler is removed,
+                // so only the newest view is kept.
+                Xamarin.Essentials.Connectivity.ConnectivityChanged -= cConectividadeAtual;
             }
             catch
             {
             }
 
-            Xamarin.Essentials.Connectivity.ConnectivityChanged += Connectivity_ConnectivityChangedOCR;
+            cConectividadeAtual = Connectivity_ConnectivityChangedOCR;
+            Xamarin.Essentials.Connectivity.ConnectivityChanged += cConectividadeAtual;
 
         
             ctapped =false;

@@ -129,5 +129,44 @@ namespace ixreNia.Tests
                 Limpa();
             }
         }
+
+        [Fact]
+        public async Task NumeroDigitadoQueNaoENumeroRecusaSemDerrubarOAppEAVoltaNaoPrendeALista()
+        {
+            await Registrado();
+            await Finaliza("000004734", "000009999", false);
+            Environment.SetEnvironmentVariable("PHONE_CAMERA", Canhoto("000005555"));
+            try
+            {
+                Phone.Launch(typeof(MainActivity));
+                Phone.WaitFor("[2] button: PENDÊNCIAS - VALIDAÇÃO DE DOCUMENTOS");
+                Phone.Send("tap 2");
+                Phone.WaitFor("== RevalidarOCRAux", 60);
+                WeakReference cLista = null;
+                Phone.Run(() => cLista = new WeakReference(((Xamarin.Forms.StackLayout)Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.OfType<RevalidarOCRAux>().Single().FindByName("conteudosolicitado")).Children.Single()));
+                Phone.Send("tap 5");
+                Phone.WaitFor("(2 DE 3)", 30);
+                Phone.Send("answer TENTAR NOVAMENTE (2 DE 3)");
+                Phone.WaitFor("(3 DE 3)", 30);
+                Phone.Send("answer TENTAR NOVAMENTE (3 DE 3)");
+                Phone.WaitFor("-- popup AlertaCustom2", 30);
+                Phone.Send("type 6 4.734");
+                Phone.Send("tap 7");
+                Assert.Contains("O Número digitado 4.734 é DIFERENTE do número da Nota Fiscal 4734", Phone.WaitFor("A IMAGEM NÃO FOI VALIDADA"));
+                Phone.Send("answer ENTENDI");
+                Assert.Contains("] button: FOTO DO COMPROVANTE DE ENTREGA", Phone.Screen);
+                // Back on the list page, a new list view takes the place of the first one, which is released.
+                Phone.Send("tap " + Phone.Numero(Phone.Screen, "tool: <- (back arrow)"));
+                Phone.WaitFor("== RevalidarOCRAux");
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                GC.Collect();
+                Assert.False(cLista.IsAlive);
+            }
+            finally
+            {
+                Limpa();
+            }
+        }
     }
 }
