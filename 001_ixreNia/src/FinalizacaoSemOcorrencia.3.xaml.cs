@@ -1,5 +1,6 @@
 using Rg.Plugins.Popup.Services;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -77,8 +78,12 @@ namespace ixreNia
             if (calertacustom1 != null) calertacustom1.eventoalerta -= View_Alerta;
             cTapped = false;
 
-            // Listeners are told of completion on every departure, including a push to the camera.
-            cFinalizado?.Invoke(this, cFinalizado0);
+            // Listeners are told of completion only when the page leaves, not while the camera is
+            // open or a page (signature, viewer) is pushed above it.
+            if (!ClasseAssessoria.CameraTirandoFoto && !Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.SkipWhile(p => p != this).Skip(1).Any())
+            {
+                cFinalizado?.Invoke(this, cFinalizado0);
+            }
 
         }
         protected override async void OnAppearing()

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -224,6 +225,7 @@ namespace ixreNia {
 			// The popup's Disappearing event is the only thing that releases the wait, and the
 			// wait runs on a pool thread so the UI keeps going.
 			popup.Disappearing += (sender2, e2) => waitHandle.Set(); //libera o WaitHandle para seguir em frente
+			await Application.Current.MainPage.Navigation.PushAsync(popup, false).ConfigureAwait(true);
 
 			//AGUARDA O WAITHANDLE LIBERAR
 			await Task.Run(() => waitHandle.WaitOne()).ConfigureAwait(true);
@@ -415,6 +417,7 @@ namespace ixreNia {
 					// when the using block ends.
 					using (UserDialogs.Instance.Loading("Transmitindo os dados informados", null, null, true, null)) {
 						await Task.Delay(500).ConfigureAwait(true);
+						cFinalizado0 = "true";
 
 						if (MainThread.IsMainThread) {
 							await Application.Current.MainPage.Navigation.PopAsync(false).ConfigureAwait(true);
@@ -427,8 +430,11 @@ namespace ixreNia {
 
 				}
 			}
-			catch {}
-			cFinalizado0 = "true";
+			catch {
+				cTapped = false;
+				habilitabotao();
+				UserDialogs.Instance.Alert("NÃO FOI POSSÍVEL FINALIZAR, FAVOR TENTAR NOVAMENTE", "AVISO", "FECHAR");
+			}
 		}
 
 		/// <summary>
@@ -455,8 +461,11 @@ namespace ixreNia {
 
 		protected override void OnDisappearing() {
 			base.OnDisappearing();
-			// Subscribers get "true" or "false" as text, never a bool.
-			cFinalizado?.Invoke(this, cFinalizado0);
+			// Subscribers get "true" or "false" as text, never a bool, once the page leaves (not when
+			// a page is pushed above it).
+			if (!Application.Current.MainPage.Navigation.NavigationStack.SkipWhile(p => p != this).Skip(1).Any()) {
+				cFinalizado?.Invoke(this, cFinalizado0);
+			}
 		}
 
 		protected override void OnAppearing() {

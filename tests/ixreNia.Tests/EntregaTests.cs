@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -195,6 +196,77 @@ namespace ixreNia.Tests
                 Assert.Contains("NUMERO_NOTA: 4799", cTela);
                 Assert.Contains("NUMERO_NOTA: 4712", cTela);
                 Assert.Empty(SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 3));
+            }
+            finally
+            {
+                ChavesSeguranca.removeTodasChaves();
+            }
+        }
+
+        [Fact]
+        public async Task FinalizacaoSemEnviarSoAvisaAoSairQueNaoFinalizou()
+        {
+            await EmTransito("TESTE1", true, "4711");
+            var cAvisos = new List<string>();
+            try
+            {
+                Toca("button: Finalizar a Entrega");
+                Toca("button: Entrega/Coleta SEM Ocorrência", "== RegistroEntrega");
+                Toca("button: Confirma", "NUMERO NOTA: 4711");
+                Phone.WaitFor("== FinalizacaoSemOcorrencia");
+                Phone.Run(() => Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.OfType<FinalizacaoSemOcorrencia>().Single().cFinalizado += (s, e) => cAvisos.Add(e));
+                Phone.Send("camera " + Canhoto("4711"));
+                Toca("button: FOTO DO COMPROVANTE DE ENTREGA");
+                Phone.WaitFor("cnt.cnt");
+                Phone.Send("wait 2");
+                Toca("button: FINALIZAR");
+                Assert.Contains("Não foram preenchidas informações válidas e obrigatórias", Phone.WaitFor("Informações Obrigatórias"));
+                Phone.Send("answer FECHAR");
+                Toca("button: Visualizar");
+                Toca("tool: <- (back arrow)", "== VisualizarImagem2");
+                Toca("tool: <- (back arrow)", "== FinalizacaoSemOcorrencia");
+                Assert.StartsWith("== GridSelecaoEntregaAux", Phone.WaitFor("== GridSelecaoEntregaAux"));
+                Assert.Equal(new[] { "false" }, cAvisos);
+            }
+            finally
+            {
+                Limpa();
+            }
+        }
+
+        [Fact]
+        public async Task FinalizacaoMostraAsOcorrenciasEAvisaQueNaoFinalizouOQueFalhou()
+        {
+            await ListaDocumentosTests.Registrado();
+            var cAvisos = new List<string>();
+            try
+            {
+                Phone.Launch(typeof(MainActivity));
+                Phone.WaitFor("► ENTREGA NOTA FISCAL");
+                // As MetadadosDocumentos opens it: the captured photo, the fields and no position.
+                Phone.Run(() =>
+                {
+                    var cPagina = new finalizacao(new List<string> { Canhoto("4711") }, new List<DadosMetadados>(), new Syncfusion.XForms.MaskedEdit.SfMaskedEdit[0], null);
+                    cPagina.cFinalizado += (s, e) => cAvisos.Add(e);
+                    Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(cPagina, false);
+                });
+                Toca("button: OCORRÊNCIA", "== finalizacao");
+                Assert.StartsWith("== ocorrencias", Phone.WaitFor("== ocorrencias"));
+                Phone.Send("answer ENTENDI");
+                Phone.Send("back");
+                Phone.WaitFor("== finalizacao");
+                Toca("button: ENTREGUE");
+                Toca("button: FINALIZAR ENTREGA");
+                Assert.Contains("Não foram preenchidas informações obrigatórias", Phone.WaitFor("Informações Obrigatórias"));
+                Phone.Send("answer Fechar");
+                Phone.Send("type " + Phone.Numero(Phone.Screen, "entry: \"\"") + " Maria Souza");
+                Phone.Send("type " + Phone.Numero(Phone.Screen, "entry: \"\"") + " 123456789");
+                Toca("button: FINALIZAR ENTREGA");
+                Assert.Contains("] button: VOLTAR", Phone.WaitFor("NÃO FOI POSSÍVEL FINALIZAR"));
+                Phone.Send("answer FECHAR");
+                Toca("button: VOLTAR");
+                Assert.StartsWith("== ListaDocumentos", Phone.WaitFor("== ListaDocumentos"));
+                Assert.Equal(new[] { "false" }, cAvisos);
             }
             finally
             {
