@@ -222,8 +222,9 @@ namespace ixreNia
                 if (cDocumentoValidado)
                 {
                     // The placeholder image takes the first slot while no real photo exists. The
-                    // first real capture replaces it instead of being added after it.
-                    if (ListaFotos[0] == "imagemnaodisponivel.png")
+                    // first real capture replaces it instead of being added after it; a list left
+                    // empty by a failed send gets the capture added.
+                    if (ListaFotos.Count > 0 && ListaFotos[0] == "imagemnaodisponivel.png")
                     {
                         ListaFotos[0] = e;
                     }
@@ -636,8 +637,9 @@ namespace ixreNia
                     {
                         await Task.Delay(500).ConfigureAwait(true);
                         // The placeholder is dropped before sending, so only real photos are
-                        // uploaded. If no photo was taken, the list is then empty.
-                        if (ListaFotos[0] == "imagemnaodisponivel.png")
+                        // uploaded. If no photo was taken, the list is then empty, also when the
+                        // user taps again after a failed send.
+                        if (ListaFotos.Count > 0 && ListaFotos[0] == "imagemnaodisponivel.png")
                         {
                             ListaFotos.RemoveAt(0);
                         }
@@ -728,6 +730,7 @@ namespace ixreNia
                             }
                         }
 
+                        cFinalizado0 = "true";
                         // When no record of this document is left in status 1, the whole document
                         // is done. Its .geo files, whose names start with the document id before
                         // "_", are removed and the user goes back to the shell. Otherwise the user
@@ -764,7 +767,6 @@ namespace ixreNia
 
             // This runs after every path that did not return early, including a validation failure
             // and the caught errors above.
-            cFinalizado0 = "true";
             try
             {
                 System.IO.File.Delete(System.IO.Path.Combine(Paramsettings.cPastaAssess, "endereco.nao"));
