@@ -377,13 +377,13 @@ namespace ixreNia
             {
                 if (MainThread.IsMainThread == true)
                 {
-                    await Application.Current.MainPage.Navigation.PopAsync(false).ConfigureAwait(true);
+                    await PopupNavigation.Instance.PopAsync(false).ConfigureAwait(true);
                 }
                 else
                 {
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        await Application.Current.MainPage.Navigation.PopAsync(false).ConfigureAwait(true);
+                        await PopupNavigation.Instance.PopAsync(false).ConfigureAwait(true);
                     });
                 }
             }
