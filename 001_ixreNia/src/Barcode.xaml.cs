@@ -270,19 +270,23 @@ namespace ixreNia
 
         void scanTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            try
+            // The timer ticks on a pool thread; the view is changed on the main thread.
+            Device.BeginInvokeOnMainThread(() =>
             {
-                if (!zxing.IsTorchOn)
+                try
                 {
-                    zxing.IsTorchOn = !zxing.IsTorchOn;
-                    // The torch is turned on only once. After that the handler detaches, so later
-                    // ticks do nothing even though the timer keeps running.
-                    scanTimer.Elapsed -= scanTimer_Elapsed;
+                    if (!zxing.IsTorchOn)
+                    {
+                        zxing.IsTorchOn = !zxing.IsTorchOn;
+                        // The torch is turned on only once. After that the handler detaches, so later
+                        // ticks do nothing even though the timer keeps running until the page leaves.
+                        scanTimer.Elapsed -= scanTimer_Elapsed;
+                    }
                 }
-            }
-            catch
-            {
-            }
+                catch
+                {
+                }
+            });
         }
 
         private void abortclicked(object sender, EventArgs e)
@@ -376,6 +380,8 @@ namespace ixreNia
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            // Every exit (scan, abort, back or minimize) leaves the page for good, so its timer goes.
+            scanTimer.Dispose();
             // The page was left without a scan, abort or back press, so it counts as minimized: it
             // stops the camera and makes the document list the root page. Every intentional exit
             // must set scanneou before navigating, or this branch will also run.

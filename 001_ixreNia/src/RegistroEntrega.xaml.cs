@@ -50,14 +50,19 @@ namespace ixreNia
         }
         /// <summary>
         /// Returned outcome: loads the occurrence data for this document with code 3 and opens the
-        /// selection screen with the first item. If the list is empty, indexing [0] throws and the
-        /// empty catch leaves the driver on this page with no feedback.
+        /// selection screen with the first item. If the list is empty, the driver is told and stays
+        /// on this page.
         /// </summary>
         private async void comodevolvida(object sender, System.EventArgs args)
         {
             try
             {
                 List<DadosOcorrencia> itemColetaDevolvida = SqlLiteDadosOcorrencia.GetDadosOcorrencia(iddocumento, 3);
+                if (itemColetaDevolvida.Count == 0)
+                {
+                    await DisplayAlert("FAVOR REINICIAR A APLICAÇÃO!", "Infelizmente a Lista de ocorrências não foi carregada corretamente.", "ENTENDI").ConfigureAwait(true);
+                    return;
+                }
 
                 string chaveseguranca = await ChavesSeguranca.getchave();
 
@@ -134,6 +139,11 @@ namespace ixreNia
                     verdadeassinatura = false;
                 }
                 List<DadosOcorrencia> itens = SqlLiteDadosOcorrencia.GetDadosOcorrencia(iddocumento, 1);
+                if (itens.Count == 0)
+                {
+                    await DisplayAlert("FAVOR REINICIAR A APLICAÇÃO!", "Infelizmente a Lista de ocorrências não foi carregada corretamente.", "ENTENDI").ConfigureAwait(true);
+                    return;
+                }
 
                 if (MainThread.IsMainThread)
                 {
