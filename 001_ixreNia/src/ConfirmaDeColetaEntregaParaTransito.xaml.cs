@@ -1,3 +1,4 @@
+using Acr.UserDialogs;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -121,8 +122,8 @@ namespace ixreNia
             idindexacao = "\"dadosindexacao\":[" + idindexacao + "]";
             #endregion
             #region [Envia a http]
-            // A failed transmission is swallowed, so the items are still marked locally and the
-            // screen still closes.
+            // When the transmission fails the items stay as they are and the screen stays open,
+            // so the driver can confirm again.
             try
             {
                 await PostDados.Transmitir("88 - EM TRANSITO", "EM TRANSITO", "INDISPONIVEL", idindexacao,
@@ -130,7 +131,9 @@ namespace ixreNia
             }
             catch
             {
-
+                ctapped = false;
+                UserDialogs.Instance.Alert("FAVOR TENTAR NOVAMENTE", "INTERNET INSTÁVEL", "FECHAR");
+                return;
             }
             #endregion
             #region [Mudança de status dos volumes]

@@ -110,9 +110,10 @@ namespace ixreNia
             //coloca em uma lista keyvalue para poder converter para Json
             for (int i = 0; i < ListacRetorno.Count; i++)
             {
-                // maskededit must have at least as many entries as the list, matched by index.
-                // Keys and values are not escaped, so a quote in a value breaks the JSON.
-                lresultJson.Add(new KeyValuePair<string, string>(ListacRetorno[i].cNomeCampo.ToString().Trim(), Convert.ToString(maskededit[i].Value).Trim()));
+                // maskededit must have at least as many entries as the list, matched by index; a
+                // list field has no editor and is stored empty. Keys and values are not escaped,
+                // so a quote in a value breaks the JSON.
+                lresultJson.Add(new KeyValuePair<string, string>(ListacRetorno[i].cNomeCampo.ToString().Trim(), Convert.ToString(maskededit[i]?.Value).Trim()));
             }
 
             string jsonString = "{";

@@ -1107,8 +1107,8 @@ namespace ixreNia
             if (Consistencia(0))
             {
                 // The finalization page receives the photo list, the field definitions, the
-                // editors and the geolocation list. The geolocation list stays null on this
-                // screen.
+                // editors and the geolocation list, taken now.
+                GeoLocalizacao = await ClasseAssessoria.VerificaPosicaoAtual().ConfigureAwait(true);
                 finalizacao modalPageFinalizacao = new finalizacao(this.cFoto, this.cListaC, this.maskededit, GeoLocalizacao);
 
                 modalPageFinalizacao.cFinalizado += FinalizacaoRetorno;

@@ -76,7 +76,7 @@ namespace ixreNia.Tests
                 Phone.Send("tap " + Phone.Numero(cTela, "button: Incluir"));
                 Phone.Send("tap " + Phone.Numero(Phone.WaitFor("button: Salvar"), "button: Salvar"));
                 Assert.Contains("ENTREGA/COLETA JÁ CADASTRADA", Phone.WaitFor("JÁ CADASTRADA"));
-                Assert.Single(SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 0, 999));
+                Assert.Empty(SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 1, 999));
             }
             finally
             {
@@ -191,6 +191,32 @@ namespace ixreNia.Tests
         }
 
         [Fact]
+        public async Task ConfirmarViagemQueNaoGravouOEmTransitoFicaNaConfirmacao()
+        {
+            string cTela = await Abre(0, "000004711");
+            try
+            {
+                // The phone's storage refuses the writes of the queue.
+                Directory.Delete(Paramsettings.cPastaTemp, true);
+                Phone.Send("tap " + Phone.Numero(cTela, "button: Selecionar Todos"));
+                Phone.Send("tap " + Phone.Numero(Phone.Screen, "button: Iniciar Viagem"));
+                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("Confirma o Início de Viagem"), "button: Sim"));
+                Phone.WaitFor("FAVOR TENTAR NOVAMENTE");
+                Phone.Send("answer FECHAR");
+                Assert.Empty(SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 1, 999));
+                Directory.CreateDirectory(Paramsettings.cPastaTemp);
+                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("Confirma o Início de Viagem"), "button: Sim"));
+                Phone.WaitFor("[Em Trânsito]");
+                Assert.Equal("000004711", (string)Registros()["88 - EM TRANSITO"].Single()["dadosindexacao"][0]["numero_nota"]);
+            }
+            finally
+            {
+                Directory.CreateDirectory(Paramsettings.cPastaTemp);
+                Limpa();
+            }
+        }
+
+        [Fact]
         public async Task CancelarAEntregaVoltaAosEmbarcadosEEnfileiraReinicio()
         {
             string cTela = await Abre(1, "000004711", "000004712");
@@ -247,7 +273,10 @@ namespace ixreNia.Tests
                 Phone.Send("tap " + Phone.Numero(Phone.WaitFor("button:  Ler Código de Barras"), "button:  Ler Código de Barras"));
                 Phone.WaitFor("== Barcode");
                 Assert.Contains("entry: \"11.222.333/0001-81\"", Phone.WaitFor("entry: \"000004713\""));
-                Phone.Send("tap " + Phone.Numero(Phone.Screen, "tool: <-"));
+                // Saved with the list field empty.
+                Phone.Send("tap " + Phone.Numero(Phone.Screen, "button: Salvar"));
+                Phone.WaitFor("button: Iniciar Viagem");
+                Assert.Contains(SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 0, 999), d => d.jsonColeta.Contains("000004713") && d.jsonColeta.Contains("\"TIPO\":\"\""));
                 // Starting the trip of the stored pickup sends it with the list field empty.
                 Phone.Run(() => Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new MetadadosDocumentos(101, 11, "► ENTREGA NOTA FISCAL", cCampos, cDados, 0, 0, false, false, "transito", cExistentes, 0), false));
                 Phone.Send("tap " + Phone.Numero(Phone.WaitFor("Confirma o Início da Viagem?"), "button: Sim"));
