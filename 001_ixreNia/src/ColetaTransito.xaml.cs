@@ -263,7 +263,9 @@ namespace ixreNia
 
           void ListView_SelectionChanging(object sender, ItemSelectionChangingEventArgs e)
           {
-               listadedados = JsonApoio.convertJsontoList(listView.ItemsSource.ToString());
+               // The rows being selected are parsed, as ColetaEntrega parses its selected row.
+               foreach (var cItem in e.AddedItems)
+                    listadedados = JsonApoio.convertJsontoList(GetDados.FixApiResponseString(cItem.ToString()));
           }
 
           /// <summary>

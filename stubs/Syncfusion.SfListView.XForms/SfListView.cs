@@ -31,6 +31,7 @@ namespace Syncfusion.ListView.XForms
 
     public class ItemSelectionChangingEventArgs : EventArgs
     {
+        public ObservableCollection<object> AddedItems { get; } = new ObservableCollection<object>();
     }
 
     /// <summary>
