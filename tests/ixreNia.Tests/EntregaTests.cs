@@ -278,6 +278,40 @@ namespace ixreNia.Tests
         }
 
         [Fact]
+        public async Task DevolvidaSemFotoQueNaoGravouAvisaDeNovoEAFotoSeguinteVaiNoEnvio()
+        {
+            await EmTransito("TESTE1", true, "4711");
+            try
+            {
+                Toca("button: Finalizar a Entrega");
+                Toca("button: Entrega/Coleta DEVOLVIDA", "== RegistroEntrega");
+                Toca("button: Confirma", "NUMERO NOTA: 4711");
+                Phone.WaitFor("tool: <- (back arrow)", 40);
+                Phone.Send("type " + Phone.Numero(Phone.Screen, "entry: \"\"") + " RECUSADA NA PORTARIA");
+                // The phone's storage refuses the writes of the queue, twice.
+                Directory.Delete(Paramsettings.cPastaTemp, true);
+                Toca("button: FINALIZAR");
+                Phone.WaitFor("FAVOR TENTAR NOVAMENTE");
+                Phone.Send("answer FECHAR");
+                Toca("button: FINALIZAR");
+                Assert.Contains("FAVOR TENTAR NOVAMENTE", Phone.WaitFor("FAVOR TENTAR NOVAMENTE"));
+                Phone.Send("answer FECHAR");
+                Directory.CreateDirectory(Paramsettings.cPastaTemp);
+                Phone.Send("camera " + Canhoto("4711"));
+                Toca("button: FOTOS DA OCORRÊNCIA");
+                Phone.Send("wait 2");
+                Toca("button: FINALIZAR");
+                Phone.WaitFor("[Embarcados]");
+                Assert.EndsWith("tmp.webp", (string)Registro(Paramsettings.cPastaEnviarWork)["imagens"].Single());
+            }
+            finally
+            {
+                Directory.CreateDirectory(Paramsettings.cPastaTemp);
+                Limpa();
+            }
+        }
+
+        [Fact]
         public async Task FinalizacaoMostraAsOcorrenciasEAvisaQueNaoFinalizouOQueFalhou()
         {
             await ListaDocumentosTests.Registrado();
@@ -286,7 +320,7 @@ namespace ixreNia.Tests
             {
                 Phone.Launch(typeof(MainActivity));
                 Phone.WaitFor("► ENTREGA NOTA FISCAL");
-                // As MetadadosDocumentos opens it: the captured photo, the fields and no position.
+                // The captured photo and the fields, with no position, so finishing fails.
                 Phone.Run(() =>
                 {
                     var cPagina = new finalizacao(new List<string> { Canhoto("4711") }, new List<DadosMetadados>(), new Syncfusion.XForms.MaskedEdit.SfMaskedEdit[0], null);
