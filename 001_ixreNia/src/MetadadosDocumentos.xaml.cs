@@ -1413,7 +1413,7 @@ namespace ixreNia
             {
                 for (int i = 0; i < cContadorcListaC; i++)
                 {
-                    if (cListaC[i].cvalorpadrao != null && cListaC[i].cvalorpadrao.Length > 0 && cListaC[i].cTipo.ToUpper(System.Globalization.CultureInfo.CurrentCulture) != "LISTA")
+                    if (cListaC[i].cvalorpadrao != null && cListaC[i].cvalorpadrao.Length > 0 && maskededit[i] != null)
                     {
                         maskededit[i].Value = ClasseAssessoria.RemoverAcentos(cListaC[i].cvalorpadrao.Trim());
                     }
@@ -1522,7 +1522,7 @@ namespace ixreNia
             {
                 if (ListacRetorno[i].cvalorpadrao != null &&
                     ListacRetorno[i].cvalorpadrao.Length > 0 &&
-                    ListacRetorno[i].cTipo.ToUpper(System.Globalization.CultureInfo.CurrentCulture) != "LISTA")
+                    maskededit[i] != null)
                 {
                     maskededit[i].Value = ClasseAssessoria.RemoverAcentos(ListacRetorno[i].cvalorpadrao.Trim());
                 }

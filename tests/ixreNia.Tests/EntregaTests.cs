@@ -51,6 +51,16 @@ namespace ixreNia.Tests
             return cFoto;
         }
 
+        // The address of CEP 01310-100, number 100, confirmed on ConfirmaEndereco, up to the navigator prompt.
+        static void ConfirmaEnderecoDoCep()
+        {
+            Toca("button: Alterar o Endereço");
+            Phone.Send("type " + Phone.Numero(Phone.WaitFor("== ConfirmaEndereco"), "entry: \"\"  (CEP)") + " 01310100");
+            Phone.Send("type " + Phone.Numero(Phone.WaitFor("Bela Vista"), "entry: \"\"") + " 100");
+            Toca("button: Confirma");
+            Phone.WaitFor("Deseja abrir o Navegador");
+        }
+
         internal static JObject Registro(string cPasta) => JObject.Parse(File.ReadAllText(Directory.GetFiles(cPasta, "*.json").Single()));
 
         internal static void Limpa()
@@ -69,11 +79,7 @@ namespace ixreNia.Tests
             await EmTransito("TESTE1", true, "4711");
             try
             {
-                Toca("button: Alterar o Endereço");
-                Phone.Send("type " + Phone.Numero(Phone.WaitFor("== ConfirmaEndereco"), "entry: \"\"  (CEP)") + " 01310100");
-                Phone.Send("type " + Phone.Numero(Phone.WaitFor("Bela Vista"), "entry: \"\"") + " 100");
-                Toca("button: Confirma");
-                Phone.WaitFor("Deseja abrir o Navegador");
+                ConfirmaEnderecoDoCep();
                 Phone.Send("answer Sim");
                 Assert.Contains("(the phone opens the map at -23.5631,-46.6544 (Driving))", Phone.WaitFor("opens the map"));
                 Assert.Equal("AVENIDA PAULISTA DE 612 A 1510 - LADO PAR, 100-BELA VISTA-SAO PAULO-SP- CEP 01310100", (string)Registro(Paramsettings.cPastaEnviarWork)["dadosintegracao"][0]["endereco"]);
@@ -116,11 +122,7 @@ namespace ixreNia.Tests
             System.Console.SetError(cErros);
             try
             {
-                Toca("button: Alterar o Endereço");
-                Phone.Send("type " + Phone.Numero(Phone.WaitFor("== ConfirmaEndereco"), "entry: \"\"  (CEP)") + " 01310100");
-                Phone.Send("type " + Phone.Numero(Phone.WaitFor("Bela Vista"), "entry: \"\"") + " 100");
-                Toca("button: Confirma");
-                Phone.WaitFor("Deseja abrir o Navegador");
+                ConfirmaEnderecoDoCep();
                 Phone.Send("network off");
                 Phone.Send("answer Sim");
                 Phone.Send("wait 2");

@@ -51,6 +51,17 @@ namespace ixreNia.Tests
                 null, null, new List<string> { Canhoto(cImpresso) }, "101", "", cConfirmouOCR, "PENDENTE");
         }
 
+        // The receipt's photo, taken on the list, is read with another number three times; the popup for typing it opens.
+        static void TresLeiturasFalham()
+        {
+            Phone.Send("tap 5");
+            Phone.WaitFor("(2 DE 3)", 30);
+            Phone.Send("answer TENTAR NOVAMENTE (2 DE 3)");
+            Phone.WaitFor("(3 DE 3)", 30);
+            Phone.Send("answer TENTAR NOVAMENTE (3 DE 3)");
+            Phone.WaitFor("-- popup AlertaCustom2", 30);
+        }
+
         static void Limpa()
         {
             Environment.SetEnvironmentVariable("PHONE_CAMERA", null);
@@ -132,12 +143,7 @@ namespace ixreNia.Tests
                 string cTela = Phone.WaitFor("== RevalidarOCRAux", 60);
                 Assert.Contains("[4] tap: [ ] | NUMERO NOTA: 000004733", cTela);
                 Assert.DoesNotContain("000004732", cTela);
-                Phone.Send("tap 5");
-                Phone.WaitFor("(2 DE 3)", 30);
-                Phone.Send("answer TENTAR NOVAMENTE (2 DE 3)");
-                Phone.WaitFor("(3 DE 3)", 30);
-                Phone.Send("answer TENTAR NOVAMENTE (3 DE 3)");
-                Phone.WaitFor("-- popup AlertaCustom2", 30);
+                TresLeiturasFalham();
                 Phone.Send("type 6 4733");
                 Phone.Send("tap 7");
                 Assert.Contains("[7] button: FINALIZAR", Phone.WaitFor("DOCUMENTO ACEITO"));
@@ -168,12 +174,7 @@ namespace ixreNia.Tests
                 Phone.WaitFor("== RevalidarOCRAux", 60);
                 WeakReference cLista = null;
                 Phone.Run(() => cLista = new WeakReference(((Xamarin.Forms.StackLayout)Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.OfType<RevalidarOCRAux>().Single().FindByName("conteudosolicitado")).Children.Single()));
-                Phone.Send("tap 5");
-                Phone.WaitFor("(2 DE 3)", 30);
-                Phone.Send("answer TENTAR NOVAMENTE (2 DE 3)");
-                Phone.WaitFor("(3 DE 3)", 30);
-                Phone.Send("answer TENTAR NOVAMENTE (3 DE 3)");
-                Phone.WaitFor("-- popup AlertaCustom2", 30);
+                TresLeiturasFalham();
                 Phone.Send("type 6 4.734");
                 Phone.Send("tap 7");
                 Assert.Contains("O Número digitado 4.734 é DIFERENTE do número da Nota Fiscal 4734", Phone.WaitFor("A IMAGEM NÃO FOI VALIDADA"));
