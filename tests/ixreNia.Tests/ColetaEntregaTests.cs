@@ -153,6 +153,10 @@ namespace ixreNia.Tests
                 Phone.Send("tap " + Phone.Numero(Phone.Screen, "button: Selecionar Todos"));
                 Phone.Send("tap " + Phone.Numero(Phone.Screen, "button: Iniciar Viagem"));
                 Phone.Send("tap " + Phone.Numero(Phone.WaitFor("Confirma o Início de Viagem"), "button: Sim"));
+                // The trip has no address yet: its alert and page open over the Em Trânsito tab.
+                Phone.WaitFor("== ConfirmaEndereco");
+                Phone.Send("answer CADASTRAR");
+                Phone.Send("back");
                 Assert.Contains("button: Realizadas\n    0\n    2\n", Phone.WaitFor("[Em Trânsito]"));
                 Assert.Equal(2, SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 1, 999).Count);
                 var cFila = Registros();
