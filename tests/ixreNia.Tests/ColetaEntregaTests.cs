@@ -152,12 +152,12 @@ namespace ixreNia.Tests
                 Assert.Equal(2, SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 0, 999).Count);
                 Phone.Send("tap " + Phone.Numero(Phone.Screen, "button: Selecionar Todos"));
                 Phone.Send("tap " + Phone.Numero(Phone.Screen, "button: Iniciar Viagem"));
-                Phone.Send("tap " + Phone.Numero(Phone.WaitFor("Confirma o Início de Viagem"), "button: Sim"));
-                // The trip has no address yet: its alert and page open over the Em Trânsito tab.
+                string cConfirma = Phone.WaitFor("Confirma o Início de Viagem");
+                int cMarca = Phone.Printed.Length;
+                Phone.Send("tap " + Phone.Numero(cConfirma, "button: Sim"));
+                // The trip has no address yet, so the address page opens over the Em Trânsito tab.
                 Phone.WaitFor("== ConfirmaEndereco");
-                Phone.Send("answer CADASTRAR");
-                Phone.Send("back");
-                Assert.Contains("button: Realizadas\n    0\n    2\n", Phone.WaitFor("[Em Trânsito]"));
+                Assert.Contains("button: Realizadas\n    0\n    2\n", Phone.Printed.Substring(cMarca));
                 Assert.Equal(2, SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(101, 1, 999).Count);
                 var cFila = Registros();
                 Assert.Equal(new[] { "000004711", "000004712" }, cFila["00 - COLETA REALIZADA"].Single()["dadosindexacao"].Select(d => (string)d["numero_nota"]));
