@@ -9,14 +9,21 @@ namespace ixreNia.Tests
     [Collection(Sozinho.Nome)]
     public class ChavesTests
     {
-        [Fact]
-        public async Task SemSecureStorageAChaveVaiCifradaParaArquivo()
+        // Points HOME at a file, so the phone's key store can't be written; returns the HOME to put back.
+        static string SemCofre()
         {
             Directory.CreateDirectory(Paramsettings.cPastaAssess);
             string cHome = Environment.GetEnvironmentVariable("HOME");
             string cSemCofre = Path.Combine(TestPhone.Home, "sem-cofre");
             File.WriteAllText(cSemCofre, "");
-            Environment.SetEnvironmentVariable("HOME", cSemCofre); // the phone's key store can't be written
+            Environment.SetEnvironmentVariable("HOME", cSemCofre);
+            return cHome;
+        }
+
+        [Fact]
+        public async Task SemSecureStorageAChaveVaiCifradaParaArquivo()
+        {
+            string cHome = SemCofre();
             try
             {
                 Assert.True(await ChavesSeguranca.cpf("12345678900"));
@@ -37,12 +44,8 @@ namespace ixreNia.Tests
         [Fact]
         public async Task ArquivoDeChaveMudaACadaGravacaoEOGravadoAntesAindaSeLe()
         {
-            Directory.CreateDirectory(Paramsettings.cPastaAssess);
-            string cHome = Environment.GetEnvironmentVariable("HOME");
-            string cSemCofre = Path.Combine(TestPhone.Home, "sem-cofre");
-            File.WriteAllText(cSemCofre, "");
+            string cHome = SemCofre();
             string cArquivo = Path.Combine(Paramsettings.cPastaAssess, "cpf.kys");
-            Environment.SetEnvironmentVariable("HOME", cSemCofre); // the phone's key store can't be written
             try
             {
                 Assert.True(await ChavesSeguranca.cpf("12345678900"));
