@@ -14,21 +14,20 @@ public static class StorageInformation
 {
     public static bool EspacoDisponivel()
     {
-        bool boo = true;
-        double totalSpaceInGB = 100;
+        bool espacoDisponivel = true;
+        double totalSpace = 100;
         try
         {
-            totalSpaceInGB = Android.OS.Environment.StorageDirectory.TotalSpace;
+            totalSpace = Android.OS.Environment.StorageDirectory.TotalSpace;
 
             double freeSpaceInGB = Android.OS.Environment.RootDirectory.FreeSpace / (1024.0 * 1024 * 1024);
-            var store = freeSpaceInGB / totalSpaceInGB;
             if (freeSpaceInGB < .1)
             {
-                boo = false;
+                espacoDisponivel = false;
             }
 
         }
         catch { }
-        return boo;
+        return espacoDisponivel;
     }
 }
