@@ -50,17 +50,17 @@ namespace ixreNia.Droid
 
                     var tcs = new TaskCompletionSource<string>();
 
-                    // The handler is static and shared, so every pending call's dp runs on the
+                    // The handler is static and shared, so every pending call's OnImageResult runs on the
                     // next result event.
-                    AtivaCameraActivity.ImageResultHandler += dp;
+                    AtivaCameraActivity.ImageResultHandler += OnImageResult;
                     return tcs.Task;
 
 
-                    void dp(object s, EventArgs e)
+                    void OnImageResult(object s, EventArgs e)
                     {
                         // Unsubscribes before completing so the handler fires at most once for
                         // this call.
-                        AtivaCameraActivity.ImageResultHandler -= dp;
+                        AtivaCameraActivity.ImageResultHandler -= OnImageResult;
 
                         try
                         {
@@ -91,7 +91,7 @@ namespace ixreNia.Droid
         public static string imageFileName { get; set; }
         public static EventHandler ImageResultHandler { get; set; }
         public string ImageName { get; private set; }
-        public static string ImmageNametemp { get; set; }
+        public static string ImageNameTemp { get; set; }
         private readonly Intent takePictureIntent = new Intent(MediaStore.ActionImageCapture);
 
         protected override void OnCreate(Bundle bundle)
@@ -108,7 +108,7 @@ namespace ixreNia.Droid
 
                 // Built once per fresh activity start and reused by createImageFile and
                 // OnActivityResult, so both must read the same value.
-                ImmageNametemp = ixreNia.ClasseAssessoria.getComplementoGuid() + Guid.NewGuid() + ixreNia.FinalizacaoSemOcorrencia.extensao.Replace(".", "") + ixreNia.FinalizacaoSemOcorrencia.extensao;
+                ImageNameTemp = ixreNia.ClasseAssessoria.getComplementoGuid() + Guid.NewGuid() + ixreNia.FinalizacaoSemOcorrencia.extensao.Replace(".", "") + ixreNia.FinalizacaoSemOcorrencia.extensao;
 
                 photoFile = null;
                 if (takePictureIntent.ResolveActivity(PackageManager) != null)
@@ -133,9 +133,9 @@ namespace ixreNia.Droid
                         try
                         {
 
-                            Android.Net.Uri y = Android.Net.Uri.FromFile(photoFile);
+                            Android.Net.Uri photoUri = Android.Net.Uri.FromFile(photoFile);
                             takePictureIntent.SetFlags(ActivityFlags.ClearTop);
-                            takePictureIntent.PutExtra(MediaStore.ExtraOutput, y);
+                            takePictureIntent.PutExtra(MediaStore.ExtraOutput, photoUri);
 
                             // Request code 100 must match the check in OnActivityResult.
                             StartActivityForResult(takePictureIntent, 100);
@@ -206,7 +206,7 @@ namespace ixreNia.Droid
 
                     // Rebuilds the path from the static name, which must still hold the value set
                     // in OnCreate.
-                    ImageName = System.IO.Path.Combine(GetExternalFilesDir(Android.OS.Environment.DirectoryPictures).ToString(), ImmageNametemp);
+                    ImageName = System.IO.Path.Combine(GetExternalFilesDir(Android.OS.Environment.DirectoryPictures).ToString(), ImageNameTemp);
                 }
                 else
                 {
@@ -240,7 +240,7 @@ namespace ixreNia.Droid
 
             // CreateNewFile leaves an existing file untouched and returns false, and that return
             // value is ignored here.
-            var photoFile = new Java.IO.File(Android.App.Application.Context.GetExternalFilesDir(Android.OS.Environment.DirectoryPictures).AbsolutePath, ImmageNametemp);
+            var photoFile = new Java.IO.File(Android.App.Application.Context.GetExternalFilesDir(Android.OS.Environment.DirectoryPictures).AbsolutePath, ImageNameTemp);
             photoFile.CreateNewFile();
             return photoFile;
         }
@@ -263,7 +263,7 @@ namespace ixreNia.Droid
                 // file yields 0 through the catch.
                 using (Android.Media.ExifInterface exif = new Android.Media.ExifInterface(ixreNia.ClasseAssessoria.cfotoativa))
                 {
-                    orientation = (int)exif.GetAttributeInt(Android.Media.ExifInterface.TagOrientation, (int)Android.Media.Orientation.Normal);
+                    orientation = exif.GetAttributeInt(Android.Media.ExifInterface.TagOrientation, (int)Android.Media.Orientation.Normal);
                     return ExifToDegrees(orientation);
                 }
             }
