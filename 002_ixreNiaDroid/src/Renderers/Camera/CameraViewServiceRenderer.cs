@@ -67,8 +67,8 @@ namespace ixreNia.Droid.Renderers.Camera
             var memoryImageData = Android.Graphics.BitmapFactory.DecodeStream(CameraDroid.imageData0);
 
             // Create a canvas to draw onto.
-            var image = new Canvas();
-            image.DrawBitmap(memoryImageData, 0, 0, null);
+            var canvas = new Canvas();
+            canvas.DrawBitmap(memoryImageData, 0, 0, null);
 
             //clear the memory stream
             CameraDroid.imageData0.SetLength(0);
@@ -76,10 +76,10 @@ namespace ixreNia.Droid.Renderers.Camera
 
             // The stream was truncated above, so afterwards it holds only the WebP bytes.
             memoryImageData.Compress(Bitmap.CompressFormat.Webp, 70, CameraDroid.imageData0);
-            image.Dispose();
+            canvas.Dispose();
 
             CameraDroid.imageData0.Seek(0, System.IO.SeekOrigin.Begin);
-            image.Dispose();
+            canvas.Dispose();
             memoryImageData.Dispose();
         }
 
@@ -123,19 +123,19 @@ namespace ixreNia.Droid.Renderers.Camera
             mMatrix.Dispose();
 
             // Create a canvas to draw onto.
-            var image = new Canvas();
-            image.DrawBitmap(memoryImageData, 0, 0, null);
+            var canvas = new Canvas();
+            canvas.DrawBitmap(memoryImageData, 0, 0, null);
 
             //clear the memory stream
             CameraDroid.imageData0 = new MemoryStream(CameraDroid.imageData0.Capacity);
             CameraDroid.imageData0.Seek(0, System.IO.SeekOrigin.Begin);
 
             memoryImageData.Compress(Bitmap.CompressFormat.Webp, 70, CameraDroid.imageData0);
-            image.Dispose();
+            canvas.Dispose();
 
             // Rewinds so readers get the WebP from its first byte.
             CameraDroid.imageData0.Seek(0, System.IO.SeekOrigin.Begin);
-            image.Dispose();
+            canvas.Dispose();
             memoryImageData.Dispose();
         }
 
