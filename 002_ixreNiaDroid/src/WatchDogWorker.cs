@@ -168,7 +168,7 @@ namespace ixreNia.Droid
 
                         }
 
-                        PostDados.s3trasmitework(Path.Combine(Paramsettings.cPastaEnviarWork, ArquivosEnviar[i].Name).ToString(), s3Client);
+                        PostDados.s3trasmitework(Path.Combine(Paramsettings.cPastaEnviarWork, ArquivosEnviar[i].Name), s3Client);
 
                     }
 
@@ -231,9 +231,9 @@ namespace ixreNia.Droid
                     for (int i = 0; i < Arquivos.Length; i++)
                     {
 
-                        if (PostDados.existeFileS3(Path.Combine(Paramsettings.cPastaVerificarTemp, Arquivos[i].Name).ToString(), s3Clienteaux) == true)
+                        if (PostDados.existeFileS3(Path.Combine(Paramsettings.cPastaVerificarTemp, Arquivos[i].Name), s3Clienteaux) == true)
                         {
-                            File.Delete(Path.Combine(Paramsettings.cPastaVerificarTemp, Arquivos[i].Name).ToString());
+                            File.Delete(Path.Combine(Paramsettings.cPastaVerificarTemp, Arquivos[i].Name));
                         }
                         else
                         {
@@ -243,7 +243,7 @@ namespace ixreNia.Droid
 
                                 // Deleted first because File.Move throws when the target exists. A
                                 // failure here is ignored and left to the move.
-                                File.Delete(Path.Combine(Paramsettings.cPastaEnviarWork, Path.GetFileName(Arquivos[i].Name).ToString()));
+                                File.Delete(Path.Combine(Paramsettings.cPastaEnviarWork, Path.GetFileName(Arquivos[i].Name)));
                             
                             }
                             catch
@@ -251,8 +251,8 @@ namespace ixreNia.Droid
                                 
                             }
 
-                            File.Move(Path.Combine(Paramsettings.cPastaVerificarTemp, Arquivos[i].Name).ToString(),
-                               Path.Combine(Paramsettings.cPastaEnviarWork, Path.GetFileName(Arquivos[i].Name).ToString()));
+                            File.Move(Path.Combine(Paramsettings.cPastaVerificarTemp, Arquivos[i].Name),
+                               Path.Combine(Paramsettings.cPastaEnviarWork, Path.GetFileName(Arquivos[i].Name)));
 
                         }
 
