@@ -471,10 +471,10 @@ namespace ixreNia
                                         {
                                             try
                                             {
-                                                System.IO.File.Delete(Path.Combine(Paramsettings.cPastaEnviarWork, Path.GetFileName(cimagens[ie].ToString())));
+                                                System.IO.File.Delete(Path.Combine(Paramsettings.cPastaEnviarWork, Path.GetFileName(cimagens[ie])));
                                             }
                                             catch { }
-                                            System.IO.File.Move(Path.Combine(Paramsettings.cPastaErroOCR, cimagens[ie].ToString()), Path.Combine(Paramsettings.cPastaEnviarWork, Path.GetFileName(cimagens[ie].ToString())));
+                                            System.IO.File.Move(Path.Combine(Paramsettings.cPastaErroOCR, cimagens[ie]), Path.Combine(Paramsettings.cPastaEnviarWork, Path.GetFileName(cimagens[ie])));
                                         }
                                         // The collection key is the first indexing value, in upper
                                         // case with underscores turned into spaces.
@@ -492,10 +492,10 @@ namespace ixreNia
                                         {
                                             try
                                             {
-                                                System.IO.File.Delete(Path.Combine(Paramsettings.cPastaOCRPendente, Path.GetFileName(cimagens[ie].ToString())));
+                                                System.IO.File.Delete(Path.Combine(Paramsettings.cPastaOCRPendente, Path.GetFileName(cimagens[ie])));
                                             }
                                             catch { }
-                                            System.IO.File.Move(Path.Combine(Paramsettings.cPastaErroOCR, cimagens[ie].ToString()), Path.Combine(Paramsettings.cPastaOCRPendente, Path.GetFileName(cimagens[ie].ToString())));
+                                            System.IO.File.Move(Path.Combine(Paramsettings.cPastaErroOCR, cimagens[ie]), Path.Combine(Paramsettings.cPastaOCRPendente, Path.GetFileName(cimagens[ie])));
                                         }
                                         SqlLiteDadosColetaEntrega.AlterarStatusColeta(cchComparacao1.ToUpper().Replace("_", " "), 7);
                                     }
@@ -580,7 +580,7 @@ namespace ixreNia
                             for (int i = 0; i < ArquivosEnviar.Length; i++)
                             {
                                 
-                                if (!PostDados.s3trasmite(Path.Combine(Paramsettings.cPastaEnviarWork, ArquivosEnviar[i].Name.ToString()), s3Client, verificouOCR))
+                                if (!PostDados.s3trasmite(Path.Combine(Paramsettings.cPastaEnviarWork, ArquivosEnviar[i].Name), s3Client, verificouOCR))
                                 {
                                     transmitiuTodasasImagens = false;
                                 }
