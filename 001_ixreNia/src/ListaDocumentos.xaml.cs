@@ -139,7 +139,6 @@ namespace ixreNia
                         cDocumentoAtivo = cListaDoc[i].cIdDocumento; //Este sempre será o id principal.
                         cIdPasta = cListaDoc[i].cIdPasta;
                         cSuporte = cListaDoc[i].suporte;
-                        var cscan = cListaDoc[i].scan;
                     }
                 }
                 // Resets the status of every collection of this document before opening the flow
@@ -391,8 +390,7 @@ namespace ixreNia
                         string cchComparacao1 = GetDados.FixApiResponseString(o["dadosindexacao"][0].ToString());
                         var cListaJSON = JsonApoio.convertJsontoList(cchComparacao1);
                         var cchComparacao = cListaJSON[0];
-                        var chnumerocoleta = Convert.ToInt32(cchComparacao);
-                        cchComparacao = chnumerocoleta.ToString();
+                        cchComparacao = Convert.ToInt32(cchComparacao).ToString();
 
 
 
@@ -427,8 +425,7 @@ namespace ixreNia
                                     // "123"; anything non-numeric becomes null and never matches.
                                     if (Int32.TryParse(cnumdoc, out numTest))
                                     {
-                                        var cnumerocoleta = Convert.ToInt32(cnumdoc);
-                                        cnumdoc = cnumerocoleta.ToString();
+                                        cnumdoc = Convert.ToInt32(cnumdoc).ToString();
                                     }
                                     else
                                         cnumdoc = null;
@@ -589,9 +586,8 @@ namespace ixreNia
                                 // Truncated percentage per file, e.g. 2 of 3 files gives 66.
                                 decimal percentual = ((i + 1) / (decimal)ArquivosEnviar.Length) * 100;
                                 percentual = Math.Truncate(percentual);
-                                var ccontiim2 = (int)percentual;
 
-                                progressS3.PercentComplete = ccontiim2;
+                                progressS3.PercentComplete = (int)percentual;
                                 await Task.Delay(500);
                             }
                         }
@@ -641,8 +637,7 @@ namespace ixreNia
         /// </summary>
         async static void suporte_Clicked()
         {
-            var binentetError = await ixreNia.Classes.emailclass.SendEmail();
-            if(!binentetError)
+            if(!await ixreNia.Classes.emailclass.SendEmail())
                 Device.BeginInvokeOnMainThread(async () =>
                 await UserDialogs.Instance.AlertAsync("Não foi possível enviar sua solicitação", "Abertura de Chamado", "FECHAR"));
         }
