@@ -553,7 +553,6 @@ namespace ixreNia
                 if ((chave == null) || (chave.Length == 0))
                 {
                     ClasseAssessoria.WorkFuncionando = false;
-                    ClasseAssessoria.WorkFuncionando = false;
                     return true;
                 }
                 var accessKey = ClasseAssessoria.getaccessKey();
