@@ -379,22 +379,22 @@ namespace ixreNia
                 {
                     if (Path.GetExtension(ArquivosEnviar[i].ToString()) == ".json")
                     {
-                        dynamic o;
+                        dynamic cDocumentoJson;
                         using (StreamReader sr = new StreamReader(ArquivosEnviar[i].ToString()))
                         {
-                            o = JsonConvert.DeserializeObject<dynamic>(sr.ReadToEnd());
+                            cDocumentoJson = JsonConvert.DeserializeObject<dynamic>(sr.ReadToEnd());
                         }
                         // The first indexing value is the expected document number, e.g. "000123"
                         // becomes "123" after the int round trip, so leading zeros do not break
                         // the comparison. A non-numeric value throws and stops the whole method.
-                        string cchComparacao1 = GetDados.FixApiResponseString(o["dadosindexacao"][0].ToString());
+                        string cchComparacao1 = GetDados.FixApiResponseString(cDocumentoJson["dadosindexacao"][0].ToString());
                         var cListaJSON = JsonApoio.convertJsontoList(cchComparacao1);
                         var cchComparacao = cListaJSON[0];
                         cchComparacao = Convert.ToInt32(cchComparacao).ToString();
 
 
 
-                        var cimagens1 = o["imagens"];
+                        var cimagens1 = cDocumentoJson["imagens"];
                         List<string> cimagens = new List<string>();
                         foreach (var m in cimagens1)
                         {
@@ -416,10 +416,10 @@ namespace ixreNia
                                 // are not parsed, even though their OCR is still requested.
                                 if (responseString != "ERRO" & confirmouOCR)
                                 {
-                                    var oik = JsonConvert.DeserializeObject<dynamic>(responseString);
-                                    var responseString1 = oik["data"];
-                                    var cnumdoc = responseString1["numero_nota"].ToString();
-                                    var cimagem = responseString1["image"].ToString();
+                                    var cRespostaOCR = JsonConvert.DeserializeObject<dynamic>(responseString);
+                                    var cDadosOCR = cRespostaOCR["data"];
+                                    var cnumdoc = cDadosOCR["numero_nota"].ToString();
+                                    var cimagem = cDadosOCR["image"].ToString();
                                     int numTest = 0;
                                     // The OCR number is normalised the same way, e.g. "00123" to
                                     // "123"; anything non-numeric becomes null and never matches.
