@@ -369,8 +369,8 @@ namespace ixreNia
                 return true;
             }
 
-            var ccontiim2 = 0;
-            var cconti2 = 0;
+            var cPercentualImagens = 0;
+            var cPercentualArquivos = 0;
             using (var progressS3 = UserDialogs.Instance.Progress("Validando Documentos"))
             {
 
@@ -505,10 +505,10 @@ namespace ixreNia
                             }
                             // Progress within a json is one step above the last file percentage,
                             // capped at 100, so the bar does not go backwards.
-                            ccontiim2 = cconti2 + 1;
-                            if (ccontiim2 > 100)
-                                ccontiim2 = 100;
-                            progressS3.PercentComplete = ccontiim2;
+                            cPercentualImagens = cPercentualArquivos + 1;
+                            if (cPercentualImagens > 100)
+                                cPercentualImagens = 100;
+                            progressS3.PercentComplete = cPercentualImagens;
                             await Task.Delay(500);
                         }
                     }
@@ -516,12 +516,12 @@ namespace ixreNia
                     // already ahead, it moves one step further, capped at 100.
                     decimal percentual = ((i + 1) / (decimal)ArquivosEnviar.Length) * 100;
                     percentual = Math.Truncate(percentual);
-                    cconti2 = (int)percentual;
-                    if (ccontiim2 > cconti2)
-                        cconti2 = ccontiim2 + 1;
-                    if (cconti2 > 100)
-                        cconti2 = 100;
-                    progressS3.PercentComplete = cconti2;
+                    cPercentualArquivos = (int)percentual;
+                    if (cPercentualImagens > cPercentualArquivos)
+                        cPercentualArquivos = cPercentualImagens + 1;
+                    if (cPercentualArquivos > 100)
+                        cPercentualArquivos = 100;
+                    progressS3.PercentComplete = cPercentualArquivos;
                     await Task.Delay(500);
                 }
             }
