@@ -255,7 +255,7 @@ namespace ixreNia
 
             string cNomeBarCode = " Ler Código de Barras";
             Command cFuncaoBarCode = null;
-            string cImagemBarCode = cImagemBarCode = "barcode.png";
+            string cImagemBarCode = "barcode.png";
             // Scan types 0, 1 and 2 set the command, and only 1 switches to the QR label and icon.
             // Any other value leaves the scan button without a command.
             switch (cDados[0].scan)
