@@ -409,8 +409,7 @@ namespace ixreNia
             {
                 // The last item of cdadosexistentes is the record key. The items before it are
                 // field values in the same order as cListaC.
-                int cTamanho = cdadosexistentes.Count - 1;
-                cDadosChave.Text = cdadosexistentes[cTamanho].ToString();
+                cDadosChave.Text = cdadosexistentes[cdadosexistentes.Count - 1].ToString();
                 cDadosChave.IsVisible = false;
             }
 
