@@ -1167,11 +1167,11 @@ namespace ixreNia
                         // Field names are lower-cased and spaces become '_', so they are used as
                         // JSON keys. An empty field, or a list field (it has no editor), is sent
                         // as an empty value.
-                        ccpostagem += "\"" + cListaC[i].cNomeCampo.ToString().ToLower().Replace(" ","_") + "\":\"" + Convert.ToString(this.maskededit[i]?.Value) + "\"";
+                        ccpostagem += "\"" + cListaC[i].cNomeCampo.ToLower().Replace(" ","_") + "\":\"" + Convert.ToString(this.maskededit[i]?.Value) + "\"";
                     }
                     else
                     {
-                        ccpostagem += ",\"" + cListaC[i].cNomeCampo.ToString().ToLower().Replace(" ", "_") + "\":\"" + Convert.ToString(this.maskededit[i]?.Value) + "\"";
+                        ccpostagem += ",\"" + cListaC[i].cNomeCampo.ToLower().Replace(" ", "_") + "\":\"" + Convert.ToString(this.maskededit[i]?.Value) + "\"";
                     }
                 }
                 // The closing brace is added after minusculajson runs, so that call sees the
