@@ -184,12 +184,12 @@ namespace ixreNia
             }
              Title = cNomeDocumento;
             //permite criar ações em cima da tela
-            var itemTester = new ToolbarItem
+            var itemLogo = new ToolbarItem
             {
                 IconImageSource = "logoico.png",
                 Order = ToolbarItemOrder.Primary,
             };
-            ToolbarItems.Add(itemTester);
+            ToolbarItems.Add(itemLogo);
 
             // cFoto is a new, empty list at this point, so this loop does not run. Even on a
             // non-empty list it would remove only about half of the items, because Count shrinks
