@@ -655,7 +655,7 @@ namespace ixreNia
         {
             // The options are split on '|' but never attached to the layout, so list fields are
             // shown without an input view.
-            string[] array = cListaC[i].ccombo.Split('|');
+            string[] cOpcoes = cListaC[i].ccombo.Split('|');
 
             inputLayout[i] = new SfTextInputLayout()
             {
@@ -668,9 +668,9 @@ namespace ixreNia
             };
 
             List<string> collection = new List<string>();
-            for (int j = 0; j < array.Length; j++)
+            for (int j = 0; j < cOpcoes.Length; j++)
             {
-                collection.Add(array[j]);
+                collection.Add(cOpcoes[j]);
             }
 
             cLayOutMetadados.Children.Add(inputLayout[i]);
