@@ -1444,11 +1444,11 @@ namespace ixreNia
                             // into the first field instead of splitting it.
                             if (cQuebraCode.ToUpper(System.Globalization.CultureInfo.CurrentCulture) != "ALL")
                             {
-                                string[] array = cQuebraCode.Split(';');
+                                string[] cTrechos = cQuebraCode.Split(';');
 
-                                for (int i = 0; i < array.Length; i++)
+                                for (int i = 0; i < cTrechos.Length; i++)
                                 {
-                                    string[] array2 = array[i].Split(':');
+                                    string[] cInicioTamanho = cTrechos[i].Split(':');
                                     // Each ';'-separated entry of cQuebraCode is "start:length"
                                     // and fills the field at the same index. For example "1:4;5:3"
                                     // fills field 0 with characters 1 to 4 of the code and field 1
@@ -1456,7 +1456,7 @@ namespace ixreNia
                                     // editor, is skipped. Any parse or range failure drops into
                                     // the catch, which blanks the fields there are.
                                     if (maskededit[i] != null)
-                                        maskededit[i].Value = ClasseAssessoria.Mid(cQrCode, Convert.ToInt32(array2[0], System.Globalization.CultureInfo.CurrentCulture), Convert.ToInt32(array2[1], System.Globalization.CultureInfo.CurrentCulture));
+                                        maskededit[i].Value = ClasseAssessoria.Mid(cQrCode, Convert.ToInt32(cInicioTamanho[0], System.Globalization.CultureInfo.CurrentCulture), Convert.ToInt32(cInicioTamanho[1], System.Globalization.CultureInfo.CurrentCulture));
                                 }
                             }
                             else
@@ -1476,9 +1476,9 @@ namespace ixreNia
 
                             if (cQuebraCode.ToUpper(System.Globalization.CultureInfo.CurrentCulture) != "ALL")
                             {
-                                string[] array = cQuebraCode.Split(';');
+                                string[] cTrechos = cQuebraCode.Split(';');
 
-                                for (int i = 0; i < array.Length && i < cContadorcListaC; i++)
+                                for (int i = 0; i < cTrechos.Length && i < cContadorcListaC; i++)
                                 {
                                     if (maskededit[i] != null)
                                         maskededit[i].Value = "";
