@@ -24,14 +24,14 @@ namespace ixreNia
             // page is never checked or removed.
             for (var z = Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count- 2; z > 0; z--)
             {
-                if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack[(int)z].GetType().Equals(DestinationPage))
+                if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack[z].GetType().Equals(DestinationPage))
                 {
                     break;
                 }
                 else
                 {
                     //Since our looping is backwards, we want to continue going to get the absolute least index
-                    LeastFoundIndex = (int)z;
+                    LeastFoundIndex = z;
                     i++;
                 }
             }
@@ -43,7 +43,7 @@ namespace ixreNia
                 //We have found a page, let's remove thefrom our stack.
                 if (MainThread.IsMainThread)
                 {
-                    Xamarin.Forms.Application.Current.MainPage.Navigation.RemovePage(this.Navigation.NavigationStack[(int)LeastFoundIndex]);
+                    Xamarin.Forms.Application.Current.MainPage.Navigation.RemovePage(this.Navigation.NavigationStack[LeastFoundIndex]);
                 }
                 else
                 {
@@ -51,7 +51,7 @@ namespace ixreNia
                     // below may be queued before they finish.
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        Xamarin.Forms.Application.Current.MainPage.Navigation.RemovePage(this.Navigation.NavigationStack[(int)LeastFoundIndex]);
+                        Xamarin.Forms.Application.Current.MainPage.Navigation.RemovePage(this.Navigation.NavigationStack[LeastFoundIndex]);
                     });
                 }
             }
