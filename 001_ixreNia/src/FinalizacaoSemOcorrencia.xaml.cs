@@ -176,7 +176,7 @@ namespace ixreNia
             carouselv.ItemsSource = Views;
             // Every file in the temp folder is deleted when the screen opens, so captures left
             // over from an earlier screen are not picked up.
-            foreach (var file in Directory.EnumerateFiles(((string)Paramsettings.cPastaTemp)))
+            foreach (var file in Directory.EnumerateFiles(Paramsettings.cPastaTemp))
             {
                 File.Delete(file);
             }
