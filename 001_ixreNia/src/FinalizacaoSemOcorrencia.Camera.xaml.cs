@@ -45,8 +45,7 @@ namespace ixreNia
           }
           else
           {
-            var result = await Xamarin.Essentials.MediaPicker.CapturePhotoAsync();
-            cretorno = await Imagem.LoadPhotoAsync(result, extensao).ConfigureAwait(true);
+            cretorno = await Imagem.LoadPhotoAsync(await Xamarin.Essentials.MediaPicker.CapturePhotoAsync(), extensao).ConfigureAwait(true);
           }
 
         }
