@@ -59,8 +59,8 @@ namespace ixreNia
                     // The first field of the first indexed record is the invoice number this
                     // delivery expects. Converting it to int and back drops leading zeros, so
                     // "000123" is compared as "123".
-                    var op = Convert.ToInt32(JsonApoio.convertJsontoList(dadosdolist[0])[0]);
-                    dNotaAtual = op.ToString();
+                    var cNumeroNota = Convert.ToInt32(JsonApoio.convertJsontoList(dadosdolist[0])[0]);
+                    dNotaAtual = cNumeroNota.ToString();
                     if (jsonRetorno != "ERRO" && confirmouOCR)
                     {
                         try
@@ -76,8 +76,8 @@ namespace ixreNia
                                 // the expected one, so "00123" from the text recognition matches
                                 // "123". A value that does not parse becomes null and counts as a
                                 // mismatch.
-                                op = Convert.ToInt32(nota);
-                                nota = op.ToString();
+                                cNumeroNota = Convert.ToInt32(nota);
+                                nota = cNumeroNota.ToString();
                             }
                             else
                             {
