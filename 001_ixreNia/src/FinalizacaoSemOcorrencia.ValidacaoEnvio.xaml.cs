@@ -455,7 +455,7 @@ namespace ixreNia
 
                 if (cComentario.IsVisible)
                 {
-                    if (ccomentario.Text == null || ccomentario.Text.ToString().Trim().Length == 0)
+                    if (ccomentario.Text == null || ccomentario.Text.Trim().Length == 0)
                     {
                         cComentario.HasError = true;
                     }
@@ -471,7 +471,7 @@ namespace ixreNia
 
                 if (cNomeRecebedor.IsVisible)
                 {
-                    if (cnomerecebedor.Text == null || cnomerecebedor.Text.ToString().Trim().Length == 0)
+                    if (cnomerecebedor.Text == null || cnomerecebedor.Text.Trim().Length == 0)
                     {
                         cNomeRecebedor.HasError = true;
                     }
@@ -487,7 +487,7 @@ namespace ixreNia
 
                 if (cRGRecebedor.IsVisible)
                 {
-                    if (crgrecebedor.Text == null || crgrecebedor.Text.ToString().Trim().Length == 0)
+                    if (crgrecebedor.Text == null || crgrecebedor.Text.Trim().Length == 0)
                     {
                         cRGRecebedor.HasError = true;
                     }
@@ -550,12 +550,12 @@ namespace ixreNia
                     var cComentario1 = "";
                     if (cnomerecebedor.Text != null)
                     {
-                        cNome1 = cnomerecebedor.Text.ToString().ToUpper().Trim();
+                        cNome1 = cnomerecebedor.Text.ToUpper().Trim();
                     }
 
                     if (crgrecebedor.Text != null)
                     {
-                        cNome2 = crgrecebedor.Text.ToString().ToUpper().Trim();
+                        cNome2 = crgrecebedor.Text.ToUpper().Trim();
                     }
 
                     if (cCPF.Value != null)
@@ -565,7 +565,7 @@ namespace ixreNia
 
                     if (ccomentario.Text != null)
                     {
-                        cComentario1 = ccomentario.Text.ToString().ToUpper().Trim();
+                        cComentario1 = ccomentario.Text.ToUpper().Trim();
                     }
 
                     cNome1 = ClasseAssessoria.RemoverAcentos(cNome1);
