@@ -545,8 +545,8 @@ namespace ixreNia
                 else
                 {
                     var cNome1 = "";
-                    var cNome2 = "";
-                    var cNome3 = "";
+                    var cRG1 = "";
+                    var cCPF1 = "";
                     var cComentario1 = "";
                     if (cnomerecebedor.Text != null)
                     {
@@ -555,12 +555,12 @@ namespace ixreNia
 
                     if (crgrecebedor.Text != null)
                     {
-                        cNome2 = crgrecebedor.Text.ToUpper().Trim();
+                        cRG1 = crgrecebedor.Text.ToUpper().Trim();
                     }
 
                     if (cCPF.Value != null)
                     {
-                        cNome3 = cCPF.Value.ToString();
+                        cCPF1 = cCPF.Value.ToString();
                     }
 
                     if (ccomentario.Text != null)
@@ -570,7 +570,7 @@ namespace ixreNia
 
                     cNome1 = ClasseAssessoria.RemoverAcentos(cNome1);
 
-                    cNome2 = ClasseAssessoria.RemoverAcentos(cNome2);
+                    cRG1 = ClasseAssessoria.RemoverAcentos(cRG1);
 
                     cComentario1 = ClasseAssessoria.RemoverAcentos(cComentario1);
                     // Server field limits: name 40 characters, ID 15, comment 60. Accents are
@@ -580,9 +580,9 @@ namespace ixreNia
                         cNome1 = ClasseAssessoria.Left(cNome1, 40);
                     }
 
-                    if (cNome2.Length > 15)
+                    if (cRG1.Length > 15)
                     {
-                        cNome2 = ClasseAssessoria.Left(cNome2, 15);
+                        cRG1 = ClasseAssessoria.Left(cRG1, 15);
                     }
 
                     if (cComentario1.Length > 60)
@@ -597,14 +597,14 @@ namespace ixreNia
                         cNome1 = "-";
                     }
 
-                    if (cNome2.Length == 0)
+                    if (cRG1.Length == 0)
                     {
-                        cNome2 = "-";
+                        cRG1 = "-";
                     }
 
-                    if (cNome3.Length == 0)
+                    if (cCPF1.Length == 0)
                     {
-                        cNome3 = "-";
+                        cCPF1 = "-";
                     }
 
                     if (cComentario1.Length == 0)
@@ -614,8 +614,8 @@ namespace ixreNia
 
                     List<KeyValuePair<string, string>> DadosTransmissaoComplemento = new List<KeyValuePair<string, string>>();
                     DadosTransmissaoComplemento.Add(new KeyValuePair<string, string>("nomerecebedor", cNome1));
-                    DadosTransmissaoComplemento.Add(new KeyValuePair<string, string>("rgrecebedor", cNome2));
-                    DadosTransmissaoComplemento.Add(new KeyValuePair<string, string>("cpfrecebedor", cNome3));
+                    DadosTransmissaoComplemento.Add(new KeyValuePair<string, string>("rgrecebedor", cRG1));
+                    DadosTransmissaoComplemento.Add(new KeyValuePair<string, string>("cpfrecebedor", cCPF1));
                     DadosTransmissaoComplemento.Add(new KeyValuePair<string, string>("comentarios", cComentario1));
                     var DadosTransmissao = "";
                     // The records are lowercased and joined into a JSON fragment, for example
