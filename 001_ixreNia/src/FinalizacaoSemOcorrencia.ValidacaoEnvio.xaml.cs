@@ -392,8 +392,8 @@ namespace ixreNia
                     // With this registration key a "000-RESSALVA" needs a .tmp file in the temp
                     // folder, which is the reservation photo. Every other key and type gets
                     // existesemimagem = false, so only the receipt photo is needed.
-                    string statuscadastro = ChavesSeguranca.Chchave;
-                    if (statuscadastro == "A6NEP7" && ctipoocorrencia == "000-RESSALVA")
+                    string cChave = ChavesSeguranca.Chchave;
+                    if (cChave == "A6NEP7" && ctipoocorrencia == "000-RESSALVA")
                     {
                         foreach (string file in pastatemp)
                         {
@@ -425,7 +425,7 @@ namespace ixreNia
                                 });
                                 return;
                             }
-                            else if (statuscadastro == "A6NEP7" && ctipoocorrencia == "000-RESSALVA" && existesemimagem)
+                            else if (cChave == "A6NEP7" && ctipoocorrencia == "000-RESSALVA" && existesemimagem)
                             {
                                 Device.BeginInvokeOnMainThread(async () =>
                                 {
