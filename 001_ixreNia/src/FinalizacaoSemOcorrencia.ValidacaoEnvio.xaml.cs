@@ -659,9 +659,9 @@ namespace ixreNia
                             sufixo = "ENTREGUE SEM OCORRENCIA";
                         }
 
-                        // ciNP records a failed send. The user stays on this screen, both the tap
+                        // cErroEnvio records a failed send. The user stays on this screen, both the tap
                         // guard and the button are released, and nothing changes locally.
-                        var ciNP = 0;
+                        var cErroEnvio = 0;
                         try
                         {
                             string gstatus = "PENDENTE";
@@ -694,10 +694,10 @@ namespace ixreNia
                         }
                         catch
                         {
-                            ciNP = 1;
+                            cErroEnvio = 1;
                         }
 
-                        if (ciNP == 1)
+                        if (cErroEnvio == 1)
                         {
                             cTapped = false;
                             SfButton1.IsEnabled = true;
