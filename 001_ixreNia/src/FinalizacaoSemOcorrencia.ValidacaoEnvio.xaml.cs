@@ -739,12 +739,12 @@ namespace ixreNia
                         {
                             // TODOS OS GEO DESSE DOCUMENTO TEM QUE SEREM APAGADOS POIS O DOCUMENTO TODO FOI COMPLEMENTADO
                             DirectoryInfo di = new DirectoryInfo(Paramsettings.cPastaAssess);
-                            FileInfo[] TXTFiles = di.GetFiles("*.geo");
-                            for (int i = 0; i < TXTFiles.Length; i++)
+                            FileInfo[] cArquivosGeo = di.GetFiles("*.geo");
+                            for (int i = 0; i < cArquivosGeo.Length; i++)
                             {
-                                if (TXTFiles[i].Name.Split('_')[0].Trim() == iddocumento)
+                                if (cArquivosGeo[i].Name.Split('_')[0].Trim() == iddocumento)
                                 {
-                                    File.Delete(Path.Combine(Paramsettings.cPastaAssess, TXTFiles[i].Name));
+                                    File.Delete(Path.Combine(Paramsettings.cPastaAssess, cArquivosGeo[i].Name));
                                 }
                             }
 
