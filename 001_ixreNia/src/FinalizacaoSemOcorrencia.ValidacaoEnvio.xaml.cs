@@ -316,7 +316,7 @@ namespace ixreNia
             // Each thumbnail is decoded at 300x300 with a very short cache time. A photo replaced
             // at the same path, such as the server image above, is therefore reloaded rather than
             // shown from cache.
-            var img = new CachedImage
+            return new CachedImage
             {
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center,
@@ -329,7 +329,6 @@ namespace ixreNia
                 BitmapOptimizations = true,
                 Source = cArquivo
             };
-            return img;
         }
 
         private void btnentregue(object sender, EventArgs args)
