@@ -165,7 +165,7 @@ namespace ixreNia {
 		/// entries expire almost at once.
 		/// </summary>
 		private CachedImage imagecache(string cArquivo) {
-			var image2 = new CachedImage() {
+			return new CachedImage() {
 				WidthRequest = 300,
 				HeightRequest = 300,
 				CacheDuration = TimeSpan.FromMilliseconds(30),
@@ -177,7 +177,6 @@ namespace ixreNia {
 				VerticalOptions = LayoutOptions.Center,
 				Source = cArquivo
 			};
-			return image2;
 		}
 
 		/// <summary>
