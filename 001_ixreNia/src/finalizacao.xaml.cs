@@ -380,10 +380,9 @@ namespace ixreNia {
 						Dado = cGeoLocalizacao[1].valor
 					});
 					//Obtem Data e Hora do celular no momento do salvamento do registro
-					var cData = DateTime.Now.Date;
 					// The date comes from the device clock, while the time comes from
 					// ClasseAssessoria.terDH.
-					var dataevento = cData.ToString("yyyy-MM-dd");
+					var dataevento = DateTime.Now.Date.ToString("yyyy-MM-dd");
 					// Parts are not zero-padded, e.g. 9:05:07 becomes "9:5:7". terDH is read three
 					// times, so the parts can come from different seconds.
 					var horaevento = ClasseAssessoria.terDH().Hour.ToString() + ":" + ClasseAssessoria.terDH().Minute.ToString() + ":" + ClasseAssessoria.terDH().Second.ToString();
