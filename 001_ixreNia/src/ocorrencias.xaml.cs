@@ -22,13 +22,11 @@ namespace ixreNia
 
             InitializeComponent();
 
-            ToolbarItem item = new ToolbarItem
+            ToolbarItems.Add(new ToolbarItem
             {
                 IconImageSource = "logoico.png",
                 Order = ToolbarItemOrder.Primary
-            };
-
-            ToolbarItems.Add(item);
+            });
 
             // The 2 is passed to GetDadosOcorrencia together with the document id.
             var datasource = SqlLiteDadosOcorrencia.GetDadosOcorrencia(iddocumento, 2);
