@@ -81,7 +81,7 @@ namespace ixreNia
             {
                 // The row index is used to look up the code in cocorr0, which matches because
                 // cocorr0 is the ItemsSource bound in the same order.
-                await Application.Current.MainPage.Navigation.PushAsync(new GridSelecaoEntregaAux(iddocumento, cocorr0[e.ItemIndex].cOcorrenciaCliente.ToString().Trim(), cocrfim, verdadeassinatura), false).ConfigureAwait(true);
+                await Application.Current.MainPage.Navigation.PushAsync(new GridSelecaoEntregaAux(iddocumento, cocorr0[e.ItemIndex].cOcorrenciaCliente.Trim(), cocrfim, verdadeassinatura), false).ConfigureAwait(true);
             }
             else
             {
@@ -89,7 +89,7 @@ namespace ixreNia
                 // navigation has to happen on the UI thread.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await Application.Current.MainPage.Navigation.PushAsync(new GridSelecaoEntregaAux(iddocumento, cocorr0[e.ItemIndex].cOcorrenciaCliente.ToString().Trim(), cocrfim, verdadeassinatura), false).ConfigureAwait(true);
+                    await Application.Current.MainPage.Navigation.PushAsync(new GridSelecaoEntregaAux(iddocumento, cocorr0[e.ItemIndex].cOcorrenciaCliente.Trim(), cocrfim, verdadeassinatura), false).ConfigureAwait(true);
                 });
             }
         }
