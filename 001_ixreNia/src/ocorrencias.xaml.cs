@@ -14,7 +14,7 @@ namespace ixreNia
     public partial class ocorrencias : ContentPage
     {
         string iddocumento = string.Empty;
-        List<OcorrenciasCliente> cocorr0 = null;
+        List<OcorrenciasCliente> cListaOcorrencias = null;
                
         public ocorrencias(string IdDocumento)
         {
@@ -30,18 +30,18 @@ namespace ixreNia
 
             // The 2 is passed to GetDadosOcorrencia together with the document id.
             var datasource = SqlLiteDadosOcorrencia.GetDadosOcorrencia(iddocumento, 2);
-            // With a null or empty result, cocorr0 stays null, the list shows no rows, and the
+            // With a null or empty result, cListaOcorrencias stays null, the list shows no rows, and the
             // user is asked to restart the app.
             if((datasource != null) && (datasource.Count > 0))
             {
-                cocorr0 = new List<OcorrenciasCliente>();
+                cListaOcorrencias = new List<OcorrenciasCliente>();
 
                 for(int lp = 0; lp < datasource.Count; lp++)
                 {
-                    cocorr0.Add(new OcorrenciasCliente { cOcorrenciaCliente = datasource[lp].item });
+                    cListaOcorrencias.Add(new OcorrenciasCliente { cOcorrenciaCliente = datasource[lp].item });
                 }
 
-                lsOcorrrencias.ItemsSource = cocorr0;
+                lsOcorrrencias.ItemsSource = cListaOcorrencias;
 
             }else
             {
@@ -79,9 +79,9 @@ namespace ixreNia
 
             if (MainThread.IsMainThread)
             {
-                // The row index is used to look up the code in cocorr0, which matches because
-                // cocorr0 is the ItemsSource bound in the same order.
-                await Application.Current.MainPage.Navigation.PushAsync(new GridSelecaoEntregaAux(iddocumento, cocorr0[e.ItemIndex].cOcorrenciaCliente.Trim(), cocrfim, verdadeassinatura), false).ConfigureAwait(true);
+                // The row index is used to look up the code in cListaOcorrencias, which matches because
+                // cListaOcorrencias is the ItemsSource bound in the same order.
+                await Application.Current.MainPage.Navigation.PushAsync(new GridSelecaoEntregaAux(iddocumento, cListaOcorrencias[e.ItemIndex].cOcorrenciaCliente.Trim(), cocrfim, verdadeassinatura), false).ConfigureAwait(true);
             }
             else
             {
@@ -89,7 +89,7 @@ namespace ixreNia
                 // navigation has to happen on the UI thread.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await Application.Current.MainPage.Navigation.PushAsync(new GridSelecaoEntregaAux(iddocumento, cocorr0[e.ItemIndex].cOcorrenciaCliente.Trim(), cocrfim, verdadeassinatura), false).ConfigureAwait(true);
+                    await Application.Current.MainPage.Navigation.PushAsync(new GridSelecaoEntregaAux(iddocumento, cListaOcorrencias[e.ItemIndex].cOcorrenciaCliente.Trim(), cocrfim, verdadeassinatura), false).ConfigureAwait(true);
                 });
             }
         }
