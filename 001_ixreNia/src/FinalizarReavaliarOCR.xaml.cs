@@ -163,9 +163,8 @@ namespace ixreNia
                 {
                     ToastConfig cToastConfig = new ToastConfig("POR FAVOR TENTAR NOVAMENTE");
                     cToastConfig.BackgroundColor = System.Drawing.Color.DarkRed;
-                    ToastConfig cToastConfig2 = cToastConfig;
-                    cToastConfig2.SetDuration(3000);
-                    UserDialogs.Instance.Toast(cToastConfig2);
+                    cToastConfig.SetDuration(3000);
+                    UserDialogs.Instance.Toast(cToastConfig);
                 });
             }
 
