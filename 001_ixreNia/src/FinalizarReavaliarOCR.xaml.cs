@@ -504,11 +504,11 @@ namespace ixreNia
 
                         dynamic item = JsonConvert.DeserializeObject<dynamic>(cRetornoOCR);
 
-                        var VarList1 = item.data;
+                        var cDadosOCR = item.data;
 
-                        numero_nota_fiscal = VarList1.numero_nota;
+                        numero_nota_fiscal = cDadosOCR.numero_nota;
 
-                        cImagemOCR = VarList1.image;
+                        cImagemOCR = cDadosOCR.image;
 
                         int cNumeroInf = 0;
 
