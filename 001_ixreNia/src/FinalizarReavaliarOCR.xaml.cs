@@ -405,7 +405,7 @@ namespace ixreNia
         /// Handles a capture result: an empty path or "ERRO" means no photo. Otherwise the photo
         /// runs through OCR, up to three automatic tries, then a manual number check.
         /// </summary>
-        async void Camera2Retorno(String e)
+        async void Camera2Retorno(String cCaminhoFoto)
         {
 
             actInd.IsVisible = false;
@@ -413,7 +413,7 @@ namespace ixreNia
 
             NavigationPage.SetHasBackButton(this, true);
 
-            if (e == null || e.Length == 0)
+            if (cCaminhoFoto == null || cCaminhoFoto.Length == 0)
             {
                 cTapped = false;
                 cChamouCamera = false;
@@ -439,7 +439,7 @@ namespace ixreNia
             else
             {
 
-                if (e == "ERRO")
+                if (cCaminhoFoto == "ERRO")
                 {
                     cTapped = false;
                     cChamouCamera = false;
@@ -482,7 +482,7 @@ namespace ixreNia
                     if (ClasseAssessoria.possuiInternet)
                     {
                         confirmouOCR = true;
-                        cRetornoOCR = await GetDados.GetOCRDocumentos(e).ConfigureAwait(true);
+                        cRetornoOCR = await GetDados.GetOCRDocumentos(cCaminhoFoto).ConfigureAwait(true);
                     }
                     else
                     {
@@ -552,7 +552,7 @@ namespace ixreNia
                             {
                                 // A rejected photo is removed, so only the accepted capture is
                                 // left to move later.
-                                File.Delete(e);
+                                File.Delete(cCaminhoFoto);
                             }
                             catch
                             {
@@ -630,7 +630,7 @@ namespace ixreNia
                                     // When OCR returned an image, it overwrites the captured file
                                     // at the same path. The stored photo is then the OCR-processed
                                     // one.
-                                    Imagem.ConvertBase64toImage(cImagemOCR, e);
+                                    Imagem.ConvertBase64toImage(cImagemOCR, cCaminhoFoto);
                                 }
 
                                 bvalidado.IsVisible = false;
@@ -654,7 +654,7 @@ namespace ixreNia
 
                                 try
                                 {
-                                    File.Delete(e);
+                                    File.Delete(cCaminhoFoto);
                                 }
                                 catch
                                 {
@@ -715,7 +715,7 @@ namespace ixreNia
 
                         if (cImagemOCR != null)
                         {
-                            Imagem.ConvertBase64toImage(cImagemOCR, e);
+                            Imagem.ConvertBase64toImage(cImagemOCR, cCaminhoFoto);
                         }
 
                         // confirmouOCR is false only when offline. The photo is then flagged "NÃO
@@ -766,7 +766,7 @@ namespace ixreNia
                     if (cDocumentoValidado)
                     {
 
-                        ListaFoto = e;
+                        ListaFoto = cCaminhoFoto;
 
                         for (int i = 0; i < this.Views.Count; i++)
                         {
