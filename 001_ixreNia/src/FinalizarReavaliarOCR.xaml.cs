@@ -875,7 +875,7 @@ namespace ixreNia
 
         }
 
-        async void bnp()
+        async void AbrirVisualizador()
         {
             await Application.Current.MainPage.Navigation.PushAsync(new VisualizarImagem2(ListaFoto, 0), false).ConfigureAwait(true);
 
