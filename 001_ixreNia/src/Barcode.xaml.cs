@@ -193,10 +193,10 @@ namespace ixreNia
                 // The toast is posted to the UI thread.
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    var t6 = new ToastConfig("INCLUA A ENTREGA/COLETA NOVAMENTE");
-                    t6.BackgroundColor = Color.DarkRed;
-                    t6.SetDuration(3000);
-                    UserDialogs.Instance.Toast(t6);
+                    var cToastConfig = new ToastConfig("INCLUA A ENTREGA/COLETA NOVAMENTE");
+                    cToastConfig.BackgroundColor = Color.DarkRed;
+                    cToastConfig.SetDuration(3000);
+                    UserDialogs.Instance.Toast(cToastConfig);
                 }
                     );
 
