@@ -99,8 +99,7 @@ namespace ixreNia
 
             zxing.OnScanResult += ResultadoScan;
 
-            var overlay = new ZXingDefaultOverlay();
-            overlay = new ZXingDefaultOverlay
+            var overlay = new ZXingDefaultOverlay
             {
                 TopText = "Centralize o Código para leitura"
             };
@@ -201,8 +200,7 @@ namespace ixreNia
                     );
 
 
-                List<DadosColeta> listadadosdoc = new List<DadosColeta>();
-                listadadosdoc = SqlLiteDadosColeta.GetDadosDocumentos();
+                List<DadosColeta> listadadosdoc = SqlLiteDadosColeta.GetDadosDocumentos();
                 Application.Current.MainPage = new NavigationPage(new ListaDocumentos(listadadosdoc));
 
 
@@ -356,8 +354,6 @@ namespace ixreNia
 
                 foreach (ZXing.Mobile.CameraResolution ar in availableResolutions)
                 {
-                    Convert.ToDouble(ar.Width);
-
                     if (retorno == null)
                         retorno = ar;
 
@@ -413,8 +409,7 @@ namespace ixreNia
                 {
                 }
 
-                List<DadosColeta> listadadosdoc = new List<DadosColeta>();
-                listadadosdoc = SqlLiteDadosColeta.GetDadosDocumentos();
+                List<DadosColeta> listadadosdoc = SqlLiteDadosColeta.GetDadosDocumentos();
                 Application.Current.MainPage = new NavigationPage(new ListaDocumentos(listadadosdoc));
             }
         }
