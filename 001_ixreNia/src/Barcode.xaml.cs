@@ -113,24 +113,24 @@ namespace ixreNia
                 overlay.Children.Remove(linha);
             }
 
-            Button adb = new Button
+            Button botaodigitar = new Button
             {
                 ImageSource = "tecladom.png",
                 Text = "  Digitar Manualmente   "
             };
 
-            adb.TextColor = Color.White;
+            botaodigitar.TextColor = Color.White;
 
 
-            adb.CornerRadius = 8;
-            adb.FontSize = 14;
-            adb.VerticalOptions = LayoutOptions.End;
-            adb.HorizontalOptions = LayoutOptions.Center;
-            adb.Margin = new Thickness(0, 0, 0, 30);
-            adb.BackgroundColor = Color.FromHex("#4F51FF");
+            botaodigitar.CornerRadius = 8;
+            botaodigitar.FontSize = 14;
+            botaodigitar.VerticalOptions = LayoutOptions.End;
+            botaodigitar.HorizontalOptions = LayoutOptions.Center;
+            botaodigitar.Margin = new Thickness(0, 0, 0, 30);
+            botaodigitar.BackgroundColor = Color.FromHex("#4F51FF");
 
 
-            abort = adb;
+            abort = botaodigitar;
 
 
 
