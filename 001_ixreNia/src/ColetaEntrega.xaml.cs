@@ -283,12 +283,12 @@ namespace ixreNia
                 if (filterText.Text != null && filterText.Text.Length != 0)
                 {
                     listViewcoleta.SelectedItems.Clear();
-                    var foo = viewmodel.ItemsSource;
-                    for (int i = 0; i < foo.Count; i++)
+                    var itens = viewmodel.ItemsSource;
+                    for (int i = 0; i < itens.Count; i++)
                     {
                         for (int u = 0; u < filtroDadosColeta.Count; u++)
                         {
-                            if (GetDados.FixApiResponseString(foo[i].ToString()) == filtroDadosColeta[u])
+                            if (GetDados.FixApiResponseString(itens[i].ToString()) == filtroDadosColeta[u])
                             {
                                 // Assigning SelectedItem is done once per match, so the outcome
                                 // depends on how SfListView treats each assignment in its
