@@ -466,7 +466,7 @@ namespace ixreNia
             // a list of entries separated by ';', each holding two integers separated by ':'.
             string cquebracode = SqlLiteDadosColeta.GetDadosDocumentoSelecionado(cdocumentoAtivo)[0].quebracode;
             List<string> cdadosexistentes = new List<string>();
-            if (e != null&&e.ToString().Trim().Length!=0)
+            if (e != null&&e.Trim().Length!=0)
             {
                 if (cquebracode.ToUpper(System.Globalization.CultureInfo.CurrentCulture) != "ALL")
                 {
@@ -477,7 +477,7 @@ namespace ixreNia
                         // Each pair is converted with the current culture and passed to
                         // ClasseAssessoria.Mid against the trimmed code. A part that does not
                         // split into two integers throws here.
-                        string retorno = ClasseAssessoria.Mid(e.ToString().Trim(), Convert.ToInt32(cquebratemp[0], System.Globalization.CultureInfo.CurrentCulture), Convert.ToInt32(cquebratemp[1], System.Globalization.CultureInfo.CurrentCulture));
+                        string retorno = ClasseAssessoria.Mid(e.Trim(), Convert.ToInt32(cquebratemp[0], System.Globalization.CultureInfo.CurrentCulture), Convert.ToInt32(cquebratemp[1], System.Globalization.CultureInfo.CurrentCulture));
                         // An empty piece ends the loop early by pushing the index past the end,
                         // and marks the read as failed.
                         if (retorno.Length == 0)
@@ -508,12 +508,12 @@ namespace ixreNia
                 }
                 else
                 {
-                    cdadosexistentes.Add(e.ToString().Trim());
+                    cdadosexistentes.Add(e.Trim());
                 }
                 // After a successful read, the full trimmed code is added after the split fields.
                 if (!cfalha)
                 {
-                    cdadosexistentes.Add(e.ToString().Trim());
+                    cdadosexistentes.Add(e.Trim());
                 }
                 if (MainThread.IsMainThread)
                 {
