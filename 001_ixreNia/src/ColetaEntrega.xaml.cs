@@ -500,9 +500,8 @@ namespace ixreNia
                         {
                             Acr.UserDialogs.ToastConfig cconfig = new ToastConfig("USE O LEITOR DE CÓDIGO DE BARRAS OU DIGITE OS CAMPOS");
                             cconfig.BackgroundColor = System.Drawing.Color.DarkRed;
-                            ToastConfig cnotifica = cconfig;
-                            cnotifica.SetDuration(3000);
-                            UserDialogs.Instance.Toast(cnotifica);
+                            cconfig.SetDuration(3000);
+                            UserDialogs.Instance.Toast(cconfig);
                         });
                     }
                 }
@@ -535,9 +534,8 @@ namespace ixreNia
                 {
                     Acr.UserDialogs.ToastConfig cconfig = new ToastConfig("USE O LEITOR DE CÓDIGO DE BARRAS OU DIGITE OS CAMPOS");
                     cconfig.BackgroundColor = System.Drawing.Color.DarkRed;
-                    ToastConfig cnotifica = cconfig;
-                    cnotifica.SetDuration(3000);
-                    UserDialogs.Instance.Toast(cnotifica);
+                    cconfig.SetDuration(3000);
+                    UserDialogs.Instance.Toast(cconfig);
                 });
                 if (MainThread.IsMainThread)
                 {
