@@ -379,7 +379,6 @@ namespace ixreNia
             ColetaEntrega.ctapped = false;
 
             //Apaga a pilha de navegação para evitar alguns códigos bugados
-            int lastItemNav = 0;
             List<string> ListaNavegacao = new List<string>();
             // Walks from the top of the stack down to index 1 and stops at ListaDocumentos. Index
             // 0 is never examined. ListaNavegacao[0] is the top page's type and [1] is the type
@@ -394,7 +393,6 @@ namespace ixreNia
                 {
                     ListaNavegacao.Add(Application.Current.MainPage.Navigation.NavigationStack[i].GetType().FullName);
                 }
-                lastItemNav++;
             }
             if (ListaNavegacao.Count > 1)
             {
