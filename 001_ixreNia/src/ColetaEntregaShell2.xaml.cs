@@ -315,7 +315,6 @@ namespace ixreNia
 
 
 
-            int n = 0;
             List<string> lss = new List<string>();
             // This walks the navigation stack from the top down to index 1, collecting page type
             // names until it reaches ListaDocumentos. Index 0 is never checked.
@@ -326,7 +325,6 @@ namespace ixreNia
                     break;
                 }
                 lss.Add(Application.Current.MainPage.Navigation.NavigationStack[i].GetType().FullName);
-                n++;
             }
 
             // lss[0] is this page and lss[1] the page under it, so two instances of the same page
