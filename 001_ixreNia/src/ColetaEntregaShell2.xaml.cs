@@ -315,7 +315,7 @@ namespace ixreNia
 
 
 
-            List<string> lss = new List<string>();
+            List<string> ListaNavegacao = new List<string>();
             // This walks the navigation stack from the top down to index 1, collecting page type
             // names until it reaches ListaDocumentos. Index 0 is never checked.
             for (int i = Application.Current.MainPage.Navigation.NavigationStack.Count - 1; i > 0; i--)
@@ -324,14 +324,14 @@ namespace ixreNia
                 {
                     break;
                 }
-                lss.Add(Application.Current.MainPage.Navigation.NavigationStack[i].GetType().FullName);
+                ListaNavegacao.Add(Application.Current.MainPage.Navigation.NavigationStack[i].GetType().FullName);
             }
 
-            // lss[0] is this page and lss[1] the page under it, so two instances of the same page
+            // ListaNavegacao[0] is this page and ListaNavegacao[1] the page under it, so two instances of the same page
             // type at the top trigger removal of the lower one. With a stack of ListaDocumentos,
             // ColetaEntregaShell2, ColetaEntregaShell2, the one at Count - 2 is removed and the
             // visible page stays.
-            if (lss.Count > 1 && lss[0] == lss[1])
+            if (ListaNavegacao.Count > 1 && ListaNavegacao[0] == ListaNavegacao[1])
             {
                 if (MainThread.IsMainThread)
                 {
