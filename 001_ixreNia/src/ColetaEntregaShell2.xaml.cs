@@ -51,12 +51,12 @@ namespace ixreNia
             // This is static and is reset both here and on every appearance.
             teladeentrega = false;
 
-            ToolbarItem i = new ToolbarItem()
+            ToolbarItem toolbarItem = new ToolbarItem()
             {
                 IconImageSource = "logoico.png",
                 Order = ToolbarItemOrder.Primary
             };
-            ToolbarItems.Add(i);
+            ToolbarItems.Add(toolbarItem);
         }
 
         void coleta_Clicked(System.Object sender, System.EventArgs e)
