@@ -111,7 +111,7 @@ namespace ixreNia
         /// Builds the same empty-list notice as the constructor, but synchronously, so it must be
         /// called on the main thread.
         /// </summary>
-        void air()
+        void mostraavisosemregistros()
         {
             this.Content = null;
             StackLayout layoutprincipal = new StackLayout { Padding = new Thickness(5, 10) };
