@@ -166,7 +166,7 @@ namespace ixreNia
         /// <summary>
         /// Builds the same notice as the empty case, but on the caller's thread.
         /// </summary>
-        void bub()
+        void mostraavisosemregistros()
         {
             var stackLayout = new StackLayout { Padding = new Thickness(5, 10) };
             var titulo = new Label
