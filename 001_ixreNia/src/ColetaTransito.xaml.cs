@@ -151,8 +151,6 @@ namespace ixreNia
                     {
                          string enderecoAuxiliar = "INDISPONIVEL";
 
-                         string enderecoCep = "\"endereco\":\"" + enderecoAuxiliar + "\"";
-
                          SqlLiteDadosColetaEntrega.AlterarEnderecoEntrega(cdocumentoAtivo, enderecoAuxiliar);
                     }
                }
@@ -180,7 +178,6 @@ namespace ixreNia
                else
                {
                     string enderecoAuxiliar = "INDISPONIVEL";
-                    string enderecoCep = "\"endereco\":\"" + enderecoAuxiliar + "\"";
                     SqlLiteDadosColetaEntrega.AlterarEnderecoEntrega(cdocumentoAtivo, enderecoAuxiliar);
 
                     var content = new DadosColetaViewModel();
