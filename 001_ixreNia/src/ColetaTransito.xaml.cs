@@ -157,9 +157,7 @@ namespace ixreNia
 
                // The list is filled from a fresh view model rather than the XAML binding context,
                // so rows reflect what is stored after the address updates above.
-               var content = new DadosColetaViewModel();
-
-               listView.ItemsSource = content.ItemsSource;
+               listView.ItemsSource = new DadosColetaViewModel().ItemsSource;
           }
 
           /// <summary>
@@ -180,8 +178,7 @@ namespace ixreNia
                     string enderecoAuxiliar = "INDISPONIVEL";
                     SqlLiteDadosColetaEntrega.AlterarEnderecoEntrega(cdocumentoAtivo, enderecoAuxiliar);
 
-                    var content = new DadosColetaViewModel();
-                    listView.ItemsSource = content.ItemsSource;
+                    listView.ItemsSource = new DadosColetaViewModel().ItemsSource;
                }
 
 
