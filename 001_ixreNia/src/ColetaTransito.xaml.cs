@@ -62,7 +62,7 @@ namespace ixreNia
                          };
 
 
-                         Label lblUsuario = new Label
+                         Label lblAviso = new Label
                          {
                               Text = "NÃO EXISTE(M) ENTREGA(S)/COLETA(S) EM TRÂNSITO"
                               ,TextColor = Color.DarkRed
@@ -74,11 +74,11 @@ namespace ixreNia
 
                          if (ClasseAssessoria.ehtablet)
                          {
-                              lblUsuario.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
-                              lblUsuario.Margin = new Thickness(50, 10, 50, 0);
+                              lblAviso.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
+                              lblAviso.Margin = new Thickness(50, 10, 50, 0);
                          }
 
-                         conteudo.Children.Add(lblUsuario);
+                         conteudo.Children.Add(lblAviso);
 
                          Content = conteudo;
                     });
