@@ -41,8 +41,7 @@ namespace ixreNia
             ctapped = false;
             InitializeComponent();
 
-            List<DadosColetaEntrega> cd = SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(cDocumentoAtivo, 9, 999);
-            titulogrid.Text = cd.Count + " ENTREGAS/COLETAS SELECIONADAS";
+            titulogrid.Text = SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(cDocumentoAtivo, 9, 999).Count + " ENTREGAS/COLETAS SELECIONADAS";
         }
 
         private async void bNao_click(object sender, EventArgs e)
