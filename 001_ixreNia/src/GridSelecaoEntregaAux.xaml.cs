@@ -34,15 +34,13 @@ namespace ixreNia
 
             // This assumes the lists for types 1 and 3 are never empty; an empty list throws on
             // [0]. A match with type 1 means no occurrence and a match with type 3 means returned.
-            List<DadosOcorrencia> getdadosocorrenciass = SqlLiteDadosOcorrencia.GetDadosOcorrencia(iddocumento, 1);
-            if (cocorrencia == getdadosocorrenciass[0].item)
+            if (cocorrencia == SqlLiteDadosOcorrencia.GetDadosOcorrencia(iddocumento, 1)[0].item)
             {
                 Title = "SEM Ocorrência";
             }
             else
             {
-                List<DadosOcorrencia> getdadosocorrenciasss = SqlLiteDadosOcorrencia.GetDadosOcorrencia(iddocumento, 3);
-                if (cocorrencia == getdadosocorrenciasss[0].item)
+                if (cocorrencia == SqlLiteDadosOcorrencia.GetDadosOcorrencia(iddocumento, 3)[0].item)
                 {
                     Title = "DEVOLVIDA";
                 }
