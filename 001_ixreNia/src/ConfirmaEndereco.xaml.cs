@@ -153,7 +153,7 @@ namespace ixreNia
 		async void bconfirma(object sender, EventArgs args)
 		{
 			bool invalido = false;
-			if (eendereco.Text == null || eendereco.Text.ToString().Length == 0) {
+			if (eendereco.Text == null || eendereco.Text.Length == 0) {
 				endereco.HasError = true;
 				endereco.ErrorText = "Informação obrigatória";
 				invalido = true;
@@ -164,19 +164,19 @@ namespace ixreNia
 				cep.ErrorText = "Informação obrigatória";
 				invalido = true;
 			}
-			if (enumero.Text == null || enumero.Text.ToString().Length == 0)
+			if (enumero.Text == null || enumero.Text.Length == 0)
 			{
 				numero.HasError = true;
 				numero.ErrorText = "Informação obrigatória";
 				invalido = true;
 			}
-			if (ebairro.Text == null || ebairro.Text.ToString().Length == 0)
+			if (ebairro.Text == null || ebairro.Text.Length == 0)
 			{
 				bairro.HasError = true;
 				bairro.ErrorText = "Informação obrigatória";
 				invalido = true;
 			}
-			if (ecidade.Text == null || ecidade.Text.ToString().Length == 0)
+			if (ecidade.Text == null || ecidade.Text.Length == 0)
 			{
 				cidade.HasError = true;
 				cidade.ErrorText = "Informação obrigatória";
@@ -201,10 +201,10 @@ namespace ixreNia
 				// Example: "Rua A", "10", "", "Centro", "Campinas", SP, 13000000 gives "Rua A,
 				// 10-Centro-Campinas-SP- CEP 13000000"; Trim drops the trailing space left by an
 				// empty complement.
-				string rendereco = ClasseAssessoria.RemoverAcentos(eendereco.Text.ToString()) + ", " +
-						(enumero.Text.ToString()+" "+ ClasseAssessoria.RemoverAcentos(ecomplemento.Text.ToString())).Trim() + "-" +
-						ClasseAssessoria.RemoverAcentos(ebairro.Text.ToString()) + "-"+
-						ClasseAssessoria.RemoverAcentos(ecidade.Text.ToString()) + "-"+
+				string rendereco = ClasseAssessoria.RemoverAcentos(eendereco.Text) + ", " +
+						(enumero.Text+" "+ ClasseAssessoria.RemoverAcentos(ecomplemento.Text.ToString())).Trim() + "-" +
+						ClasseAssessoria.RemoverAcentos(ebairro.Text) + "-"+
+						ClasseAssessoria.RemoverAcentos(ecidade.Text) + "-"+
 						estado.SelectedItem.ToString() + "- CEP "+
 						cepEdit.Value.ToString().Replace("-","");
 				// Builds a bare JSON property fragment, not a full object; PostDados.Transmitir
