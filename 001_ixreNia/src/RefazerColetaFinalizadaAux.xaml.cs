@@ -78,11 +78,11 @@ namespace ixreNia
             // Paramsettings.cPastaAssess.
             if (!File.Exists(Path.Combine(Paramsettings.cPastaAssess, "mensagem.ref")))
             {
-                var teste2 = new AlertaCustom1("ref",
+                var calerta = new AlertaCustom1("ref",
                         "Esta opção retorna a Entrega/Coleta FINALIZADA para EM TRÂNSITO!", "definalizadoparatransito.png");
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await PopupNavigation.Instance.PushAsync(teste2, false).ConfigureAwait(true);
+                    await PopupNavigation.Instance.PushAsync(calerta, false).ConfigureAwait(true);
                 });
             }
         }
