@@ -22,12 +22,12 @@ namespace ixreNia
 
             Title = "ALTERAR A ENTREGA/COLETA";
 
-            var btnlimpar = new ToolbarItem
+            var toolbarItem = new ToolbarItem
             {
                 IconImageSource = "logoico.png",
                 Order = ToolbarItemOrder.Primary
             };
-            this.ToolbarItems.Add(btnlimpar);
+            this.ToolbarItems.Add(toolbarItem);
 
             try
             {
