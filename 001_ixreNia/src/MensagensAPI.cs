@@ -13,7 +13,7 @@ namespace ixreNia
         public static async Task<string> ErroConexaoBanco()
         {
             return await Task.FromResult(JsonConvert.SerializeObject(
-new a<List<ResultMensagem>>(new List<ResultMensagem>()
+new RespostaAPI<List<ResultMensagem>>(new List<ResultMensagem>()
 {
     new ResultMensagem(){Return = false, Stat = "999", Msg ="Error Establishing a Database Connection", httpstatus="200"}
 }))).ConfigureAwait(true);
@@ -25,7 +25,7 @@ new a<List<ResultMensagem>>(new List<ResultMensagem>()
         public static async Task<string> RegistroNaoExiste()
         {
             return await Task.FromResult(JsonConvert.SerializeObject(
-new a<List<ResultMensagem>>(new List<ResultMensagem>()
+new RespostaAPI<List<ResultMensagem>>(new List<ResultMensagem>()
 {
     new ResultMensagem(){Return = false, Stat = "000", Msg="Informacao Indisponivel", httpstatus = "404"}
 }))).ConfigureAwait(true);
