@@ -46,8 +46,7 @@ namespace ixreNia
             string cChave = "";
             Task.Run(async () =>
             {
-                string chaveseg = await ChavesSeguranca.getchave().ConfigureAwait(true);
-                cChave = chaveseg; return;
+                cChave = await ChavesSeguranca.getchave().ConfigureAwait(true); return;
             }
             ).Wait();
             return cChave;
@@ -61,8 +60,7 @@ namespace ixreNia
             string cCnpj = string.Empty;
             Task.Run(async () =>
             {
-                string cnpj = await ChavesSeguranca.getcnpjcliente().ConfigureAwait(true);
-                cCnpj = cnpj; return;
+                cCnpj = await ChavesSeguranca.getcnpjcliente().ConfigureAwait(true); return;
             }
             ).Wait();
             return "prd-jalroto-mobile/" + cCnpj;
@@ -73,8 +71,7 @@ namespace ixreNia
             string cCnpj = string.Empty;
             Task.Run(async () =>
             {
-                string cnpj = await ChavesSeguranca.getcnpjcliente().ConfigureAwait(true);
-                cCnpj = cnpj; return;
+                cCnpj = await ChavesSeguranca.getcnpjcliente().ConfigureAwait(true); return;
             }
             ).Wait();
             return "prd-jalroto-mobile-backup/" + cCnpj;
@@ -90,8 +87,7 @@ namespace ixreNia
             string cnrocel = string.Empty;
             Task.Run(async () =>
             {
-                string cnro = await ChavesSeguranca.getnrocelular().ConfigureAwait(true);
-                cnrocel = cnro; return;
+                cnrocel = await ChavesSeguranca.getnrocelular().ConfigureAwait(true); return;
             }
             ).Wait();
             DateTime dhemissao = DateTime.Now;
@@ -107,8 +103,7 @@ namespace ixreNia
             string cChave = "";
             Task.Run(async () =>
             {
-                string chaveseg = await ChavesSeguranca.getaccessKey().ConfigureAwait(true);
-                cChave = chaveseg; return;
+                cChave = await ChavesSeguranca.getaccessKey().ConfigureAwait(true); return;
             }
             ).Wait();
             return cChave;
@@ -118,8 +113,7 @@ namespace ixreNia
             string cChave = "";
             Task.Run(async () =>
             {
-                string chaveseg = await ChavesSeguranca.getsecretKey().ConfigureAwait(true);
-                cChave = chaveseg; return;
+                cChave = await ChavesSeguranca.getsecretKey().ConfigureAwait(true); return;
             }
             ).Wait();
             return cChave;
