@@ -355,7 +355,7 @@ namespace ixreNia
         #region metodo alternativo em arquivo
         private static string gravachave(string chave, string conteudo)
         {
-            string _caminho = System.IO.Path.Combine(Paramsettings.cPastaAssess, chave.ToString() + ".kys");
+            string _caminho = System.IO.Path.Combine(Paramsettings.cPastaAssess, chave + ".kys");
             System.IO.FileInfo oFile = new System.IO.FileInfo(_caminho);
             try
             {
@@ -373,7 +373,7 @@ namespace ixreNia
         }
         private static string lerchave(string chave)
         {
-            string _caminho = System.IO.Path.Combine(Paramsettings.cPastaAssess, chave.ToString() + ".kys");
+            string _caminho = System.IO.Path.Combine(Paramsettings.cPastaAssess, chave + ".kys");
             try
             {
                 return Criptografia.Descriptografar(System.IO.File.ReadAllText(_caminho), "<FILE-ENCRYPTION-PASSWORD>");
@@ -385,7 +385,7 @@ namespace ixreNia
         }
         private static void excluichave(string chave)
         {
-            string _caminho = System.IO.Path.Combine(Paramsettings.cPastaAssess, chave.ToString() + ".kys");
+            string _caminho = System.IO.Path.Combine(Paramsettings.cPastaAssess, chave + ".kys");
             try
             {
                 System.IO.File.Delete(_caminho);
