@@ -18,8 +18,6 @@ namespace ixreNia
         #region IMPORTANDO E GRAVANDO DADOS DA API
         public static bool InsertListaDocumentos(string dadosdocumentos)
         {
-            string cPasta = Paramsettings.cPastaBanco;
-            string cList = Path.Combine(cPasta, "lDoc." + DateTime.Now.ToString("ddMMyyyy"));
             _ = SqlLiteDadosColeta.InserirDadosDocumentos(dadosdocumentos);
             return true;
 
@@ -186,7 +184,7 @@ namespace ixreNia
 
                         string cresult = response.Content.ReadAsStringAsync().Result;
                         response.Dispose();
-                        return cresult.ToString();
+                        return cresult;
 
                     }
                 }
