@@ -79,7 +79,6 @@ namespace ixreNia
 
 
                 int newWidth = 1600;
-                int newHeight = 0;
                 int newalt = 0;
 
                 // The bitmap is disposed right after Resize, so scaledBitmap is the only image
@@ -210,7 +209,6 @@ namespace ixreNia
                     ms.Position = 0;
 
                     int newWidth = 1600;
-                    int newHeight = 0;
                     int newalt = 0;
 
                     using (var bitmap = SKBitmap.Decode(ms))
