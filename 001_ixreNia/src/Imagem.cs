@@ -21,9 +21,9 @@ namespace ixreNia
                 return "ERRO";
             }
             // save the file into local storage
-            var i = ClasseAssessoria.getComplementoGuid() + Guid.NewGuid().ToString() + extensao.Replace(".", "") + extensao;
+            var cNomeArquivo = ClasseAssessoria.getComplementoGuid() + Guid.NewGuid().ToString() + extensao.Replace(".", "") + extensao;
 
-            string newFile = Path.Combine(Paramsettings.cPastaTemp, i);
+            string newFile = Path.Combine(Paramsettings.cPastaTemp, cNomeArquivo);
             using (var stream = await photo.OpenReadAsync().ConfigureAwait(true))
             using (var newStream = File.OpenWrite(newFile))
                 await stream.CopyToAsync(newStream).ConfigureAwait(true);
@@ -265,13 +265,13 @@ namespace ixreNia
                 foreach (var f in files)
                 {
                     var origBmp = SKBitmap.Decode(f);
-                    SKBitmap resizedBitmap = new SKBitmap(origBmp.Info);
-                    origBmp.CopyTo(resizedBitmap);
+                    SKBitmap copiaBitmap = new SKBitmap(origBmp.Info);
+                    origBmp.CopyTo(copiaBitmap);
                     origBmp.Dispose();
-                    width += resizedBitmap.Width;
-                    height += resizedBitmap.Height;
+                    width += copiaBitmap.Width;
+                    height += copiaBitmap.Height;
 
-                    imagens.Add(resizedBitmap);
+                    imagens.Add(copiaBitmap);
                 }
 
                 // The canvas is the sum of all widths by the sum of all heights, so it is larger
@@ -310,8 +310,8 @@ namespace ixreNia
         {
             // Crop starts at height/2 - 0.33*height (about 17%) and is 0.5+0.07 = 57% of the
             // height tall: 1000 rows gives y 170, height 570.
-            var v = (Convert.ToInt32(image.Height / 2) - (Convert.ToInt32(image.Height * 0.26)) + (Convert.ToInt32(image.Height * 0.33)));
-            return image.Subset(SKRectI.Create(0, (Convert.ToInt32(image.Height / 2) - (Convert.ToInt32(image.Height * 0.33))), image.Width, Convert.ToInt32(v)));
+            var cAltura = (image.Height / 2 - (Convert.ToInt32(image.Height * 0.26)) + (Convert.ToInt32(image.Height * 0.33)));
+            return image.Subset(SKRectI.Create(0, (image.Height / 2 - (Convert.ToInt32(image.Height * 0.33))), image.Width, cAltura));
         }
         public static void ConvertBase64toImage(string text, string filePath)
         {
