@@ -74,8 +74,8 @@ namespace ixreNia
                     if (i == 0)
                     {
                         resultado = lb1.Text;
-                        var berror = resultado.Split(new[] { ':' }, 2);
-                        resultado = "\"" + berror[0].Trim() + "\":\"" + berror[1].Trim() + "\"";
+                        var cChaveValor = resultado.Split(new[] { ':' }, 2);
+                        resultado = "\"" + cChaveValor[0].Trim() + "\":\"" + cChaveValor[1].Trim() + "\"";
                     }
                     else
                     {
@@ -83,12 +83,12 @@ namespace ixreNia
 
                         for (int y = 1; y < col.Length; y++)
                         {
-                            var dfg = col[y].Split(new[] { ':' }, 2);
+                            var cChaveValor = col[y].Split(new[] { ':' }, 2);
                             // The value runs from the first colon to the end of the line, so
                             // "a:b:c" adds "a":"b:c".
-                            for (int z = 1; z < dfg.Length; z++)
+                            for (int z = 1; z < cChaveValor.Length; z++)
                             {
-                                resultado = resultado + ",\"" + dfg[0].Trim() + "\":\"" + dfg[1].Trim() + "\"";
+                                resultado = resultado + ",\"" + cChaveValor[0].Trim() + "\":\"" + cChaveValor[1].Trim() + "\"";
                             }
                         }
 
