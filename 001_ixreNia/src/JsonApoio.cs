@@ -113,7 +113,7 @@ namespace ixreNia
                 // maskededit must have at least as many entries as the list, matched by index; a
                 // list field has no editor and is stored empty. Keys and values are not escaped,
                 // so a quote in a value breaks the JSON.
-                lresultJson.Add(new KeyValuePair<string, string>(ListacRetorno[i].cNomeCampo.ToString().Trim(), Convert.ToString(maskededit[i]?.Value).Trim()));
+                lresultJson.Add(new KeyValuePair<string, string>(ListacRetorno[i].cNomeCampo.Trim(), Convert.ToString(maskededit[i]?.Value).Trim()));
             }
 
             string jsonString = "{";
