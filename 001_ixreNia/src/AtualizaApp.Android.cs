@@ -41,10 +41,10 @@ namespace ixreNia
                     }
                     catch { return; }
                 }
-                var versaod = GetVersaoLoja(cTexto);
+                var versaoLoja = GetVersaoLoja(cTexto);
                 // Zero means the store version could not be parsed; no update flag is raised in
                 // that case.
-                if (versaod == 0)
+                if (versaoLoja == 0)
                 {
                     try
                     {
@@ -59,7 +59,7 @@ namespace ixreNia
                 }
                 // Dots are stripped from both sides, so "1.2.3" compares as 123. Any difference,
                 // including an installed version newer than the store's, flags an update.
-                if (Convert.ToInt32(AppInfo.VersionString.Replace(".", "")) != versaod)
+                if (Convert.ToInt32(AppInfo.VersionString.Replace(".", "")) != versaoLoja)
                 {
                     try
                     {
@@ -118,17 +118,17 @@ namespace ixreNia
         /// Version", skips two "span class" markers and the next '&gt;', then parses the digits.
         /// Returns 0 when the marker is missing or anything fails.
         /// </summary>
-        public static Int32 GetVersaoLoja(string chmtl)
+        public static Int32 GetVersaoLoja(string chtml)
         {
             try
             {
-                var cPosicao = chmtl.IndexOf("Current Version");
+                var cPosicao = chtml.IndexOf("Current Version");
                 // A match at position 0 is also treated as not found.
                 if (cPosicao < 1)
                 {
                     return 0;
                 }
-                var cAchou = ClasseAssessoria.Mid(chmtl, cPosicao, 120).Replace(".", "");
+                var cAchou = ClasseAssessoria.Mid(chtml, cPosicao, 120).Replace(".", "");
                 cPosicao = cAchou.IndexOf("span class") + 10;
                 cAchou = ClasseAssessoria.Mid(cAchou, cPosicao, cAchou.Length - cPosicao);
                 cPosicao = cAchou.IndexOf("span class") + 10;
