@@ -22,9 +22,9 @@ namespace ixreNia
                 RaisepropertyChanged("ItemsSource"); }
         }
 
-        private void RaisepropertyChanged(string v)
+        private void RaisepropertyChanged(string nomePropriedade)
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(v));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nomePropriedade));
         }
 
         #endregion
@@ -42,14 +42,14 @@ namespace ixreNia
             if (ClasseAssessoria.cBotaoClick == 1 && ColetaEntregaShell.teladeentrega == false) {
                 if (listaDados.Count > 0)
                 {
-                    string str_ = "";
+                    string cjson = "";
                     for (int i = 0; i < listaDados.Count; i++)
                     {
 
-                        if (str_.Length == 0)
-                            str_ = listaDados[i].jsonColeta;
+                        if (cjson.Length == 0)
+                            cjson = listaDados[i].jsonColeta;
                         else
-                            str_ = str_+","+ listaDados[i].jsonColeta;
+                            cjson = cjson+","+ listaDados[i].jsonColeta;
                     }
 
                     if (ClasseAssessoria.cBotaoClick == 1)
@@ -58,15 +58,15 @@ namespace ixreNia
                         {
                             // jsonEndereco is placed inside a JSON string literal as is, so any
                             // quote in it breaks parsing.
-                            str_ = "[{\"ENDEREÇO DE ENTREGA\":\" \",\"-\":\"" + listaDados[0].jsonEndereco + "\"}," + str_ + "]";
+                            cjson = "[{\"ENDEREÇO DE ENTREGA\":\" \",\"-\":\"" + listaDados[0].jsonEndereco + "\"}," + cjson + "]";
                         }
                         else
-                            str_ = "[" + str_ + "]";
+                            cjson = "[" + cjson + "]";
                     }
                     else
-                        str_ = "[" + str_ + "]";
+                        cjson = "[" + cjson + "]";
 
-                    ItemsSource = JsonConvert.DeserializeObject<object>(str_);
+                    ItemsSource = JsonConvert.DeserializeObject<object>(cjson);
                     return;
                 }
             }
@@ -74,17 +74,17 @@ namespace ixreNia
             {
                 // Each jsonColeta must be a complete JSON value. For example, {"a":1} and {"b":2}
                 // give [{"a":1},{"b":2}], and no records give [].
-                string str_ = "[";
+                string cjson = "[";
                 for (int i = 0; i < listaDados.Count; i++)
                 {
 
-                    if (str_ == "[")
-                        str_ = "[" + listaDados[i].jsonColeta;
+                    if (cjson == "[")
+                        cjson = "[" + listaDados[i].jsonColeta;
                     else
-                        str_ = str_ + "," + listaDados[i].jsonColeta;
+                        cjson = cjson + "," + listaDados[i].jsonColeta;
                 }
-                str_ += "]";
-                ItemsSource = JsonConvert.DeserializeObject<object>(str_);
+                cjson += "]";
+                ItemsSource = JsonConvert.DeserializeObject<object>(cjson);
             }
 
         }
