@@ -33,9 +33,7 @@ namespace ixreNia
         public DadosColetaViewModel()
         {
             
-            List<DadosColetaEntrega> listaDados = new List<DadosColetaEntrega>();
-            
-            listaDados = SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(ColetaEntregaShell.cdocumentoAtivo, ClasseAssessoria.cBotaoClick, 999);
+            List<DadosColetaEntrega> listaDados = SqlLiteDadosColetaEntrega.GetDadosColetaEntrega(ColetaEntregaShell.cdocumentoAtivo, ClasseAssessoria.cBotaoClick, 999);
             
             // On this path the address row comes first when the first record has an address; with
             // no records nothing is assigned and ItemsSource stays null.
