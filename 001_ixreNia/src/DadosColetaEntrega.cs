@@ -65,8 +65,7 @@ namespace ixreNia
                 string dttoday = DateTime.Now.ToString("yyyyMMdd"); // Inserção da data em que foi concluida a coleta da imagem
                 // Its layout is fixed: ExcluiRegistrosAntigos reads the date back by character
                 // position, so the key name and quoting must not change.
-                string cjsonadicional = "{\"datainclusao\":\"" + dttoday + "\"}";
-                fDados.jsonAdicional = cjsonadicional;
+                fDados.jsonAdicional = "{\"datainclusao\":\"" + dttoday + "\"}";
 
                 conn.Insert(fDados);
                 conn.Close();
