@@ -46,7 +46,7 @@ namespace ixreNia
 
             // Whitespace-only input passes this check and is then rejected by the key comparison
             // after Trim.
-            if ((this.cChave.Text == null) || (this.cChave.Text.ToString().Length == 0))
+            if ((this.cChave.Text == null) || (this.cChave.Text.Length == 0))
             {
                 //Mensagem de Erro.
                 this.cChaveLayout.ErrorText = "Chave de Acesso Inválida";
