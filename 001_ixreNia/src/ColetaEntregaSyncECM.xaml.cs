@@ -317,7 +317,7 @@ namespace ixreNia
                 {
                     // The loop does not stop at a match, so the last matching record's position is
                     // the one left selected.
-                    gridcoleta.SelectedIndex = (int)intRow;
+                    gridcoleta.SelectedIndex = intRow;
                 }
                 intRow = intRow + 1;
             }
@@ -356,7 +356,7 @@ namespace ixreNia
                 }
                 if (colunas[0].ToString() == cCodigox)
                 {
-                    gridcoleta.SelectedIndex = (int)intRow;
+                    gridcoleta.SelectedIndex = intRow;
                 }
                 intRow = intRow + 1;
             }
