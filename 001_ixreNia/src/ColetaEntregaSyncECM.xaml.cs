@@ -242,8 +242,7 @@ namespace ixreNia
             Content.IsEnabled = false;
             Device.BeginInvokeOnMainThread(async () =>
             {
-                bool xconfirma = await UserDialogs.Instance.ConfirmAsync("CONFIRMA A ATUALIZAÇÃO DAS ENTREGAS/COLETAS", null, "Sim", "Não");
-                if (xconfirma)
+                if (await UserDialogs.Instance.ConfirmAsync("CONFIRMA A ATUALIZAÇÃO DAS ENTREGAS/COLETAS", null, "Sim", "Não"))
                 {                    
                     // The back button is hidden while reloading so the user cannot leave the page
                     // mid-refresh.
