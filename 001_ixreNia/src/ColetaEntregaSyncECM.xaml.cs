@@ -341,7 +341,7 @@ namespace ixreNia
         void dataGrid_GroupCollapsing(object sender, GroupChangingEventArgs e)
         {
             gridcoleta.ClearSelection();
-            string cCodigox = e.Group.Key.ToString();
+            string cCodigoED = e.Group.Key.ToString();
             int intRow = 1;
             var records = gridcoleta.View.Records;
             string cCodigoEDp = "";
@@ -353,7 +353,7 @@ namespace ixreNia
                     intRow = intRow + 1;
                     cCodigoEDp = colunas[0].ToString();
                 }
-                if (colunas[0].ToString() == cCodigox)
+                if (colunas[0].ToString() == cCodigoED)
                 {
                     gridcoleta.SelectedIndex = intRow;
                 }
