@@ -376,17 +376,17 @@ namespace ixreNia
             // All values are joined with no separator, so a search can match text that spans the
             // end of one field and the start of the next. Matching ignores case.
             var value = ((IDictionary<string, object>)obj).Values.ToList();
-            string allx = value[0].ToString();
+            string cTextoLinha = value[0].ToString();
             for (int hh = 1; hh < value.Count; hh ++)
             {
-                allx = allx + value[hh].ToString();
+                cTextoLinha = cTextoLinha + value[hh].ToString();
             }
             // With no search bar seen yet, or with null text, every record passes.
             if (searchBar == null || searchBar.Text == null)
             {
                 return true;
             }
-            else if (allx.ToLower().Contains(searchBar.Text.ToLower()))
+            else if (cTextoLinha.ToLower().Contains(searchBar.Text.ToLower()))
             {
                 return true;
             }
