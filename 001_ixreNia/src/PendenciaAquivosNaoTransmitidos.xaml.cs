@@ -45,7 +45,7 @@ namespace ixreNia
 
             for (int i = 0; i < Arquivosfotos.Length; i++)
             {
-                ListaFotos.Add(Path.Combine(Paramsettings.cPastaEnviarWork, Arquivosfotos[i].Name.ToString()));
+                ListaFotos.Add(Path.Combine(Paramsettings.cPastaEnviarWork, Arquivosfotos[i].Name));
             }
 
             // With no images a placeholder is added so the carousel is never empty; VerImagem
@@ -87,7 +87,7 @@ namespace ixreNia
 
             for (int i = 0; i < Arquivosfotos.Length; i++)
             {
-                ListaFotos.Add(Path.Combine(Paramsettings.cPastaEnviarWork, Arquivosfotos[i].Name.ToString()));
+                ListaFotos.Add(Path.Combine(Paramsettings.cPastaEnviarWork, Arquivosfotos[i].Name));
             }
         }
 
@@ -237,7 +237,7 @@ namespace ixreNia
                             {
                                 for (int i = 0; i < Arquivos.Length; i++)
                                 {
-                                    if (!PostDados.s3trasmite(Path.Combine(Paramsettings.cPastaEnviarWork, Arquivos[i].Name.ToString()), s3Client, true, ""))
+                                    if (!PostDados.s3trasmite(Path.Combine(Paramsettings.cPastaEnviarWork, Arquivos[i].Name), s3Client, true, ""))
                                     {
                                         transmitiuTodasasImagens = false;
                                     }
