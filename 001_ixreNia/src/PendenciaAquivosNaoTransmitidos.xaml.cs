@@ -98,25 +98,25 @@ namespace ixreNia
         /// </summary>
         private CachedImage imagecache(string cArquivo)
         {
-            var _image3 = new CachedImage()
+            var imagem = new CachedImage()
             {
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center
             };
 
             //- Ajusta tamanho da imagem na tela.
-            _image3.WidthRequest = 300;
-            _image3.HeightRequest = 300;
+            imagem.WidthRequest = 300;
+            imagem.HeightRequest = 300;
 
-            _image3.CacheDuration = TimeSpan.FromMilliseconds(30);
-            _image3.DownsampleToViewSize = true;
-            _image3.RetryCount = 0;
-            _image3.RetryDelay = 250;
-            _image3.BitmapOptimizations = true;
+            imagem.CacheDuration = TimeSpan.FromMilliseconds(30);
+            imagem.DownsampleToViewSize = true;
+            imagem.RetryCount = 0;
+            imagem.RetryDelay = 250;
+            imagem.BitmapOptimizations = true;
 
-            _image3.Source = cArquivo;
+            imagem.Source = cArquivo;
 
-            return _image3;
+            return imagem;
         }
 
         void Handle_PositionSelected(object sender, ItemAppearedEventArgs e)
