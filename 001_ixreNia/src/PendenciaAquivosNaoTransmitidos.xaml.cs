@@ -134,7 +134,7 @@ namespace ixreNia
 
         private async void transmitirpendencias(object sender, EventArgs args)
         {
-            string App_Pass_Wrk;
+            string accessKey;
             string cChave;
 
             // WorkFuncionando is the shared flag for a transmission in progress. Every path that
@@ -208,7 +208,7 @@ namespace ixreNia
                         return;
                     }
 
-                    App_Pass_Wrk = ClasseAssessoria.getaccessKey();
+                    accessKey = ClasseAssessoria.getaccessKey();
                     // From here on cChave holds the secret key that is passed to the S3 client.
                     cChave = ClasseAssessoria.getsecretKey();
 
@@ -233,7 +233,7 @@ namespace ixreNia
 
                             // One client in us-east-1 is used for all files and is disposed after
                             // the loop.
-                            using (var s3Client = new Amazon.S3.AmazonS3Client(App_Pass_Wrk, cChave, s3config))
+                            using (var s3Client = new Amazon.S3.AmazonS3Client(accessKey, cChave, s3config))
                             {
                                 for (int i = 0; i < Arquivos.Length; i++)
                                 {
