@@ -203,7 +203,6 @@ namespace ixreNia
                     // released.
                     if (cChave == null || cChave.Length == 0)
                     {
-                        ClasseAssessoria.WorkFuncionando = false;
                         ClasseAssessoria.WorkFuncionando = false; // Desbloqueia Envio Work.
                         return;
                     }
