@@ -22,12 +22,11 @@ namespace ixreNia
             InitializeComponent();
             Title = "Imagem Capturada";
 
-            var tbtlimpar = new ToolbarItem
+            this.ToolbarItems.Add(new ToolbarItem
             {
                 IconImageSource = "logoico.png",
                 Order = ToolbarItemOrder.Primary
-            };
-            this.ToolbarItems.Add(tbtlimpar);
+            });
             BackgroundColor = Color.White;
             image.Source = imagemativa;
         }
