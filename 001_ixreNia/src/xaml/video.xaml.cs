@@ -7,12 +7,11 @@ namespace ixreNia.xaml
         public video()
         {
             InitializeComponent();
-            var btnlimpar = new ToolbarItem
+            this.ToolbarItems.Add(new ToolbarItem
             {
                 IconImageSource = "logoico.png",
                 Order = ToolbarItemOrder.Primary
-            };
-            this.ToolbarItems.Add(btnlimpar);
+            });
         }
 
         protected override void OnDisappearing()
