@@ -45,7 +45,7 @@ namespace ixreNia
 
 
             // A value shorter than five characters makes the length argument negative.
-            textoconfirmacao.Text = "CONFIRMO: " + ClasseAssessoria.Right(cTipoOcorrencia, cTipoOcorrencia.Length - 5).Replace("ENTREGA", "RECEBIMENTO").Replace("REALIZADA", "REALIZADO"); ;
+            textoconfirmacao.Text = "CONFIRMO: " + ClasseAssessoria.Right(cTipoOcorrencia, cTipoOcorrencia.Length - 5).Replace("ENTREGA", "RECEBIMENTO").Replace("REALIZADA", "REALIZADO");
             dadosrecebimento.Text =cMetadados;
 
 
