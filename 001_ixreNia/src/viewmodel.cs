@@ -145,8 +145,7 @@ namespace ixreNia
                         // ElementAt walks the expando's key/value pairs in insertion order, so
                         // names are added in the first record's JSON key order, e.g. OrderID,
                         // Chave, EmployeeID, FirstName, LastName.
-                        var cteste = values.ElementAt(ccount).Key.ToString();
-                        ColetaEntregaSyncECM.ccolunas.Add(cteste);
+                        ColetaEntregaSyncECM.ccolunas.Add(values.ElementAt(ccount).Key);
                     }
                     criartitulocoluna = false;
                 }
