@@ -17,7 +17,7 @@ namespace ixreNia
 {
     public partial class FinalizacaoSemOcorrencia : ContentPage
     {
-        private async void Camera2Retorno(string e)
+        private async void Camera2Retorno(string cCaminhoFoto)
         {
             actInd.IsVisible = false;
             confirmouOCR = true;
@@ -32,9 +32,9 @@ namespace ixreNia
 
             lnaovalidado.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
             NavigationPage.SetHasBackButton(this, true);
-            if (e != null && e.Length > 0 && e != "ERRO")
+            if (cCaminhoFoto != null && cCaminhoFoto.Length > 0 && cCaminhoFoto != "ERRO")
             {
-                if (cOcr && Path.GetExtension(e) == ".cnt")
+                if (cOcr && Path.GetExtension(cCaminhoFoto) == ".cnt")
                 {
                     cDocumentoValidado = false;
                     cBoxAguarde.IsVisible = true;
@@ -46,7 +46,7 @@ namespace ixreNia
                     var jsonRetorno = "ERRO";
                     if (ClasseAssessoria.possuiInternet)
                     {
-                        jsonRetorno = await GetDados.GetOCRDocumentos(e).ConfigureAwait(true);
+                        jsonRetorno = await GetDados.GetOCRDocumentos(cCaminhoFoto).ConfigureAwait(true);
                     }
                     else
                     {
@@ -119,7 +119,7 @@ namespace ixreNia
                                 // The rejected photo is deleted before the retry, so it is not
                                 // sent or counted as a receipt image. A failed delete is ignored
                                 // on purpose.
-                                File.Delete(e);
+                                File.Delete(cCaminhoFoto);
                             }
                             catch
                             {
@@ -176,7 +176,7 @@ namespace ixreNia
                         {
                             // The server image, when present, overwrites the captured file at the
                             // same path, so the carousel and the upload use the returned version.
-                            Imagem.ConvertBase64toImage(image, e);
+                            Imagem.ConvertBase64toImage(image, cCaminhoFoto);
                         }
 
                         limagempadrao.IsVisible = false;
@@ -226,22 +226,22 @@ namespace ixreNia
                     // empty by a failed send gets the capture added.
                     if (ListaFotos.Count > 0 && ListaFotos[0] == "imagemnaodisponivel.png")
                     {
-                        ListaFotos[0] = e;
+                        ListaFotos[0] = cCaminhoFoto;
                     }
                     else
                     {
                         // An empty or missing file means the camera returned a path but wrote
                         // nothing. That file is discarded and the user is asked to capture again.
-                        var fl = File.Exists(e) ? new FileInfo(e).Length : 0;
-                        if (File.Exists(e) && fl != 0)
+                        var fl = File.Exists(cCaminhoFoto) ? new FileInfo(cCaminhoFoto).Length : 0;
+                        if (File.Exists(cCaminhoFoto) && fl != 0)
                         {
-                            ListaFotos.Add(e);
+                            ListaFotos.Add(cCaminhoFoto);
                         }
                         else
                         {
                             try
                             {
-                                File.Delete(e);
+                                File.Delete(cCaminhoFoto);
                             }
                             catch
                             {
